@@ -1,0 +1,95 @@
+using CommunityToolkit.Maui.Views;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Graphics;
+
+namespace ObreTo.Controls;
+
+public partial class FsBGColorPickerToolkit : Popup
+{
+    static List<Color> BGColors = new List<Color> {
+        Color.FromRgba("#313131"),
+        Color.FromRgba("#79717A"),
+        Color.FromRgba("#A66571"),
+        Color.FromRgba("#BB5A5A"),
+        Color.FromRgba("#996C33"),
+        Color.FromRgba("#30588C"),
+        Color.FromRgba("#150773"),
+        Color.FromRgba("#637340"),
+        Color.FromRgba("#1E594E"),
+        Color.FromRgba("#73578F"),
+        Color.FromRgba("#653BBF"),
+    };
+
+
+    TaskCompletionSource<Color>? _colorTaskCompletionSource;
+    public Task<Color> PopupDissmissedTask => _colorTaskCompletionSource!.Task;
+    public Color ReturnValue { get; set; }
+
+    public FsBGColorPickerToolkit(Point point)
+    {
+        InitializeComponent();
+        var tg = new TapGestureRecognizer();
+        tg.Tapped += (s, e) =>
+        {
+            if(s is VisualElement)
+            {
+                var border = s as Microsoft.Maui.Controls.Border;
+                this.ReturnValue = border!.BackgroundColor;
+                this.Close(this.ReturnValue);
+            }
+        };
+
+        var sg = new PointerGestureRecognizer();
+        sg.PointerEntered += (s, e) =>
+        {
+            if (s is Microsoft.Maui.Controls.Border)
+            {
+                (s as Border)!.Stroke = Colors.Red;
+                (s as Border)!.StrokeThickness = 3;
+            }
+        };
+        sg.PointerExited += (s, e) =>
+        {
+            if (s is Microsoft.Maui.Controls.Border)
+            {
+                (s as Border)!.Stroke = Colors.LightGray;
+                (s as Border)!.StrokeThickness = 1;
+            }
+        };
+
+        this.Default.WidthRequest = 41;
+        this.Default.HeightRequest = 41;
+        this.Default.Stroke = Colors.LightGray;
+        this.Default.StrokeThickness = 1;
+        this.Default.StrokeShape = new Microsoft.Maui.Controls.Shapes.RoundRectangle
+        {
+            CornerRadius = new CornerRadius(6, 6, 6, 6)
+        };
+        this.Default.BackgroundColor = Colors.Transparent;
+        this.Default.GestureRecognizers.Add(tg);
+        this.Default.GestureRecognizers.Add(sg);
+
+        for (int i = 0; i < BGColors.Count; i++)
+        {
+            var btn = new Microsoft.Maui.Controls.Border
+            {
+                WidthRequest = 41,
+                HeightRequest = 41,
+                Stroke = Colors.LightGray,
+                StrokeThickness = 1,
+                StrokeShape = new Microsoft.Maui.Controls.Shapes.RoundRectangle
+                {
+                    CornerRadius = new CornerRadius(6, 6, 6, 6)
+                },
+                BackgroundColor = BGColors[i]
+            };
+
+            btn.GestureRecognizers.Add(tg);
+            btn.GestureRecognizers.Add(sg);
+            this.PickColors.Children.Add(btn);
+        }
+    }
+}

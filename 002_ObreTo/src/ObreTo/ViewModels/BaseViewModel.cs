@@ -1,0 +1,11 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
+namespace ObreTo.ViewModels
+{
+    public class BaseViewModel : ObservableObject
+    {
+        public BaseViewModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,32 @@
+/*
+ * Age drop-down that closes all popups, calls SetReady(false), then sends the first two characters
+ * of the clicked button's text on the "POPULAR" channel.
+ */
+using CommunityToolkit.Mvvm.Messaging;
+using Mopups.Pages;
+using Mopups.Services;
+
+namespace ObreTo.Views.PopupPage;
+
+public partial class DropDownPupupAge : Mopups.Pages.PopupPage
+{
+	public DropDownPupupAge(Point pos)
+	{
+		InitializeComponent();
+
+		DropDownCtrl.Margin = new Thickness(pos.X, pos.Y, 0, 0);
+	}
+
+	private void Button_Clicked(object sender, EventArgs e)
+	{
+		var popup = sender as Button;
+		if (popup != null)
+		{
+			// The button text needs at least two characters, or Substring throws.
+			string val = popup.Text.Substring(0, 2);
+			MopupService.Instance.PopAllAsync(true);
+			UtilFuncs.SetReady(false);
+			WeakReferenceMessenger.Default.Send(val, "POPULAR");
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using ObreTo.Controls;
+
+namespace ObreTo.Views;
+
+public partial class SwitchTestPage : ContentPage
+{
+	public SwitchTestPage()
+	{
+		InitializeComponent();
+	}
+}

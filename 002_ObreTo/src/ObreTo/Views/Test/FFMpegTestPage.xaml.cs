@@ -1,0 +1,23 @@
+namespace ObreTo.Views.Test;
+
+public partial class FFMpegTestPage : ContentPage
+{
+	public FFMpegTestPage()
+	{
+		InitializeComponent();
+	}
+
+    private async void ContentPage_Loaded(object sender, EventArgs e)
+    {
+		var filePath = "Platforms\\Windows\\ffmpeg.exe";
+		var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, filePath);
+		if (File.Exists(path))
+		{
+			label.Text = $"{path} - Yes";
+		}
+		else
+		{
+			label.Text = $"{path} - No";
+		}
+    }
+}

@@ -1,0 +1,6 @@
+namespace Syncfusion.Maui.DataSource
+{
+    internal class NamespaceDoc
+    {
+    }
+}
