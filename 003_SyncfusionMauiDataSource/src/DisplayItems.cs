@@ -183,6 +183,8 @@ namespace Syncfusion.Maui.DataSource
         /// <param name="arrayIndex">The zero-based index in array at which copying begins</param>
         public void CopyTo(object[] array, int arrayIndex)
         {
+            foreach (object item in this)
+                array[arrayIndex++] = item;
         }
 
         /// <summary>

@@ -258,6 +258,8 @@ namespace Syncfusion.Maui.DataSource
                 }
                 else
                     group.ItemList.Add(item);
+                if (this.DataSource.LiveDataUpdateMode == LiveDataUpdateMode.AllowDataShaping)
+                    index = this.dataSource.AdjustIndexBeforeAdd(item, index);
                 if (!dataSource.Items.Contains(item))
                 {
                     if (index > -1 && index < dataSource.Items.Count)
@@ -266,7 +268,7 @@ namespace Syncfusion.Maui.DataSource
                         dataSource.Items.Add(item);
                 }
 
-                if (!changedItems.Contains(item))
+                if (!changedItems.Contains(item) && this.DisplayItems.IndexOf(item) > -1)
                     changedItems.Add(item);
             }
             else
@@ -294,7 +296,7 @@ namespace Syncfusion.Maui.DataSource
 
             keyValue = dataSource.GroupKeySelectors.ElementAt(dataSource.GroupDescriptors.IndexOf(gDescriptor)).Invoke(item);
 
-            if ((keyValue != null || group.Key != null) && ((keyValue is Nullable) && (group.Key is Nullable)) || (!(keyValue is System.IComparable) && !(group.Key is System.IComparable)))
+            if ((keyValue != null || group.Key != null) && ((keyValue is Nullable) && (group.Key is Nullable)) || (!(keyValue is System.IComparable) && !(group.Key is System.IComparable) && Equals(keyValue, group.Key)))
             {
                 return true;
             }
