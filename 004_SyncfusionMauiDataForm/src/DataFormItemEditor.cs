@@ -287,12 +287,12 @@ namespace Syncfusion.Maui.DataForm
 
         private static void OnDataFormListItemItemsSourceChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            if (bindable is not DataFormListItem dataFormListItem || dataFormListItem.PropertyInfo == null)
+            if (bindable is not DataFormListItem dataFormListItem)
             {
                 return;
             }
 
-            var itemsSourcelocalizedAttribute =
+            var itemsSourcelocalizedAttribute = dataFormListItem.PropertyInfo == null ? null :
                  System.Reflection.CustomAttributeExtensions.GetCustomAttributes(dataFormListItem.PropertyInfo)?
                  .OfType<System.ComponentModel.DataAnnotations.DisplayAttribute>()
                  .FirstOrDefault();

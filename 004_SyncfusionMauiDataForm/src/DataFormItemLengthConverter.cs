@@ -20,7 +20,7 @@ namespace Syncfusion.Maui.DataForm
         /// <inheritdoc/>
         public override bool CanConvertTo(ITypeDescriptorContext context, System.Type destinationType)
         {
-            return true;
+            return destinationType == typeof(string);
         }
         /// <inheritdoc/>
         public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)

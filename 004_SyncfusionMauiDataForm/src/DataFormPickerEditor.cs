@@ -137,7 +137,7 @@ namespace Syncfusion.Maui.DataForm
                     {
                         return;
                     }
-                    view.SelectedItem = value;
+                    view.SelectedItem = displayValuePair?.FirstOrDefault(v => Equals(v.Value, value)).Key ?? value;
                 }
                 else
                 {
@@ -180,6 +180,7 @@ namespace Syncfusion.Maui.DataForm
         {
             if (view is Picker pickerEditor)
             {
+                OnUnWireEvents(pickerEditor);
                 if (itemsSource != null)
                 {
                     if (dataFormItem is DataFormPickerItem pickerItem)
@@ -203,6 +204,8 @@ namespace Syncfusion.Maui.DataForm
                 }
 
                 pickerEditor.SelectedItem = null;
+                OnUpdateEditorView(dataFormItem, pickerEditor);
+                OnWireEvents(pickerEditor);
             }
         }
 
@@ -246,7 +249,7 @@ namespace Syncfusion.Maui.DataForm
         private object? GetViewvalue(Picker view, DataFormPickerItem pickerItem)
         {
             object? value = null;
-            if (!string.IsNullOrEmpty(pickerItem.SelectedValuePath) && displayValuePair != null && view.SelectedItem != null)
+            if (displayValuePair != null && view.SelectedItem != null)
             {
                 var displayValue = view.SelectedItem.ToString();
 

@@ -91,8 +91,8 @@ namespace Syncfusion.Maui.DataForm
             foreach (var radioButton in view.Children.OfType<RadioButton>())
             {
                 radioButton.CheckedChanged += OnCheckedChanged;
-                DataFormViewHelper.OnInitializeDataEditor(dataFormItem, view);
             }
+            DataFormViewHelper.OnInitializeDataEditor(dataFormItem, view);
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace Syncfusion.Maui.DataForm
                     return OnValidateValue(dataFormItem, radioButton);
                 }
             }
-            return false;
+            return DataFormViewHelper.ValidateView(dataFormItem, null, DataFormInfo);
         }
 
         /// <summary>
@@ -184,7 +184,8 @@ namespace Syncfusion.Maui.DataForm
                         }
                         else
                         {
-                            radioButton = new RadioButton { IsEnabled = verticalStackLayout.IsEnabled };
+                            radioButton = new RadioButton { IsEnabled = verticalStackLayout.IsEnabled, GroupName = dataFormItem.FieldName };
+                            radioButton.CheckedChanged += OnCheckedChanged;
                             verticalStackLayout.Children.Add(radioButton);
                         }
 
@@ -244,7 +245,7 @@ namespace Syncfusion.Maui.DataForm
                 {
                     foreach (var radioButton in view.Children.OfType<RadioButton>())
                     {
-                        if (cellValue == radioButton.Content!.ToString())
+                        if ((displayValuePair?.FirstOrDefault(v => Equals(v.Value, value)).Key ?? cellValue) == radioButton.Content!.ToString())
                         {
                             if (radioButton.IsChecked)
                             {
@@ -364,7 +365,7 @@ namespace Syncfusion.Maui.DataForm
         private object? GetViewValue(RadioButton view, DataFormRadioGroupItem radioGroupItem)
         {
             object? value = null;
-            if (!string.IsNullOrEmpty(radioGroupItem.SelectedValuePath) && displayValuePair != null)
+            if (displayValuePair != null)
             {
                 var displayValue = view.Content.ToString();
 
