@@ -18,6 +18,7 @@ using ObreTo.ViewModels;
 using System.Diagnostics;
 using ObreTo.Models;
 using Microsoft.Maui.Graphics;
+using Font = Microsoft.Maui.Font;
 using ObreTo.Views.PopupPage;
 using Microsoft.Extensions.DependencyInjection;
 using ObreTo.Services;
@@ -47,7 +48,7 @@ namespace ObreTo
 
         public static LocalDBService dBService = new LocalDBService();
 
-        public static Point GetParentPage(VisualElement ve)
+        public static Point GetParentPage(this VisualElement ve)
         {
             double x = 0;
             double y = 0;

@@ -21,7 +21,7 @@ public class FsSwitchBehavior : Microsoft.Maui.Controls.Behavior<FsSwitch>
         base.OnAttachedTo(fsSwitch);
     }
 
-    private void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
+    private void ListView_ItemTapped(object sender, Syncfusion.Maui.ListView.ItemTappedEventArgs e)
     {
         
 

@@ -27,7 +27,7 @@ public class ListBehavior : Microsoft.Maui.Controls.Behavior<SfListView>
         
     }
 
-    private void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
+    private void ListView_ItemTapped(object sender, Syncfusion.Maui.ListView.ItemTappedEventArgs e)
     {
         
 

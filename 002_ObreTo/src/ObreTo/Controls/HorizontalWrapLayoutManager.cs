@@ -3,7 +3,7 @@ using Microsoft.Maui.Layouts;
 
 namespace ObreTo.Controls;
 
-public class HorizontalWrapLayoutManager : StackLayoutManager
+public class HorizontalWrapLayoutManager : Microsoft.Maui.Layouts.StackLayoutManager
 {
     HorizontalWrapLayout _layout;
 

@@ -3,6 +3,7 @@ using Microsoft.Maui.Graphics.Text;
 using Microsoft.Maui.Platform;
 using System.Windows.Input;
 using Point = Microsoft.Maui.Graphics.Point;
+using Font = Microsoft.Maui.Graphics.Font;
 
 namespace ObreTo.Controls;
 public class ProgressRadial : GraphicsView

@@ -53,7 +53,7 @@ public class XTF
         {
             canvas.Text = text;
             var size = canvas.Measure(canvas.MaximumWidthRequest, canvas.MaximumHeightRequest);
-            returnWidth = (float)size.Request.Width;
+            returnWidth = (float)size.Width;
         });
         return returnWidth;
     }

@@ -56,7 +56,7 @@ internal class XTFLib
     {
         Hit = callback;
         var s = bPractice ? "P" : "B";
-        string URL = "http://lyrics.example:8888/xtf_parser_key.jsp?" +
+        string URL = AppSettings.LyricsUrl + "/xtf_parser_key.jsp?" +
             "pro=" + pro + "&" +
             "gubun=" + s;
 

@@ -1,7 +1,7 @@
 namespace ObreTo.Services;
 public class SettingService : ISettingService
 {
-    public Task<T> Get<T>(string key, T defaultValue)
+    public Task<T> Get<T>(string key, T defaultValue = default)
     {
         T value = Preferences.Default.Get(key, defaultValue);
         return Task.FromResult(value);

@@ -1,4 +1,4 @@
-using LitJSON;
+using LitJson;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using System;
@@ -158,7 +158,7 @@ namespace ObreTo.Services {
             TJ200Result response;
             try
             {
-                HttpRequestMessage request = new(HttpMethod.Post, "https://www.karaoke-gateway.example/ProcessPcGateway.tjc?");
+                HttpRequestMessage request = new(HttpMethod.Post, AppSettings.GatewayUrl + "/ProcessPcGateway.tjc?");
                 string json = JsonConvert.SerializeObject(new TJRequest()
                 {
                     sessId = this.sessId,
@@ -211,7 +211,7 @@ namespace ObreTo.Services {
             TJ101Result response;
             try
             {
-                HttpRequestMessage request = new(HttpMethod.Post, "https://www.karaoke-gateway.example/ProcessPcGateway.tjc?");
+                HttpRequestMessage request = new(HttpMethod.Post, AppSettings.GatewayUrl + "/ProcessPcGateway.tjc?");
                 TJRequest body = new()
                 {
                     sessId = this.sessId,
@@ -447,7 +447,7 @@ namespace ObreTo.Services {
             TJ301Result response;
             try
             {
-                HttpRequestMessage request = new(HttpMethod.Post, "https://www.karaoke-gateway.example/ProcessPcGateway.tjc?");
+                HttpRequestMessage request = new(HttpMethod.Post, AppSettings.GatewayUrl + "/ProcessPcGateway.tjc?");
                 TJRequest body = new()
                 {
                     sessId = this.sessId,
@@ -695,7 +695,7 @@ namespace ObreTo.Services {
 
         private async Task<string> _getTJServiceAsync(TJRequest req)
         {
-            HttpRequestMessage request = new(HttpMethod.Post, "https://www.karaoke-gateway.example/ProcessPcGateway.tjc?");
+            HttpRequestMessage request = new(HttpMethod.Post, AppSettings.GatewayUrl + "/ProcessPcGateway.tjc?");
             string json = JsonConvert.SerializeObject(req);
             var content = new StringContent(json, null, "application/json");
             request.Content = content;
@@ -727,7 +727,7 @@ namespace ObreTo.Services {
             {
                 return null;
             }
-            HttpRequestMessage request = new(HttpMethod.Post, "https://www.karaoke-gateway.example/ProcessMobileGateway.tjc");
+            HttpRequestMessage request = new(HttpMethod.Post, AppSettings.GatewayUrl + "/ProcessMobileGateway.tjc");
 
             request.Headers.Add("Cookie", "JSESSIONID=SESSION_ID_PLACEHOLDER");
             var collection = new List<KeyValuePair<string, string>> {

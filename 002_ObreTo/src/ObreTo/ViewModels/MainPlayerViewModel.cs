@@ -396,7 +396,7 @@ public partial class MainPlayerViewModel : BaseViewModel
         {
             gubun = "P";
         }
-        string domain = "http://media.example";
+        string domain = AppSettings.MediaUrl;
         string path = "/getSignedUrl.asp";
         string requestUrl = $"{domain}{path}?pro={pro}&gubun={gubun}";
         Console.WriteLine("signed request = " + requestUrl);

@@ -7,7 +7,6 @@ using ObreTo.Models;
 
 using Syncfusion.Maui.ListView;
 using CommunityToolkit.Mvvm.Messaging;
-using SkiaSharp;
 using ObreTo.Helpers;
 using ObreTo.Views.PopupPage;
 
@@ -228,7 +227,7 @@ public partial class ChartContentView : ContentView
         touched_song = null;
     }
 
-    private void SfListView_ItemTapped(object sender, ItemTappedEventArgs e)
+    private void SfListView_ItemTapped(object sender, Syncfusion.Maui.ListView.ItemTappedEventArgs e)
     {
         touched_song = e.DataItem as SongInfoBase;
     }

@@ -10,7 +10,7 @@ using ObreTo.ViewModels;
 
 namespace ObreTo.Views;
 
-public partial class ContentCheckViewModel : BaseViewModel
+public partial class ContentCheckViewModel : ViewModels.BaseViewModel
 {
     TJApiService apiService { get; set; }
     public ObservableRangeCollection<SongInfoBase> TJChartSubItems { get; set; } = new ObservableRangeCollection<SongInfoBase>();

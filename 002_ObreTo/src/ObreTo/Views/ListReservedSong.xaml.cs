@@ -43,7 +43,7 @@ public partial class ListReservedSong : ContentView
         foreach (SongInfoLocal item in cvReserved.SelectedItems)
         {
 			songList.Add(item);
-            UtilFuncs.dBService.SaveItem(item, isPriority: true);  //우선예약으로 추가
+            UtilFuncs.dBService.SaveItem(item, bPriority: true);  //우선예약으로 추가
         }
 
         foreach(SongInfoLocal item in songList)

@@ -2,7 +2,6 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 using System;
 using ObreTo.Pages;
-using ObreTo.Popup;
 
 namespace ObreTo.Views
 {

@@ -679,7 +679,7 @@ public partial class MainPage : ContentPage
 			this.songInfo = value;
 			if (this.songInfo is not null)
 			{
-				string state = this.songInfo.FsYn;
+				string state = this.songInfo.FsYn.ToString();
 			}
 		}
 	}

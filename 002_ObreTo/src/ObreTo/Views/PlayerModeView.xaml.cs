@@ -17,7 +17,6 @@ using ObreTo.ViewModels;
 using Windows.Media.Playback;
 using Point = Microsoft.Maui.Graphics.Point;
 using ObreTo.WinUI;
-using static ObreTo.Logger.LoggerService;
 using ObreTo.Converters;
 
 namespace ObreTo.Views;

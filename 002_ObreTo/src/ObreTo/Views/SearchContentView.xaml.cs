@@ -62,7 +62,7 @@ public partial class SearchContentView : ContentView
         }
         touched_song = null;
     }
-    private void sflistview_ItemTapped(object sender, ItemTappedEventArgs e)
+    private void sflistview_ItemTapped(object sender, Syncfusion.Maui.ListView.ItemTappedEventArgs e)
     {
         touched_song = e.DataItem as SongInfoBase;
     }

@@ -210,7 +210,7 @@ public partial class SettingRecordPopup : Popup
             resetButton();
 
             nEffect = MainPlayerViewModel.RecordEffect;
-            if (button.Text.Equals(Resources.str_effect1))
+            if (button.Text.Equals(Properties.Resources.str_effect1))
             {
                 if (nEffect == 1)
                 {
@@ -228,7 +228,7 @@ public partial class SettingRecordPopup : Popup
                     button.TextColor = Colors.White;
                 }
             }
-            else if (button.Text.Equals(Resources.str_effect2))
+            else if (button.Text.Equals(Properties.Resources.str_effect2))
             {
                 if (nEffect == 4)
                 {
@@ -245,7 +245,7 @@ public partial class SettingRecordPopup : Popup
                     button.TextColor = Colors.White;
                 }
             }
-            else if (button.Text.Equals(Resources.str_effect3))
+            else if (button.Text.Equals(Properties.Resources.str_effect3))
             {
                 if (nEffect == 3)
                 {
@@ -262,7 +262,7 @@ public partial class SettingRecordPopup : Popup
                     button.TextColor = Colors.White;
                 }
             }
-            else if (button.Text.Equals(Resources.str_effect4))
+            else if (button.Text.Equals(Properties.Resources.str_effect4))
             {
                 //레코드 스튜디오
                 if (nEffect == 2)

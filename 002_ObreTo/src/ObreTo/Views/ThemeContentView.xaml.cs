@@ -25,7 +25,7 @@ public partial class ThemeContentView : ContentView
         }
         touched_song = null;
     }
-    private void SfListView_ItemTapped(object sender, ItemTappedEventArgs e)
+    private void SfListView_ItemTapped(object sender, Syncfusion.Maui.ListView.ItemTappedEventArgs e)
     {
         touched_song = e.DataItem as SongInfoBase;
     }

@@ -6,14 +6,14 @@ namespace ObreTo.Views;
 
 public partial class UICheckPage : ContentPage
 {
-	UICheckViewModel vm;
+	SettingSpeakerMicVM vm;
 	bool isRunTest = false;
 
 	public UICheckPage()
 	{
 		InitializeComponent();
 
-		this.BindingContext = vm = new UICheckViewModel();
+		this.BindingContext = vm = new SettingSpeakerMicVM();
 	}
 
 	private void ProgressRadial_Pressed(object sender, EventArgs e)

@@ -54,9 +54,9 @@ namespace ObreTo.Platforms.Windows
                 Console.WriteLine("예외 발생: " + ex.Message);
             }
         }
-        void EnumerateDevices(IMMDeviceEnumerator2 deviceEnumerator, EDataFlow dataFlow)
+        void EnumerateDevices(IMMDeviceEnumerator deviceEnumerator, EDataFlow dataFlow)
         {
-            deviceEnumerator.EnumAudioEndpoints(dataFlow, DEVICE_STATE.ACTIVE, out IMMDeviceEnumerator deviceCollection);
+            deviceEnumerator.EnumAudioEndpoints(dataFlow, DEVICE_STATE.ACTIVE, out IMMDeviceCollection deviceCollection);
             deviceCollection.GetCount(out int count);
             Console.WriteLine(dataFlow == EDataFlow.eRender ? "Output Devices:" : "Input Devices:");
 

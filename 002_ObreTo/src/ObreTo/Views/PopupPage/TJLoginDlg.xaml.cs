@@ -14,7 +14,7 @@ public partial class TJLoginDlg : Mopups.Pages.PopupPage
         InitializeComponent();
         MainViewModel = mainViewModel;
         snsManager = new TJLoginManager();
-        webView.Source = "https://www.karaoke-portal.example/Main.tjc?mp=login&accessRoute=WINDOWS";
+        webView.Source = AppSettings.LoginUrl + "/Main.tjc?mp=login&accessRoute=WINDOWS";
         webView.Navigated += WebView_Navigated;
     }
 

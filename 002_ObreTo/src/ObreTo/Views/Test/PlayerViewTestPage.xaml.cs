@@ -3,7 +3,7 @@ using Camera.MAUI;
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.Messaging;
 using CommunityToolkit.Mvvm.Messaging.Messages;
-using LitJSON;
+using LitJson;
 using Microsoft.Graphics.Canvas.Interop;
 using Microsoft.Maui.Controls.Compatibility.Platform.UWP;
 using Microsoft.Maui.Controls.Shapes;
@@ -14,7 +14,6 @@ using Microsoft.UI.Windowing;
 using Microsoft.VisualBasic;
 using Mopups.Services;
 using Newtonsoft.Json.Linq;
-using SkiaSharp.Views.Maui.Controls;
 using Syncfusion.Maui.Popup;
 using System.Text.Json;
 using ObreTo.Models;
@@ -81,7 +80,7 @@ public partial class PlayerViewTestPage : ContentPage
         _mainPlayerViewModel.HiddenLyricLabel = LyricHidden;
         settingService = MauiProgram._serviceProvider.GetRequiredService<Services.SettingService>();
 
-        selCamera = await settingService.Get<int>("SELECTED_CAMERA");
+        selCamera = await settingService.Get<int>("SELECTED_CAMERA", 0);
         cameraView.AutoStartPreview = true;
     }
 

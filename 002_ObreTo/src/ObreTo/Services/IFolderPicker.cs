@@ -1,0 +1,6 @@
+namespace ObreTo.Services;
+
+public interface IFolderPicker
+{
+    Task<string> PickFolder(string baseFolder);
+}

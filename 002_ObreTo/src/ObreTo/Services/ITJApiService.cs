@@ -1,0 +1,5 @@
+namespace ObreTo.Services;
+
+public interface ITJApiService
+{
+}
