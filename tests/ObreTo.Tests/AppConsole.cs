@@ -1,0 +1,102 @@
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using Xunit;
+
+namespace ObreTo.Tests;
+
+/// <summary>
+/// The real start (WinUI/Program.cs Main on the WinUI host stand-in), run as a process in its own home folder and
+/// driven through its console, against the stand-in server when one is given.
+/// </summary>
+public sealed class AppConsole : IDisposable
+{
+    readonly Process process;
+    readonly BlockingCollection<string> lines = new();
+    public readonly List<string> Output = new();
+    public readonly string Root;
+
+    /// <param name="baseUrl">The stand-in server's URL; by default a port where nothing listens, so requests fail at once.</param>
+    public AppConsole(string root = null, string baseUrl = "http://127.0.0.1:9", IDictionary<string, string> environment = null)
+    {
+        Root = root ?? Directory.CreateTempSubdirectory("obreto-app").FullName;
+        var start = new ProcessStartInfo("dotnet", $"exec \"{Path.Combine(AppContext.BaseDirectory, "ObreTo.dll")}\"")
+        {
+            WorkingDirectory = Root,
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        start.Environment["OBRETO_HOME"] = Path.Combine(Root, "home");
+        start.Environment["USERPROFILE"] = Path.Combine(Root, "user");
+        start.Environment["OBRETO_BASE_URL"] = baseUrl;
+        foreach (var pair in environment ?? new Dictionary<string, string>())
+            start.Environment[pair.Key] = pair.Value;
+        process = Process.Start(start);
+        process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
+        process.ErrorDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
+        process.BeginOutputReadLine();
+        process.BeginErrorReadLine();
+    }
+
+    public void Send(string command) => process.StandardInput.WriteLine(command);
+
+    /// <summary>Reads output up to the first line that contains the text.</summary>
+    public bool WaitFor(string text, int seconds = 60)
+    {
+        while (lines.TryTake(out var line, TimeSpan.FromSeconds(seconds)))
+        {
+            Output.Add(line);
+            if (line.Contains(text))
+                return true;
+        }
+        return false;
+    }
+
+    /// <summary>Sends a command and then `show`, and returns the lines printed up to the end of that `show`.</summary>
+    public List<string> Show(string command = null)
+    {
+        if (command != null)
+            Send(command);
+        var from = Output.Count;
+        Send("show");
+        // The console echoes each line as it reads it, after the one before has run.
+        Send("wait 1");
+        Assert.True(WaitFor("> wait 1"));
+        return Output.Skip(from).ToList();
+    }
+
+    /// <summary>Ends the input (the app then quits) and reads the rest of the output.</summary>
+    public int Exit()
+    {
+        process.StandardInput.Close();
+        Assert.True(process.WaitForExit(60_000));
+        process.WaitForExit();
+        lines.CompleteAdding();
+        Output.AddRange(lines.GetConsumingEnumerable());
+        return process.ExitCode;
+    }
+
+    public void Dispose()
+    {
+        if (!process.HasExited)
+            process.Kill(true);
+    }
+}
+
+/// <summary>The stand-in server (stubs/Server) started in this test process on a free port, one per test class.</summary>
+public sealed class StandInServer : IDisposable
+{
+    readonly Microsoft.AspNetCore.Builder.WebApplication app = Server.Program.Start(new[] { "0" });
+
+    public string BaseUrl => app.Urls.First();
+
+    /// <summary>Signs in at the portal stand-in as the login page does and returns the new session id.</summary>
+    public string NewSession()
+    {
+        using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+        var location = http.GetAsync(BaseUrl + "/Main.tjc?mp=login").Result.Headers.Location.ToString();
+        return location[(location.IndexOf("sessId=") + 7)..];
+    }
+
+    public void Dispose() => app.StopAsync().Wait();
+}
