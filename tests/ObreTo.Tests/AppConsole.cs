@@ -19,7 +19,11 @@ public sealed class AppConsole : IDisposable
     public AppConsole(string root = null, string baseUrl = "http://127.0.0.1:9", IDictionary<string, string> environment = null)
     {
         Root = root ?? Directory.CreateTempSubdirectory("obreto-app").FullName;
-        var start = new ProcessStartInfo("dotnet", $"exec \"{Path.Combine(AppContext.BaseDirectory, "ObreTo.dll")}\"")
+        // The test's own runtime config and dependencies: they name the ASP.NET Core framework (for the in-process
+        // server), which holds the Microsoft.Extensions assemblies the build then leaves out of this folder.
+        string Beside(string name) => Path.Combine(AppContext.BaseDirectory, name);
+        var start = new ProcessStartInfo("dotnet", $"exec --runtimeconfig \"{Beside("ObreTo.Tests.runtimeconfig.json")}\" " +
+            $"--depsfile \"{Beside("ObreTo.Tests.deps.json")}\" \"{Beside("ObreTo.dll")}\"")
         {
             WorkingDirectory = Root,
             RedirectStandardInput = true,
