@@ -33,8 +33,6 @@ public sealed class AppConsole : IDisposable
         start.Environment["OBRETO_HOME"] = Path.Combine(Root, "home");
         start.Environment["USERPROFILE"] = Path.Combine(Root, "user");
         start.Environment["OBRETO_BASE_URL"] = baseUrl;
-        // .NET keeps named mutexes under TMPDIR: one per root keeps the single-instance lock to this test's app.
-        start.Environment["TMPDIR"] = Directory.CreateDirectory(Path.Combine(Root, "tmp")).FullName;
         foreach (var pair in environment ?? new Dictionary<string, string>())
             start.Environment[pair.Key] = pair.Value;
         process = Process.Start(start);
