@@ -1,5 +1,6 @@
-// Stand-in for Camera.MAUI's CameraView: one stand-in camera and one microphone, listed after the view is built
-// (CamerasLoaded), and a recording that ffmpeg (when on the PATH) writes as a test-pattern video as long as the recording.
+// Stand-in for Camera.MAUI's CameraView: one stand-in camera and one microphone, listed as the view is built
+// (CamerasLoaded follows), and a recording that ffmpeg (when on the PATH) writes as a test-pattern video as long as the recording.
+// With OBRETO_NO_CAMERA set, it stands for a machine without a camera: only the microphone is listed.
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -29,16 +30,10 @@ public class CameraView : View
 
     public CameraView()
     {
-        // Like a device query, the lists fill in after the constructor (and the page's subscriptions) have run.
-        var dispatcher = Microsoft.Maui.Dispatching.Dispatcher.GetForCurrentThread();
-        if (dispatcher != null)
-        {
-            dispatcher.Dispatch(LoadDevices);
-        }
-        else
-        {
-            LoadDevices();
-        }
+        // As on the platform, the devices are listed by the time anything looks at the view (its Loaded comes early
+        // here); CamerasLoaded comes after the constructor (and the page's subscriptions) have run.
+        LoadDevices();
+        Microsoft.Maui.Dispatching.Dispatcher.GetForCurrentThread()?.Dispatch(() => CamerasLoaded?.Invoke(this, EventArgs.Empty));
     }
 
     public event EventHandler CamerasLoaded;
@@ -54,10 +49,10 @@ public class CameraView : View
 
     private void LoadDevices()
     {
-        Cameras.Add(new CameraInfo { Name = "Stand-in camera", AvailableResolutions = new() { new Size(640, 480), new Size(1280, 720) } });
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("OBRETO_NO_CAMERA")))
+            Cameras.Add(new CameraInfo { Name = "Stand-in camera", AvailableResolutions = new() { new Size(640, 480), new Size(1280, 720) } });
         Microphones.Add(new MicrophoneInfo { Name = "Stand-in microphone" });
         IsLoaded = true;
-        CamerasLoaded?.Invoke(this, EventArgs.Empty);
     }
 
     // There is no screen to preview on.
@@ -83,9 +78,13 @@ public class CameraView : View
         recordPath = null;
         try
         {
+            // Written beside the file and moved in when complete, as a camera finishes its file when recording stops.
+            string part = file + ".part";
             using var ffmpeg = Process.Start("ffmpeg", new[] { "-y", "-loglevel", "error", "-f", "lavfi", "-i",
-                FormattableString.Invariant($"testsrc=duration={seconds:0.###}:size={recordSize.Width}x{recordSize.Height}:rate=15"), "-pix_fmt", "yuv420p", file });
+                FormattableString.Invariant($"testsrc=duration={seconds:0.###}:size={recordSize.Width}x{recordSize.Height}:rate=15"), "-pix_fmt", "yuv420p", "-f", "mp4", part });
             await ffmpeg.WaitForExitAsync();
+            if (ffmpeg.ExitCode == 0)
+                File.Move(part, file, true);
         }
         catch (Win32Exception)
         {

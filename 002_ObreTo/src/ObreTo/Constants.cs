@@ -27,7 +27,7 @@ public static class Constants
     };
 
     /// <summary>
-    /// The ffmpeg.exe shipped in Platforms\Windows on Windows; elsewhere "ffmpeg" from the PATH.
+    /// The ffmpeg.exe shipped in Platforms\Windows on Windows; elsewhere the ffmpeg found on the PATH.
     /// </summary>
     public static string GetFfmpegFile()
     {
@@ -35,6 +35,6 @@ public static class Constants
         {
             return Path.Combine(AppContext.BaseDirectory, "Platforms", "Windows", "ffmpeg.exe");
         }
-        return "ffmpeg";
+        return Environment.GetEnvironmentVariable("PATH")?.Split(Path.PathSeparator).Select(dir => Path.Combine(dir, "ffmpeg")).FirstOrDefault(File.Exists) ?? "ffmpeg";
     }
 }

@@ -52,8 +52,11 @@ public static class MauiProgram
 
     static Window OpenPlayerWindow(string mode)
     {
-        var window = new Window(new PlayerPage(mode));
+        // The page goes in once the window is open and the caller holds it, as on Windows, where the page loads
+        // after OpenWindow has returned (PlayerPage's Loaded reads MauiProgram._playerMaxWindow).
+        var window = new Window();
         Application.Current.OpenWindow(window);
+        window.Dispatcher.Dispatch(() => window.Page = new PlayerPage(mode));
         return window;
     }
 }

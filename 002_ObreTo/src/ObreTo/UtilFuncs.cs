@@ -226,8 +226,8 @@ namespace ObreTo
             {
                 returnDic["date"] = splitedFileName[0];
                 returnDic["time"] = splitedFileName[1].Replace(".", ":");
-                var tjsong = splitedFileName[2].Replace(".", ":");
-                var tjsinger = splitedFileName[3].Replace(".", ":");
+                var tjsong = splitedFileName[2];
+                var tjsinger = splitedFileName[3];
                 returnDic["song"] = tjsong;
                 returnDic["singer"] = tjsinger;
                 returnDic["pro"] = splitedFileName[4];

@@ -19,16 +19,41 @@ namespace Microsoft.Maui
 {
     static class HostConsole
     {
-        const string Help = "show | tap NAME [N] | type NAME TEXT | enter NAME | select NAME INDEX | drag NAME FROM TO | key [NAME] KEY | open PAGE | wait MS | quit";
+        const string Help = "show | tap NAME [N] | type NAME TEXT | enter NAME | select NAME INDEX | drag NAME FROM TO | drag SLIDER VALUE | key [NAME] KEY | open PAGE | wait MS | quit";
         static readonly List<(string Text, Action<string> Answer)> dialogs = new();
         static readonly HashSet<Element> popups = new();
 
-        internal static void Start() => new Thread(Read) { IsBackground = true, Name = "console" }.Start();
+        internal static void Start()
+        {
+            var input = TakeInput();
+            new Thread(() => Read(input)) { IsBackground = true, Name = "console" }.Start();
+        }
 
-        static void Read()
+        /// <summary>
+        /// The console keeps standard input to itself: the processes a Windows app starts (ffmpeg) have no console to
+        /// read, so here they get /dev/null as their standard input instead of reading (and eating) the commands.
+        /// </summary>
+        static System.IO.TextReader TakeInput()
+        {
+            int own = OperatingSystem.IsWindows() ? -1 : dup(0);
+            if (own < 0 || dup2(open("/dev/null", 0), 0) < 0)
+                return Console.In;
+            return new System.IO.StreamReader(new System.IO.FileStream(new Microsoft.Win32.SafeHandles.SafeFileHandle(own, true), System.IO.FileAccess.Read));
+        }
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        static extern int dup(int fd);
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        static extern int dup2(int fd, int to);
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        static extern int open(string path, int flags);
+
+        static void Read(System.IO.TextReader input)
         {
             string line;
-            while ((line = Console.In.ReadLine()?.Trim()) != null)
+            while ((line = input.ReadLine()?.Trim()) != null)
             {
                 if (line.Length == 0 || line.StartsWith('#'))
                     continue;
@@ -99,6 +124,9 @@ namespace Microsoft.Maui
                 case "drag" when SplitLast(head) is var (list, from) && int.TryParse(from, out var source) && int.TryParse(last, out var target):
                     Do(list, e => Method(e, "DragItem", typeof(int), typeof(int)) is { } drag && Call(drag, e, source, target));
                     break;
+                case "drag" when double.TryParse(last, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var value):
+                    Do(head, e => Slide(e, value));
+                    break;
                 case "key" when head.Length > 0: Do(head, e => KeyOn(e, last)); break;
                 case "key": Key(rest); break;
                 case "open": Open(rest); break;
@@ -118,6 +146,9 @@ namespace Microsoft.Maui
             var shown = Roots().SelectMany(r => Visible(r.Root)).ToList();
             var element = new Func<Element, bool>[] { e => NameOf(e) == name, e => Text(e) == name, e => e.GetType().Name == name }
                 .Select(match => shown.Where(match).ElementAtOrDefault(nth)).FirstOrDefault(e => e != null);
+            // A control in a CollectionView's item (no platform view realizes items here): the item's view from its template.
+            element ??= shown.OfType<ItemsView>().SelectMany(v => ItemsOf(v) ?? new List<object>(), Realize).Where(e => e != null)
+                .SelectMany(Visible).Where(e => NameOf(e) == name).ElementAtOrDefault(nth);
             if (element == null)
                 Console.WriteLine($"[console] nothing named {name} is shown");
             else if (element is VisualElement { IsEnabled: false })
@@ -218,6 +249,7 @@ namespace Microsoft.Maui
                 RadioButton r => r.IsChecked ? "(x)" : "( )",
                 InputView i when string.IsNullOrEmpty(i.Text) && !string.IsNullOrEmpty(i.Placeholder) => $"placeholder \"{i.Placeholder}\"",
                 Picker p => $"selected \"{p.SelectedItem}\"",
+                Slider slider => FormattableString.Invariant($"at {slider.Value:0.##} of {slider.Maximum:0.##}"),
                 WebView => WebState(element),
                 VisualElement { IsEnabled: false } => "disabled",
                 _ => null,
@@ -336,6 +368,17 @@ namespace Microsoft.Maui
             return taps.Count > 0;
         }
 
+        /// <summary>A slider dragged by the user: drag started, the value moved, drag completed.</summary>
+        static bool Slide(Element element, double value)
+        {
+            if (element is not Slider slider)
+                return false;
+            ((ISlider)slider).DragStarted();
+            slider.Value = value;
+            ((ISlider)slider).DragCompleted();
+            return true;
+        }
+
         static bool TypeText(Element element, string text)
         {
             if (element is InputView input)
@@ -416,12 +459,19 @@ namespace Microsoft.Maui
         /// <summary>A key pressed on an element: End scrolls a list to its end, Escape closes the popup around it.</summary>
         static bool KeyOn(Element element, string key)
         {
+            if (key == "End" && element is ItemsView items && ItemsOf(items) is { } shown)
+            {
+                items.SendScrolled(new ItemsViewScrolledEventArgs { FirstVisibleItemIndex = 0, CenterItemIndex = shown.Count / 2, LastVisibleItemIndex = shown.Count - 1 });
+                if (items.RemainingItemsThreshold >= 0)
+                    items.SendRemainingItemsThresholdReached();
+                return true;
+            }
             var action = key switch { "End" => "ScrollToEnd", "Escape" => "TapOutside", _ => null };
             var target = action == null ? null : new[] { element }.Concat(Ancestors(element)).FirstOrDefault(e => Method(e, action) != null);
             return target != null && Call(Method(target, action), target);
         }
 
-        /// <summary>A page of the app (from the DI container when registered) in a new window, or a popup over the top page.</summary>
+        /// <summary>A page (or a view, on a page of its own) of the app (from the DI container when registered) in a new window, or a popup over the top page.</summary>
         static void Open(string name)
         {
             var type = Assembly.GetEntryAssembly().GetTypes()
@@ -429,7 +479,7 @@ namespace Microsoft.Maui
             var instance = type == null ? null : ActivatorUtilities.GetServiceOrCreateInstance(WinUIHost.Context.Services, type);
             if (HostPopups.Show(instance))
                 return;
-            if (instance is Page page)
+            if ((instance as Page ?? (instance is View view ? new ContentPage { Content = view } : null)) is { } page)
                 Microsoft.Maui.Controls.Application.Current.OpenWindow(new Window(page));
             else
                 Console.WriteLine($"[console] no page or popup {name}");

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.Maui.ApplicationModel;
@@ -173,7 +174,37 @@ namespace Microsoft.Maui
         {
             var path = Environment.GetEnvironmentVariable("OBRETO_PICK_PHOTO");
             Console.WriteLine($"[mediapicker] {what}: {(string.IsNullOrEmpty(path) ? "cancelled" : path)}");
-            return Task.FromResult(string.IsNullOrEmpty(path) ? null : new FileResult(path));
+            return Task.FromResult(string.IsNullOrEmpty(path) ? null : (FileResult)Activator.CreateInstance(DiskFile, path));
+        }
+
+        /// <summary>
+        /// A FileResult that opens its file from disk. Plain net10.0 has no platform part for FileBase's internal
+        /// PlatformOpenReadAsync, so it is overridden in a type made at run time, in an assembly that the runtime
+        /// lets reach Essentials' internals (IgnoresAccessChecksTo).
+        /// </summary>
+        static readonly Type DiskFile = MakeDiskFile();
+
+        static Type MakeDiskFile()
+        {
+            var assembly = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("HostFiles"), AssemblyBuilderAccess.Run);
+            var module = assembly.DefineDynamicModule("HostFiles");
+            var ignores = module.DefineType("System.Runtime.CompilerServices.IgnoresAccessChecksToAttribute", TypeAttributes.Public, typeof(Attribute));
+            ignores.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, new[] { typeof(string) }).GetILGenerator().Emit(OpCodes.Ret);
+            assembly.SetCustomAttribute(new CustomAttributeBuilder(ignores.CreateType().GetConstructor(new[] { typeof(string) }), new object[] { typeof(FileBase).Assembly.GetName().Name }));
+            var file = module.DefineType("DiskFile", TypeAttributes.Public, typeof(FileResult));
+            var il = file.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, new[] { typeof(string) }).GetILGenerator();
+            il.Emit(OpCodes.Ldarg_0);
+            il.Emit(OpCodes.Ldarg_1);
+            il.Emit(OpCodes.Call, typeof(FileResult).GetConstructor(new[] { typeof(string) }));
+            il.Emit(OpCodes.Ret);
+            var open = typeof(FileBase).GetMethod("PlatformOpenReadAsync", BindingFlags.Instance | BindingFlags.NonPublic);
+            il = file.DefineMethod(open.Name, MethodAttributes.Assembly | MethodAttributes.Virtual | MethodAttributes.HideBySig, open.ReturnType, Type.EmptyTypes).GetILGenerator();
+            il.Emit(OpCodes.Ldarg_0);
+            il.Emit(OpCodes.Call, typeof(FileBase).GetProperty(nameof(FileBase.FullPath)).GetMethod);
+            il.Emit(OpCodes.Call, typeof(File).GetMethod(nameof(File.OpenRead)));
+            il.Emit(OpCodes.Call, typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(typeof(Stream)));
+            il.Emit(OpCodes.Ret);
+            return file.CreateType();
         }
 
         public bool IsCaptureSupported => true;

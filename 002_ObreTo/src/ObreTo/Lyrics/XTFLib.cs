@@ -25,6 +25,7 @@ internal class XTFLib
             {
                 int length = strJson.Length;
                 string errorMsg = strJson.Substring(2, length - 2);
+                xtf = null;
                 Hit.Invoke("error");
                 return;
             }
@@ -198,6 +199,9 @@ internal class XTFLib
 
     public XTF.Event GetEvent(int nTime)
     {
+        if (xtf == null)
+            return new XTF.Event { id = -1, line = -1 };
+
         return xtf.GetEvent2(nTime);
     }
 

@@ -232,7 +232,7 @@ public partial class MainPlayerViewModel : BaseViewModel
             mrFile = DATAFILE_PATH + "\\mr.wav";
             voiceFile = DATAFILE_PATH + "\\voice.wav";
             mergeFile = DATAFILE_PATH + "\\merge.wav";
-            videoFile = DATAFILE_PATH + "\\record.mp4";
+            videoFile = Path.Combine(DATAFILE_PATH, "record.mp4");
 
             WeakReferenceMessenger.Default.Register<SongInfoBase>(this, async (r, m) =>
             {
@@ -483,6 +483,7 @@ public partial class MainPlayerViewModel : BaseViewModel
             sa.SetHeadsetState(GSet_MyVoice ? 1 : 0);
             Microsoft.Maui.Graphics.Font font = default(Microsoft.Maui.Graphics.Font);
             xtfLib.SetXtf(pro, HiddenLyricLabel, font, fCallback, SongInfoNow.Mr.Equals(FsYn.E));
+            sa.Play();
             player_timer = new System.Timers.Timer();
             player_timer.Interval = 30d;
             player_timer.Elapsed += Timer_Elapsed;
@@ -492,6 +493,7 @@ public partial class MainPlayerViewModel : BaseViewModel
             ClearAll();
             nScore = 0;
             nScoreCnt = 0;
+            temp_prevLineIdx = -1;
             useMrPro = false;
         }
         catch (Exception ex)
@@ -766,7 +768,7 @@ public partial class MainPlayerViewModel : BaseViewModel
         {
             MauiProgram.logger.Error(ex);
             MauiProgram.logger.Debug("getFileDownload error : " + ex.Message);
-            throw;
+            return false;
         }
     }
 
@@ -780,7 +782,7 @@ public partial class MainPlayerViewModel : BaseViewModel
         {
             zillerTrans = new Translate();
         }
-        byte[] input = Encoding.UTF8.GetBytes(szIn);
+        byte[] input = Encoding.UTF8.GetBytes(szIn + "\0");
         byte[] output = new byte[512];
         int codePage = 51949;
         Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
@@ -791,7 +793,7 @@ public partial class MainPlayerViewModel : BaseViewModel
             {
                 if (zillerTrans.AssistLyric((sbyte*)inPtr, (sbyte*)outPtr) == 0)
                 {
-                    return Encoding.UTF8.GetString(output);
+                    return Encoding.UTF8.GetString(output, 0, Array.IndexOf(output, (byte)0));
                 }
             }
         }
@@ -1221,12 +1223,12 @@ public partial class MainPlayerViewModel : BaseViewModel
         if (gender == 1)
         {
             SSet_Gender = 1;
-            GenderKey -= 5;
+            GenderKey = SongInfoNow.Gender == 1 ? 0 : -5;
         }
         else
         {
             SSet_Gender = 0;
-            GenderKey += 5;
+            GenderKey = SongInfoNow.Gender == 0 ? 0 : 5;
         }
         SSet_Key = 0;
         SelectedSongKey = "";
@@ -1237,6 +1239,7 @@ public partial class MainPlayerViewModel : BaseViewModel
     public void ResetSettingS()
     {
         SSet_Gender = SongInfoNow.Gender;
+        GenderKey = 0;
         SelectedSongKey = SongInfoNow.Orgkey;
         SSet_Key = 0;
         SSet_Temp = SongInfoNow.Tempo;
@@ -1497,7 +1500,7 @@ public partial class MainPlayerViewModel : BaseViewModel
             {
                 Directory.CreateDirectory(folder);
             }
-            string savePath = folder + "\\" + UtilFuncs.MakeRecFileName(SongInfoNow.Title, SongInfoNow.Song, SongInfoNow.Pro.ToString(), true);
+            string savePath = Path.Combine(folder, UtilFuncs.MakeRecFileName(SongInfoNow.Title, SongInfoNow.Song, SongInfoNow.Pro.ToString(), true));
             mergeAudio(0);
             mergeAV(mergeFile, videoFile, savePath);
             UtilFuncs.ToastShow("저장이 완료 되었습니다." + folder + "에서 확인 가능합니다.");

@@ -132,6 +132,7 @@ public partial class MainSongListViewModel : BaseViewModel
     {
         var number = await UtilFuncs.dBService.DeleteItemAsync(songinfo.ID);
         ReservedSongs.Remove(songinfo);
+        EmptyResevedList = ReservedSongs.Count < 1;
         return number;
     }
 

@@ -402,6 +402,7 @@ public partial class MainViewModel : BaseViewModel
     {
         try
         {
+            mainSongListViewModel ??= MauiProgram._serviceProvider.GetRequiredService<MainSongListViewModel>();
             CountRecentSong = await this.mainSongListViewModel.GetRecentSongs();
 
             this.IsCountRecentSong = CountRecentSong > 4 ? true : false;
@@ -633,7 +634,7 @@ public partial class MainViewModel : BaseViewModel
     }
 
     [RelayCommand]
-    public void PlayAllThemeList()
+    public async Task PlayAllThemeList()
     {
         if (!IsLogin)
         {
@@ -647,7 +648,7 @@ public partial class MainViewModel : BaseViewModel
         }
         foreach (var item in TJThemeItemsSub.Reverse())
         {
-            var save = UtilFuncs.dBService.SaveItem(item, true).Result;
+            var save = await UtilFuncs.dBService.SaveItem(item, true);
         }
         mainSongListViewModel.GetReservedSongs();
     }

@@ -84,6 +84,7 @@ public partial class MainSongListView : ContentView
 
     private void btnRecord_Clicked(object sender, EventArgs e)
     {
+        RecordView.RefreshData();
         initMylistButton();
         btnRecord.IsEnabled = false;
     }

@@ -105,6 +105,17 @@ public partial class ListFavoriteSong : ContentView
         }
     }
 
+    async void DelAll_Clicked(System.Object sender, System.EventArgs e)
+    {
+        TJApiService apiService = MauiProgram._serviceProvider.GetRequiredService<TJApiService>();
+        MainSongListViewModel viewModel = (MainSongListViewModel)this.BindingContext;
+        foreach (SongInfoFavorite item in viewModel.Songinfofavorite.ToList())
+        {
+            await apiService.DelFavoriteSongAsync(item);
+        }
+        viewModel.GetFavoriteSongs();
+    }
+
     void cvFavoriteSongs_SelectionChanged(System.Object sender, Syncfusion.Maui.ListView.ItemSelectionChangedEventArgs e)
     { 
         if (cvFavoriteSongs != null && cvFavoriteSongs.SelectedItems!=null && PlayCtrlPart!=null)
@@ -128,7 +139,7 @@ public partial class ListFavoriteSong : ContentView
                 var item = (SongInfoFavorite)cvFavoriteSongs.SelectedItems[0];
                 lbSelectSongs.Text = $"{item.Title}";
                 if (cvFavoriteSongs.SelectedItems.Count > 1)
-                    lbSelectSongs.Text += $" 외 {cvFavoriteSongs.SelectedItems.Count}곡";
+                    lbSelectSongs.Text += $" 외 {cvFavoriteSongs.SelectedItems.Count - 1}곡";
             }
             else
             {

@@ -73,7 +73,7 @@ public partial class ListRecentSong : ContentView
             var item = (SongInfoBase)cvRecentSong.SelectedItems[0];
             lbSelectSongs.Text = $"{item.Title}";
             if (cvRecentSong.SelectedItems.Count > 1)
-                lbSelectSongs.Text += $" 외 {cvRecentSong.SelectedItems.Count}곡";
+                lbSelectSongs.Text += $" 외 {cvRecentSong.SelectedItems.Count - 1}곡";
         }
         else
         {
@@ -111,7 +111,7 @@ public partial class ListRecentSong : ContentView
                 var item = (SongInfoBase)cvRecentSong.SelectedItems[0];
                 lbSelectSongs.Text = $"{item.Title}";
                 if (cvRecentSong.SelectedItems.Count > 1)
-                    lbSelectSongs.Text += $" 외 {cvRecentSong.SelectedItems.Count}곡";
+                    lbSelectSongs.Text += $" 외 {cvRecentSong.SelectedItems.Count - 1}곡";
             }
             else
             {

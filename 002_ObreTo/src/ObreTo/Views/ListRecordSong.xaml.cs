@@ -68,6 +68,14 @@ public partial class ListRecordSong : ContentView
     }
 
 
+    internal void RefreshData()
+    {
+        if (btnVideo.IsEnabled)
+            LoadVoiceFiles();
+        else
+            LoadVideoFiles();
+    }
+
     private async void LoadVoiceFiles()
     {
         await LoadFilesByExtensions(new string[] { ".mp3", ".wav" });

@@ -37,18 +37,18 @@ public partial class ListReservedSong : ContentView
 		this.PlayCtrlPart.IsVisible = false;
     }
 
-    private void ReservePriority_Tapped(object sender, TappedEventArgs e)
+    private async void ReservePriority_Tapped(object sender, TappedEventArgs e)
     {
         List<SongInfoLocal> songList = new();
         foreach (SongInfoLocal item in cvReserved.SelectedItems)
         {
 			songList.Add(item);
-            UtilFuncs.dBService.SaveItem(item, bPriority: true);  //우선예약으로 추가
+            await UtilFuncs.dBService.SaveItem(item, bPriority: true);  //우선예약으로 추가
         }
 
         foreach(SongInfoLocal item in songList)
         {
-            UtilFuncs.dBService.DeleteItemAsync(item);      //선택된 것 숨김들 삭제
+            await UtilFuncs.dBService.DeleteItemAsync(item);      //선택된 것 숨김들 삭제
         }
 
         if (mainSongListViewModel == null)
@@ -99,7 +99,7 @@ public partial class ListReservedSong : ContentView
         }
     }
 
-    private void DelReserveSongs_Tapped(object sender, TappedEventArgs e)
+    private async void DelReserveSongs_Tapped(object sender, TappedEventArgs e)
     {
 		List<int> songList = new();
         foreach (SongInfoLocal? item in cvReserved.SelectedItems)
@@ -109,7 +109,7 @@ public partial class ListReservedSong : ContentView
 
         foreach (int id in songList)
         {
-	        UtilFuncs.dBService.DeleteItemAsync(id);
+	        await UtilFuncs.dBService.DeleteItemAsync(id);
 	        RefreshData();
         }
     }
@@ -175,7 +175,7 @@ public partial class ListReservedSong : ContentView
                         SongInfoLocal selectedSong = (SongInfoLocal)this.cvReserved.SelectedItems[0];
                         this.lbSelectSongs.Text = string.Format(selectedSong.Title ?? "");
                         if (cvReserved.SelectedItems.Count > 1)
-                            lbSelectSongs.Text += string.Format($" 외 {cvReserved.SelectedItems.Count}곡");
+                            lbSelectSongs.Text += string.Format($" 외 {cvReserved.SelectedItems.Count - 1}곡");
                     }
                     else//선택된 곡이 없으면
                     {

@@ -484,7 +484,7 @@ public partial class MainPage : ContentPage
 
 			TimeSpan subTime = DateTime.Now - m;
 
-			if (subTime.Days > 1 )
+			if (subTime.TotalDays > 1 )
 			{
 				if( await apiService.GetTJ860ServiceAsync() is not null )
 				{

@@ -161,7 +161,7 @@ public partial class SettingRecordPopup : Popup
         {
             Directory.CreateDirectory(savedPath);
         }
-        string savedFile = savedPath + @"\" + UtilFuncs.MakeRecFileName(MainPlayerViewModel.SongInfoNow.Title, MainPlayerViewModel.SongInfoNow.Song, MainPlayerViewModel.SongInfoNow.Pro.ToString(), false);
+        string savedFile = Path.Combine(savedPath, UtilFuncs.MakeRecFileName(MainPlayerViewModel.SongInfoNow.Title, MainPlayerViewModel.SongInfoNow.Song, MainPlayerViewModel.SongInfoNow.Pro.ToString(), false));
         micVol = (int)(sliderMicVolume.Value / 10);
 
         if (micVol != 5 || !File.Exists(voice2File))

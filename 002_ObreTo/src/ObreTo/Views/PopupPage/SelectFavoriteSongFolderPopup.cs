@@ -24,7 +24,6 @@ public partial class SelectFavoriteSongFolderPopup : Popup
 
 		BindingContext =mainSongListViewModel= MauiProgram._serviceProvider.GetRequiredService<MainSongListViewModel>();
 		Size = new Size(600, 300);
-		ResultWhenUserTapsOutsideOfPopup = "User Tapped Outside of Popup";
 		Opened += SelectFavoriteSongFolderPopup_Opened;
 	}
 

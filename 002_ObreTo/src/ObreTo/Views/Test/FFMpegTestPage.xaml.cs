@@ -9,8 +9,7 @@ public partial class FFMpegTestPage : ContentPage
 
     private async void ContentPage_Loaded(object sender, EventArgs e)
     {
-		var filePath = "Platforms\\Windows\\ffmpeg.exe";
-		var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, filePath);
+		var path = Constants.GetFfmpegFile();
 		if (File.Exists(path))
 		{
 			label.Text = $"{path} - Yes";

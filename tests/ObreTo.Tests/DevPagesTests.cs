@@ -1,0 +1,200 @@
+using Microsoft.Maui.Controls;
+using ObreTo.Models;
+using Xunit;
+
+namespace ObreTo.Tests;
+
+/// <summary>
+/// One start of the real program for the whole class, against the stand-in server, with a photo for the host's media
+/// picker; the notice shown at start is closed.
+/// </summary>
+public sealed class DevPagesApp : IDisposable
+{
+    public readonly StandInServer Server = new();
+    public readonly AppConsole App;
+    public readonly byte[] Photo = Enumerable.Range(0, 5000).Select(i => (byte)(i * 7)).ToArray();
+
+    public DevPagesApp()
+    {
+        var root = Directory.CreateTempSubdirectory("obreto-devpages").FullName;
+        var photo = Path.Combine(root, "photo.jpg");
+        File.WriteAllBytes(photo, Photo);
+        App = new AppConsole(root, Server.BaseUrl, new Dictionary<string, string> { ["OBRETO_PICK_PHOTO"] = photo });
+        if (!App.WaitFor("[popup] opened: NoticeWebDlg"))
+        {
+            Dispose();
+            Assert.Fail(string.Join("\n", App.Output));
+        }
+        App.Send("tap 닫기");
+    }
+
+    public void Dispose()
+    {
+        App.Dispose();
+        Server.Dispose();
+    }
+}
+
+/// <summary>
+/// Job G1: each developer check page opens with the console's `open PAGE` on the running program, and its main
+/// handler gives the result it computes.
+/// </summary>
+public class DevPagesTests : IClassFixture<DevPagesApp>
+{
+    readonly DevPagesApp fixture;
+    readonly AppConsole app;
+
+    public DevPagesTests(DevPagesApp fixture) => (this.fixture, app) = (fixture, fixture.App);
+
+    /// <summary>Opens the page in a window of its own and returns what that window shows.</summary>
+    List<string> Open(string page, string shownAs = null)
+    {
+        app.Send("open " + page);
+        Assert.True(app.WaitFor("opened: " + (shownAs ?? page)));
+        return Window(app.Show(), shownAs ?? page);
+    }
+
+    /// <summary>The trimmed lines below the page in its window.</summary>
+    static List<string> Window(List<string> shown, string page) =>
+        shown.SkipWhile(l => !l.StartsWith("  " + page)).Skip(1).TakeWhile(l => l.StartsWith("    ")).Select(l => l.Trim()).ToList();
+
+    /// <summary>Runs the command, then shows the page's window until it holds the line (work a tap starts may take a moment).</summary>
+    List<string> ShowUntil(string command, string page, string line)
+    {
+        app.Send(command);
+        for (var i = 0; ; i++)
+        {
+            var lines = Window(app.Show(), page);
+            if (lines.Contains(line) || i == 30)
+                return lines;
+            Thread.Sleep(100);
+        }
+    }
+
+    [Fact]
+    public void DeviceCheckPage_ShowsTheDisplayAndDeviceAndSavesTheCapturedPhotoInTheCache()
+    {
+        var lines = Open("DeviceCheckPage");
+        Assert.Contains(lines, l => l.StartsWith("Label #deviceInfo \"Pixel width: 1920 / Pixel Height: 1080\\nDensity: 1\\n") && l.Contains("Platform: WinUI"));
+
+        app.Send("tap Take Photo");
+        Assert.True(app.WaitFor("[mediapicker] capture photo:"));
+        var saved = Path.Combine(app.Root, "home", "cache", "photo.jpg");
+        for (var i = 0; i < 50 && !(File.Exists(saved) && new FileInfo(saved).Length == fixture.Photo.Length); i++)
+            Thread.Sleep(100);
+        Assert.Equal(fixture.Photo, File.ReadAllBytes(saved));
+    }
+
+    [Fact]
+    public void InfiniteScrollCheckPage_LoadsTheFirstChartPageThenTheNextOnScrollingToTheEnd()
+    {
+        Assert.Contains("CollectionView #listView [0 items]", Open("InfiniteScrollCheckPage"));
+
+        var first = ShowUntil("tap btnGetData", "InfiniteScrollCheckPage", "CollectionView #listView [20 items]");
+        Assert.Contains("CollectionView #listView [20 items]", first);
+        Assert.Contains(first, l => l.StartsWith("Label \"") && double.TryParse(l[7..^1], out _));
+
+        // The stand-in chart holds 30 songs: page 2 of 20 brings the last 10.
+        var both = ShowUntil("key listView End", "InfiniteScrollCheckPage", "CollectionView #listView [30 items]");
+        Assert.Contains("CollectionView #listView [30 items]", both);
+    }
+
+    [Fact]
+    public void LayoutCheckPage_OpensWithItsListBoundToMonkeyData()
+    {
+        Open("LayoutCheckPage");
+
+        var list = new ObreTo.Views.LayoutCheckPage().GetVisualTreeDescendants().OfType<CollectionView>().Single();
+        Assert.Same(MonkeyData.Monkeys, list.ItemsSource);
+    }
+
+    [Fact]
+    public void LoginCheckPage_ShowsTheSignInPageAndItsButtonChangesNothing()
+    {
+        var lines = Open("LoginCheckPage");
+        Assert.Contains(lines, l => l.StartsWith("WebView #webView url https://www.karaoke-login.example/Main.tjc?mp=login&accessRoute=WINDOWS"));
+
+        Assert.Equal(lines, Window(app.Show("tap btnTJ"), "LoginCheckPage"));
+    }
+
+    [Fact]
+    public void SwitchTestPage_ItsSwitchShowsItsStateAndItsStepperSteps()
+    {
+        var lines = Open("SwitchTestPage");
+        Assert.Contains("Image #imgOn", lines);
+        Assert.Contains("Label \"3\"", lines);
+
+        app.Send("tap FsSwitch");
+        lines = Window(app.Show("tap btnPlus"), "SwitchTestPage");
+        Assert.Contains("Image #imgOff", lines);
+        Assert.DoesNotContain("Image #imgOn", lines);
+        Assert.Contains("Label \"4\"", lines);
+    }
+
+    [Fact]
+    public void UICheckPage_SfButtonTogglesIsRunning()
+    {
+        Assert.Contains("Label \"False\"", Open("UICheckPage"));
+
+        Assert.Contains("Label \"True\"", Window(app.Show("tap sfButton"), "UICheckPage"));
+    }
+
+    [Fact]
+    public void SettingDlgCheckPage_OpensTheRecordingSettingsPopup()
+    {
+        Open("SettingDlgCheckPage");
+
+        app.Send("tap btnRecordPopup");
+        Assert.True(app.WaitFor("[popup] opened: SettingRecordPopup"));
+        app.Send("tap btnClose");
+        Assert.True(app.WaitFor("[popup] closed: SettingRecordPopup"));
+    }
+
+    [Fact]
+    public void MainContentView2_OpensOnAPageOfItsOwn()
+    {
+        Assert.Equal(new[] { "CollectionView #cvPopular" }, Open("MainContentView2", "ContentPage"));
+    }
+
+    [Fact]
+    public void FFMpegTestPage_FindsFfmpegOnThePath()
+    {
+        var ffmpeg = Environment.GetEnvironmentVariable("PATH").Split(Path.PathSeparator).Select(d => Path.Combine(d, "ffmpeg")).First(File.Exists);
+
+        Assert.Contains($"Label #label \"{ffmpeg} - Yes\"", Open("FFMpegTestPage"));
+    }
+
+    [Fact]
+    public void SelectFavoriteFolder_ItsForcedSessionIsRefusedByTheServer()
+    {
+        app.Send("open SelectFavoriteFolder");
+        Assert.True(app.WaitFor("[alert] 알림: 애창곡 폴더 만들기에 실패했습니다."));
+        app.Send("ok");
+
+        app.Send("tap btnAdd");
+        app.Send("type AddFolderName 새 폴더");
+        app.Send("tap btnAddFolder");
+        Assert.True(app.WaitFor("[alert] 알림: 로그인 정보가 올바르지 않습니다."));
+        var lines = Window(app.Show("ok"), "SelectFavoriteFolder");
+
+        Assert.Contains("SfListView #cvFavoriteFolders [0 items]", lines);
+        Assert.Contains("Grid #MainGrid", lines);
+        Assert.Contains("Entry #AddFolderName placeholder \"폴더명\"", lines);
+    }
+
+    [Fact]
+    public void PlayerViewTestPage_ShowsTheTestSongAndOpensTheMiniPlayer()
+    {
+        Open("PlayerViewTestPage");
+
+        app.Send("tap btnShowPrePlay");
+        var lines = Window(app.Show("tap btnShowPlayStart"), "PlayerViewTestPage");
+        Assert.Contains("Label \"헤어지자말해요\"", lines);
+        Assert.Contains("Label \"박재정\"", lines);
+
+        app.Send("tap btnMinSize");
+        Assert.True(app.WaitFor("page: PlayerPage"));
+        var shown = app.Show();
+        Assert.EndsWith("Minimized", shown[shown.FindIndex(l => l.StartsWith("  PlayerViewTestPage")) - 1]);
+    }
+}
