@@ -3,6 +3,7 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
+using static ObreTo.Tests.AppConsole;
 
 namespace ObreTo.Tests;
 
@@ -51,18 +52,6 @@ public class AccountTests : IClassFixture<StandInServer>
 
     static string Preference(AppConsole app, string key) =>
         JsonNode.Parse(File.ReadAllText(Path.Combine(app.Root, "home", "data", "preferences.json")))[""][key]?.GetValue<string>();
-
-    /// <summary>Runs the command, then shows the screen until a line starts with <paramref name="line"/> (trimmed lines).</summary>
-    static List<string> ShowWhen(AppConsole app, string line, string command = null)
-    {
-        var shown = Trim(app.Show(command));
-        for (var i = 0; i < 60 && !shown.Any(l => l.StartsWith(line)); i++)
-            shown = Trim(app.Show("wait 250"));
-        Assert.Contains(shown, l => l.StartsWith(line));
-        return shown;
-    }
-
-    static List<string> Trim(List<string> lines) => lines.Select(l => l.Trim()).ToList();
 
     /// <summary>The lines "[n] ..." printed under the list line that starts with <paramref name="list"/>.</summary>
     static List<string> Items(List<string> shown, string list) =>

@@ -69,6 +69,18 @@ public sealed class AppConsole : IDisposable
         return Output.Skip(from).ToList();
     }
 
+    /// <summary>Runs the command, then shows the screen until a line starts with <paramref name="line"/> (trimmed lines).</summary>
+    public static List<string> ShowWhen(AppConsole app, string line, string command = null)
+    {
+        var shown = Trim(app.Show(command));
+        for (var i = 0; i < 60 && !shown.Any(l => l.StartsWith(line)); i++)
+            shown = Trim(app.Show("wait 250"));
+        Assert.Contains(shown, l => l.StartsWith(line));
+        return shown;
+    }
+
+    public static List<string> Trim(List<string> lines) => lines.Select(l => l.Trim()).ToList();
+
     /// <summary>Ends the input (the app then quits) and reads the rest of the output.</summary>
     public int Exit()
     {

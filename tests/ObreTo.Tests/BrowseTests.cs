@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Hosting;
 using Xunit;
+using static ObreTo.Tests.AppConsole;
 
 namespace ObreTo.Tests;
 
@@ -41,18 +42,6 @@ public class BrowseTests : IClassFixture<StandInServer>
         }
         return app;
     }
-
-    /// <summary>Runs the command, then shows the screen until a line reads <paramref name="line"/> (trimmed lines).</summary>
-    static List<string> ShowWhen(AppConsole app, string line, string command = null)
-    {
-        var shown = Trim(app.Show(command));
-        for (var i = 0; i < 60 && !shown.Any(l => l.StartsWith(line)); i++)
-            shown = Trim(app.Show("wait 250"));
-        Assert.Contains(shown, l => l.StartsWith(line));
-        return shown;
-    }
-
-    static List<string> Trim(List<string> lines) => lines.Select(l => l.Trim()).ToList();
 
     /// <summary>A stand-in server over a copy of its data file changed by <paramref name="change"/>.</summary>
     static WebApplication DataServer(Action<JsonNode> change)
