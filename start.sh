@@ -7,7 +7,9 @@ port=${OBRETO_PORT:-5080}
 home=${OBRETO_HOME:-$HOME/.local/share/ObreTo}
 mkdir -p "$home"
 dotnet build ObreTo.sln -nologo -v quiet >/dev/null
-dotnet stubs/Server/bin/Debug/net10.0/Server.dll "$port" </dev/null >"$home/server.log" 2>&1 &
+# The server keeps its sessions (and their folders, favourites and play log) in a file beside the app's data.
+server_dir=stubs/Server/bin/Debug/net10.0
+dotnet $server_dir/Server.dll "$port" $server_dir/data.json "$home/server-state.json" </dev/null >"$home/server.log" 2>&1 &
 server=$!
 trap 'kill $server' EXIT
 until grep -q "listening" "$home/server.log"; do sleep 0.2; done

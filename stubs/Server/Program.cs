@@ -1,8 +1,9 @@
 // Stand-in for the karaoke services the app reaches: the gateway (POST /ProcessPcGateway.tjc, every specId),
 // the media host (/getSignedUrl.asp, a WAV per song), the lyrics host (/xtf_parser_key.jsp, XTF JSON) and the
-// sign-in portal (/Main.tjc?mp=login redirects with a new sessId). One HTTP server on 127.0.0.1 that computes
-// every answer from data.json and the state it keeps per session (folders, favourites, play log, recommends).
-// Billing answers unpaid; only tests may list session ids to report as paid, in the file OBRETO_TEST_PAID_SESSIONS names.
+// sign-in portal (/Main.tjc?mp=login redirects with a new sessId, /yt_player.html names the video it plays). One HTTP
+// server on 127.0.0.1 that computes every answer from data.json and the state it keeps per session (folders,
+// favourites, play log, recommends), in the state file when one is given, so that it outlasts a restart.
+// Billing answers unpaid.
 using System.IO.Compression;
 using System.Net;
 using System.Text;
@@ -20,6 +21,7 @@ public record Video(string VideoId, string Title, string Date, bool Pick);
 public record Notice(string Seq, string EnType, string Title, string Text, string MoveUrl);
 public record Data(string AppsVersion, string UpdateFlag, Notice Notice, List<Song> Songs, List<Theme> Themes,
     List<Legend> Legends, List<Video> Youtube);
+public record State(Dictionary<string, Session> Sessions, int FolderSeq);
 
 public class Folder { public string Seq, Title; public List<Fav> Songs = new(); }
 public class Fav { public int Pro, Tempo, Gender, Pitch; }
@@ -37,21 +39,37 @@ public class Program
 {
     const string DefaultFolder = "나의 애창곡";
     static readonly JsonSerializerOptions Out = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+    static readonly JsonSerializerOptions Kept = new() { IncludeFields = true };
     static readonly string[] NeedSession = { "6", "99", "997", "201", "202", "203", "204", "205", "206", "299", "303", "311", "312", "398", "399", "402", "403" };
 
     readonly Data data;
+    readonly string stateFile;
     readonly Dictionary<string, Session> sessions = new();
     int folderSeq;
+    string saved;
 
-    Program(Data data) => this.data = data;
+    Program(Data data, string stateFile)
+    {
+        this.data = data;
+        this.stateFile = stateFile;
+        if (File.Exists(stateFile))
+        {
+            var state = JsonSerializer.Deserialize<State>(saved = File.ReadAllText(stateFile), Kept);
+            (sessions, folderSeq) = (state.Sessions, state.FolderSeq);
+        }
+    }
 
     public static void Main(string[] args) => Start(args).WaitForShutdown();
 
-    /// <summary>Starts the server on 127.0.0.1, port args[0] (0 = a free one), data file args[1] or data.json beside it.</summary>
+    /// <summary>
+    /// Starts the server on 127.0.0.1, port args[0] (0 = a free one), data file args[1] or data.json beside it, and
+    /// the sessions' state in file args[2] (loaded now, written on change), else in memory only.
+    /// </summary>
     public static WebApplication Start(string[] args)
     {
         var file = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "data.json");
-        var p = new Program(JsonSerializer.Deserialize<Data>(File.ReadAllText(file), new JsonSerializerOptions { PropertyNameCaseInsensitive = true }));
+        var p = new Program(JsonSerializer.Deserialize<Data>(File.ReadAllText(file), new JsonSerializerOptions { PropertyNameCaseInsensitive = true }),
+            args.Length > 2 ? args[2] : null);
         var builder = WebApplication.CreateSlimBuilder();
         builder.Logging.ClearProviders();
         var app = builder.Build();
@@ -64,21 +82,22 @@ public class Program
             catch (JsonException) { q = default; }
             if (q.ValueKind != JsonValueKind.Object)
                 return Json(Env("false", "잘못된 요청입니다."));
-            lock (p) return Json(p.Gateway(q, Base(r)));
+            lock (p) return Json(p.Saved(p.Gateway(q, Base(r))));
         });
         app.MapGet("/getSignedUrl.asp", (HttpRequest r) => p.Find(r.Query["pro"]) is Song s
             ? Json(D("url", $"/media/{s.Pro}.wav")) : Results.NotFound());
         app.MapGet("/media/{name}", (string name) => p.Find(Path.GetFileNameWithoutExtension(name)) is Song s
             ? Results.Bytes(Wav(s), "audio/wav") : Results.NotFound());
-        app.MapGet("/xtf_parser_key.jsp", (HttpRequest r) => p.Find(r.Query["pro"]) is Song s
+        app.MapGet("/xtf_parser_key.jsp", (HttpRequest r) => p.Find(r.Query["pro"]) is { Lyrics.Length: > 0 } s
             ? Json(Xtf(s)) : Results.Content("-E no lyrics for song " + r.Query["pro"], "text/plain; charset=utf-8", null, 404));
         app.MapGet("/Main.tjc", (HttpRequest r) =>
         {
             if (r.Query["mp"] != "login")
                 return Results.NotFound();
-            lock (p) return Results.Redirect(Base(r) + "/login/done?sessId=" + p.Issue());
+            lock (p) return Results.Redirect(Base(r) + "/login/done?sessId=" + p.Saved(p.Issue()));
         });
         app.MapGet("/login/done", (HttpRequest r) => Html("로그인", "로그인되었습니다. sessId=" + r.Query["sessId"]));
+        app.MapGet("/yt_player.html", (HttpRequest r) => Html("YouTube", "videoId=" + r.Query["videoId"]));
         app.MapGet("/notice/{page}", (string page) => page == p.data.Notice.Seq + ".html"
             ? Html(p.data.Notice.Title, p.data.Notice.Text) : Results.NotFound());
         app.MapGet("/img/{name}", (string name) => Results.Bytes(Png(name), "image/png"));
@@ -100,6 +119,15 @@ public class Program
         return s.Id;
     }
 
+    /// <summary>Writes the sessions to the state file, when one is given and they changed; passes on what the call answered.</summary>
+    T Saved<T>(T answer)
+    {
+        var state = stateFile == null ? null : JsonSerializer.Serialize(new State(sessions, folderSeq), Kept);
+        if (state != saved)
+            File.WriteAllText(stateFile, saved = state);
+        return answer;
+    }
+
     object Gateway(JsonElement q, string host)
     {
         string F(string k) => q.TryGetProperty(k, out var v) ? v.ToString() : null;
@@ -116,15 +144,14 @@ public class Program
         var song = Find(F("pro"));
         var folder = ss?.Folders.FirstOrDefault(f => f.Seq == F("fsSeq"));
         var legend = data.Legends.FirstOrDefault(l => l.Seq.ToString() == F("seq"));
-        bool paid = ss != null && Paid(ss.Id);
         switch (spec)
         {
             case "6":
                 return Ok(L(D("CustNo", (1000 + ss.No).ToString(), "NickName", ss.Nick, "CustName", ss.Nick, "CustId", "guest" + ss.No,
                     "PhoneNum", "", "AgreeYn", "Y", "AgreeDate", "", "EmailAddr", "", "AuthType", "WEB",
-                    "RemainDay", paid ? 30 : 0, "AutoSettleSts", "N", "Isinapp", "N")));
+                    "RemainDay", 0, "AutoSettleSts", "N", "Isinapp", "N")));
             case "99":
-                return Ok(L(D("Title", paid ? $"이용기간 ~ {DateTime.Today.AddDays(30):yyyy.MM.dd}" : "이용권이 없습니다")));
+                return Ok(L(D("Title", "이용권이 없습니다")));
             case "997":
             case "299" when ss.Folders.Count > 0:
                 return Ok();
@@ -330,12 +357,6 @@ public class Program
             "Basekey", s.Key, "Orgkey", s.Key, "Pitch", 0, "Flag", "", "FsYn", f == null ? "N" : "Y", "Mr", s.Mr,
             "MrPro", s.Mr == "N" ? "" : s.Pro + "_1", "Ago", "", "CommingDate", $"{s.Month / 100}.{s.Month % 100:00}",
             "TransformYn", "N", "FsSeq", f?.Seq ?? "");
-    }
-
-    static bool Paid(string id)
-    {
-        var file = Environment.GetEnvironmentVariable("OBRETO_TEST_PAID_SESSIONS");
-        return !string.IsNullOrEmpty(file) && File.Exists(file) && File.ReadAllLines(file).Any(l => l.Trim() == id);
     }
 
     /// <summary>XTF lyrics: one or two verses (start point, countdown 20..17, lines), each syllable an id 0 event.</summary>

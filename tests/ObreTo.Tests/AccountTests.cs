@@ -72,14 +72,6 @@ public class AccountTests : IClassFixture<StandInServer>
         return JsonNode.Parse(answer.Content.ReadAsStringAsync().Result)["Result"];
     }
 
-    /// <summary>Signs in at a portal stand-in as the login page does and returns the new session id.</summary>
-    static string NewSession(string baseUrl)
-    {
-        using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
-        var location = http.GetAsync(baseUrl + "/Main.tjc?mp=login").Result.Headers.Location.ToString();
-        return location[(location.IndexOf("sessId=") + 7)..];
-    }
-
     /// <summary>A 16-bit mono WAV of silence, as a voice recording is saved.</summary>
     static void Wav(string path, int samples = 8000)
     {
@@ -107,19 +99,41 @@ public class AccountTests : IClassFixture<StandInServer>
         Assert.Contains("SfListView #lvRecommand [10 items]", lists);
         Assert.NotEqual(session, Preference(app, "SESSION"));
         Assert.Equal(session, StringCipher.Decrypt(Preference(app, "SESSION")));
+        // The AI cache call (spec 398) went out with the Windows version.
+        var log = File.ReadAllText(Directory.GetFiles(app.Root, "log.txt", SearchOption.AllDirectories).Single());
+        Assert.Contains($"{{\"specId\":\"398\",\"sessId\":\"{session}\",\"os\":\"Windows 10.0.19045\"", log);
     }
 
     [Fact]
-    public void AutoLogIn_AtTheNextStart_UsesTheStoredSession()
+    public void AutoLogIn_AtTheNextStart_UsesTheStoredSessionThatTheServerKeptOverARestart()
     {
-        using var app = SignedIn(server.BaseUrl, server.NewSession());
+        // The server keeps its sessions in the state file that start.sh names: a favourite song outlasts a restart.
+        var state = Path.Combine(Directory.CreateTempSubdirectory("obreto-state").FullName, "server-state.json");
+        string[] args = { "0", Path.Combine(AppContext.BaseDirectory, "data.json"), state };
+        var first = Server.Program.Start(args);
+        var url = first.Urls.First();
+        var session = server.NewSession(url);
+        Gateway(url, session, "299");
+        Gateway(url, session, "205", $",\"fsSeq\":\"{Gateway(url, session, "202")[0][0]["Seq"]}\",\"pro\":\"81001\",\"flag\":\"ADD\"");
+        first.StopAsync().Wait();
+        args[0] = new Uri(url).Port.ToString();
+        var second = Server.Program.Start(args);
+        try
+        {
+            using var app = SignedIn(url, session);
+            var shown = ShowWhen(app, "SfListView #lvRecommand [10 items]");
+            var favourites = ShowWhen(app, "Label \"나의 애창곡(1)\"", "tap btnFavoriteSele");
+            Assert.Equal(0, app.Exit());
 
-        var shown = ShowWhen(app, "SfListView #lvRecommand [10 items]");
-        Assert.Equal(0, app.Exit());
-
-        Assert.Contains("Label #lbTicket \"0\"", shown);
-        Assert.DoesNotContain("Button \"로그인\"", shown);
-        Assert.DoesNotContain(app.Output, l => l.Contains("opened: TJLoginDlg"));
+            Assert.Contains("Label #lbTicket \"0\"", shown);
+            Assert.DoesNotContain("Button \"로그인\"", shown);
+            Assert.DoesNotContain(app.Output, l => l.Contains("opened: TJLoginDlg"));
+            Assert.Equal("창가의 빗소리", LabelOf(Items(favourites, "SfListView #cvFavoriteSongs").Single()));
+        }
+        finally
+        {
+            second.StopAsync().Wait();
+        }
     }
 
     [Fact]
@@ -355,7 +369,7 @@ public class AccountTests : IClassFixture<StandInServer>
     {
         var first = Server.Program.Start(new[] { "0" });
         var url = first.Urls.First();
-        using var app = SignedIn(url, NewSession(url));
+        using var app = SignedIn(url, server.NewSession(url));
         first.StopAsync().Wait();
         var second = Server.Program.Start(new[] { new Uri(url).Port.ToString() });
         try

@@ -1,5 +1,10 @@
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Text;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Xunit;
 
 namespace ObreTo.Tests;
@@ -102,16 +107,64 @@ public sealed class AppConsole : IDisposable
 /// <summary>The stand-in server (stubs/Server) started in this test process on a free port, one per test class.</summary>
 public sealed class StandInServer : IDisposable
 {
-    readonly Microsoft.AspNetCore.Builder.WebApplication app = Server.Program.Start(new[] { "0" });
+    static readonly string DataFile = Path.Combine(AppContext.BaseDirectory, "data.json");
+    readonly WebApplication app = Server.Program.Start(new[] { "0" });
 
     public string BaseUrl => app.Urls.First();
 
-    /// <summary>Signs in at the portal stand-in as the login page does and returns the new session id.</summary>
-    public string NewSession()
+    /// <summary>Signs in at the portal stand-in (this one, or the one at <paramref name="baseUrl"/>) as the login page does and returns the new session id.</summary>
+    public string NewSession(string baseUrl = null)
     {
         using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
-        var location = http.GetAsync(BaseUrl + "/Main.tjc?mp=login").Result.Headers.Location.ToString();
+        var location = http.GetAsync((baseUrl ?? BaseUrl) + "/Main.tjc?mp=login").Result.Headers.Location.ToString();
         return location[(location.IndexOf("sessId=") + 7)..];
+    }
+
+    /// <summary>Another stand-in server over data.json as <paramref name="change"/> changes it.</summary>
+    public static WebApplication WithData(Action<JsonNode> change)
+    {
+        var data = JsonNode.Parse(File.ReadAllText(DataFile));
+        change(data);
+        var file = Path.Combine(Directory.CreateTempSubdirectory("obreto-data").FullName, "data.json");
+        File.WriteAllText(file, data.ToJsonString());
+        return Server.Program.Start(new[] { "0", file });
+    }
+
+    /// <summary>
+    /// A front for the stand-in server at <paramref name="target"/> that only test code starts: it passes every request
+    /// on, but answers billing (spec 6) as for a paid user, which the stand-in never does, and refuses, as the hosts
+    /// do, what it is told to: "media PRO" (that song's signed URL: 404) or "session" (spec 997: "false").
+    /// </summary>
+    public static WebApplication PaidFront(string target, params string[] refused)
+    {
+        var front = WebApplication.CreateSlimBuilder().Build();
+        front.Urls.Add("http://127.0.0.1:0");
+        var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+        front.Run(async context =>
+        {
+            var body = await new StreamReader(context.Request.Body).ReadToEndAsync();
+            var (path, pro) = (context.Request.Path.Value, context.Request.Query["pro"]);
+            if (path == "/getSignedUrl.asp" && refused.Contains("media " + pro))
+                context.Response.StatusCode = 404;
+            else if (refused.Contains("session") && body.Contains("\"specId\":\"997\""))
+                await Results.Text("{\"ReturnCode\":\"false\",\"ReturnMsg\":\"\",\"Result\":[]}", "application/json").ExecuteAsync(context);
+            else
+            {
+                var request = new HttpRequestMessage(new HttpMethod(context.Request.Method), target + path + context.Request.QueryString);
+                if (body.Length > 0)
+                    request.Content = new StringContent(body, Encoding.UTF8, "application/json");
+                var response = await http.SendAsync(request);
+                context.Response.StatusCode = (int)response.StatusCode;
+                context.Response.ContentType = response.Content.Headers.ContentType?.ToString();
+                context.Response.Headers.Location = response.Headers.Location?.ToString();
+                var answer = await response.Content.ReadAsByteArrayAsync();
+                if (body.Contains("\"specId\":\"6\""))
+                    answer = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(answer).Replace("\"RemainDay\":0,", "\"RemainDay\":30,"));
+                await context.Response.Body.WriteAsync(answer);
+            }
+        });
+        front.Start();
+        return front;
     }
 
     public void Dispose() => app.StopAsync().Wait();

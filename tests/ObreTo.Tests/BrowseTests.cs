@@ -43,16 +43,6 @@ public class BrowseTests : IClassFixture<StandInServer>
         return app;
     }
 
-    /// <summary>A stand-in server over a copy of its data file changed by <paramref name="change"/>.</summary>
-    static WebApplication DataServer(Action<JsonNode> change)
-    {
-        var data = JsonNode.Parse(Data.ToJsonString());
-        change(data);
-        var file = Path.Combine(Directory.CreateTempSubdirectory("obreto-data").FullName, "data.json");
-        File.WriteAllText(file, data.ToJsonString());
-        return Server.Program.Start(new[] { "0", file });
-    }
-
     /// <summary>90 more songs of this month, all titled "페이지 노래 N".</summary>
     static void AddPageSongs(JsonNode data)
     {
@@ -103,7 +93,7 @@ public class BrowseTests : IClassFixture<StandInServer>
     [Fact]
     public void VersionCheck_ServerOneRevisionNewer_ShowsUpdatePopupThatCloses()
     {
-        using var newer = DataServer(d => d["appsVersion"] = "1.0.0.1");
+        using var newer = StandInServer.WithData(d => d["appsVersion"] = "1.0.0.1");
         using var app = Start(newer.Urls.First(), DateTime.Now);
 
         Assert.True(app.WaitFor("[popup] opened: UpdateInfoPopup"));
@@ -118,9 +108,26 @@ public class BrowseTests : IClassFixture<StandInServer>
     }
 
     [Fact]
+    public void VersionCheck_RestartInTheUpdatePopup_DownloadsTheInstallerRegistersTheRestartTaskAndQuits()
+    {
+        using var newer = StandInServer.WithData(d => d["appsVersion"] = "1.0.0.1");
+        using var app = Start(newer.Urls.First(), DateTime.Now);
+
+        Assert.True(app.WaitFor("[popup] opened: UpdateInfoPopup"));
+        app.Send("tap btnRestart");
+        Assert.True(app.WaitFor("[task] RestartMAUIApp at "));
+        Assert.Equal(0, app.Exit());
+
+        var installer = Path.Combine(app.Root, "home", "data") + "\\CyroNoAppTest.appinstaller";
+        Assert.Contains("<AppInstaller ", File.ReadAllText(installer));
+        Assert.Contains(app.Output, l => l.StartsWith("[task] RestartMAUIApp at ") && l.EndsWith($": cmd.exe /c start \"\" \"{installer}\""));
+        Assert.Contains("[window] closed: MainPage", app.Output);
+    }
+
+    [Fact]
     public void VersionCheck_ForcedUpdate_ShowsOnlyQuitWhichEndsTheApp()
     {
-        using var forced = DataServer(d => { d["appsVersion"] = "1.0.1"; d["updateFlag"] = "Y"; });
+        using var forced = StandInServer.WithData(d => { d["appsVersion"] = "1.0.1"; d["updateFlag"] = "Y"; });
         using var app = Start(forced.Urls.First(), DateTime.Now);
 
         Assert.True(app.WaitFor("[popup] opened: UpdateInfoPopup"));
@@ -250,7 +257,7 @@ public class BrowseTests : IClassFixture<StandInServer>
     [Fact]
     public void Search_ListsResultsWithTabCounts_LoadsPagesOf40_NoResultOffersSongRequest()
     {
-        using var big = DataServer(AddPageSongs);
+        using var big = StandInServer.WithData(AddPageSongs);
         using var app = Start(big.Urls.First(), DateTime.Now);
         ShowWhen(app, "SfListView #lvRecommand [10 items]");
 
@@ -325,7 +332,7 @@ public class BrowseTests : IClassFixture<StandInServer>
     [Fact]
     public void Latest_SixMonthTabs_SongsOfTheMonth_LoadMorePagesOf40()
     {
-        using var big = DataServer(AddPageSongs);
+        using var big = StandInServer.WithData(AddPageSongs);
         var now = DateTime.Now;
         int OfMonth(DateTime m) => Songs.Count(s => (int)s["month"] == int.Parse(m.ToString("yyyyMM")));
         using var app = Start(big.Urls.First(), now);

@@ -111,8 +111,12 @@ public class DevPagesTests : IClassFixture<DevPagesApp>
     [Fact]
     public void LoginCheckPage_ShowsTheSignInPageAndItsButtonChangesNothing()
     {
-        var lines = Open("LoginCheckPage");
-        Assert.Contains(lines, l => l.StartsWith("WebView #webView url https://www.karaoke-login.example/Main.tjc?mp=login&accessRoute=WINDOWS"));
+        Open("LoginCheckPage");
+        // The portal's sign-in page redirects to its page for a new session.
+        var done = $"{fixture.Server.BaseUrl}/login/done?sessId=";
+        Assert.True(app.Output.Any(l => l.StartsWith("[webview] " + done)) || app.WaitFor("[webview] " + done));
+        var lines = Window(app.Show(), "LoginCheckPage");
+        Assert.Contains(lines, l => l.StartsWith("WebView #webView url " + done) && l.EndsWith("(200)"));
 
         Assert.Equal(lines, Window(app.Show("tap btnTJ"), "LoginCheckPage"));
     }

@@ -151,10 +151,11 @@ public class LegendThemeTests : IClassFixture<StandInServer>
 
         // PICK videos in the YouTube dialog.
         Until(app, "tap tabPICK", "FlexLayout #legendSubList", "겨울에 부르기 좋은 발라드");
-        shown = Until(app, "tap youtubeItem", "popup: YoutubeToolkitDlg", "Label #videoTitle \"이 주의 추천곡 모음\"");
+        string Player(string video) => $"WebView #webView url {server.BaseUrl}/yt_player.html?videoId={video}&device=PC (200)";
+        shown = Until(app, "tap youtubeItem", "popup: YoutubeToolkitDlg", "Label #videoTitle \"이 주의 추천곡 모음\"", Player("obrVid00001"));
         Assert.Contains(shown, l => l.Contains("Label #labelPickNow \"PICK\""));
         Assert.Contains(shown, l => l.Contains("Button #GoPrevBtn \"이전\" disabled"));
-        Until(app, "tap GoNextBtn", "Label #videoTitle \"겨울에 부르기 좋은 발라드\"", "Button #GoNextBtn \"다음\" disabled");
+        Until(app, "tap GoNextBtn", "Label #videoTitle \"겨울에 부르기 좋은 발라드\"", "Button #GoNextBtn \"다음\" disabled", Player("obrVid00002"));
         app.Send("tap btnGoYouTube");
         Assert.True(app.WaitFor("[launcher] https://www.youtube.com/watch?v=obrVid00002"));
         app.Send("tap btnClose");

@@ -20,25 +20,19 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
     public PlayerSettingsTests(StandInServer server) => this.server = server;
 
     /// <summary>
-    /// The app started signed in (the session stored as the login stores it; the day's notice already seen), as a
-    /// paid user when asked: the test lists the session in the file the stand-in server reads for paid sessions.
+    /// The app started signed in (the session stored as the login stores it; the day's notice already seen), against
+    /// the stand-in server or, for a paid user, a front for it (StandInServer.PaidFront) at <paramref name="baseUrl"/>.
     /// </summary>
-    AppConsole Start(bool paid, Dictionary<string, string> environment = null, string folder = null)
+    AppConsole Start(string baseUrl = null, Dictionary<string, string> environment = null, string folder = null)
     {
         var session = server.NewSession();
-        if (paid)
-        {
-            var list = Path.Combine(Path.GetTempPath(), "obreto-paid-sessions.txt");
-            File.AppendAllLines(list, new[] { session });
-            Environment.SetEnvironmentVariable("OBRETO_TEST_PAID_SESSIONS", list);
-        }
         var root = Directory.CreateTempSubdirectory("obreto-playerB").FullName;
         var data = Directory.CreateDirectory(Path.Combine(root, "home", "data")).FullName;
         var preferences = new Dictionary<string, object> { ["SESSION"] = StringCipher.Encrypt(session), ["CheckNotice"] = DateTime.Now };
         if (folder != null)
             preferences["SELECTED_FOLDER"] = folder;
         File.WriteAllText(Path.Combine(data, "preferences.json"), JsonSerializer.Serialize(new Dictionary<string, object> { [""] = preferences }));
-        var app = new AppConsole(root, server.BaseUrl, environment);
+        var app = new AppConsole(root, baseUrl ?? server.BaseUrl, environment);
         if (!app.WaitFor("[window 1] page: MainPage"))
         {
             app.Dispose();
@@ -82,7 +76,8 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
     [Fact]
     public void SongSettings_KeyTempoGenderGeneralVolumePronunciationLyricsAndFavourite()
     {
-        using var app = Start(paid: true);
+        using var front = StandInServer.PaidFront(server.BaseUrl);
+        using var app = Start(front.Urls.First());
         OpenSong(app, "창가의 빗소리");
         app.Send("tap btnPlay");
         ShowUntil(app, "Label #Lyric1 \"");
@@ -135,7 +130,7 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
     [Fact]
     public void PlayerWindows_MiniClosesBackAndFullOpensMaximized()
     {
-        using var app = Start(paid: false);
+        using var app = Start();
         OpenSong(app, "창가의 빗소리");
         app.Send("tap btnMinSize");
         Assert.True(app.WaitFor("[window 2] page: PlayerPage"));
@@ -167,7 +162,8 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
     public void Recording_VideoMergedAndVoiceMixedIntoTheChosenFolder()
     {
         var folder = Directory.CreateTempSubdirectory("obreto-playerB-rec").FullName;
-        using var app = Start(paid: true, folder: folder);
+        using var front = StandInServer.PaidFront(server.BaseUrl);
+        using var app = Start(front.Urls.First(), folder: folder);
         // The shortest song, at the highest tempo, recorded with the camera to its end.
         OpenSong(app, "반짝 반짝 스텝");
         app.Send("tap btnSetting");
@@ -213,7 +209,7 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
     public void AppSettings_VolumesAnnouncementsFolderCameraResolutionStartModeSavedAndReset()
     {
         var picked = Directory.CreateTempSubdirectory("obreto-playerB-pick").FullName;
-        using var app = Start(paid: false, new Dictionary<string, string> { ["OBRETO_PICK_FOLDER"] = picked });
+        using var app = Start(environment: new Dictionary<string, string> { ["OBRETO_PICK_FOLDER"] = picked });
         app.Send("tap btnMenu");
         app.Send("tap menuSetting");
         app.Send("tap btnSpeakerVolumeUp");
@@ -257,7 +253,7 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
     [Fact]
     public void NoCamera_SettingsOfferTheHelpAndTheVideoSwitchIsOff()
     {
-        using var app = Start(paid: false, new Dictionary<string, string> { ["OBRETO_NO_CAMERA"] = "1" });
+        using var app = Start(environment: new Dictionary<string, string> { ["OBRETO_NO_CAMERA"] = "1" });
         OpenSong(app, "창가의 빗소리");
         app.Send("tap switchRecordVideo");
         Assert.True(app.WaitFor("[console] switchRecordVideo is disabled"));

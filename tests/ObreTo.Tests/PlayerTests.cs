@@ -1,9 +1,5 @@
-using System.Text;
 using System.Text.Json;
-using Microsoft.AspNetCore.Builder;
-using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using ObreTo.ViewModels;
 using Xunit;
 
@@ -21,18 +17,12 @@ public class PlayerTests : IClassFixture<StandInServer>
     public PlayerTests(StandInServer server) => this.server = server;
 
     /// <summary>
-    /// The app started signed in (the session stored as the login stores it), as a paid user when asked: the test
-    /// lists the session in the file the stand-in server reads for paid sessions.
+    /// The app started signed in (the session stored as the login stores it), against the stand-in server or the
+    /// server or front at <paramref name="baseUrl"/>: a paid user only behind a front (StandInServer.PaidFront).
     /// </summary>
-    AppConsole Start(bool paid, string baseUrl = null)
+    AppConsole Start(string baseUrl = null)
     {
-        var session = server.NewSession();
-        if (paid)
-        {
-            var list = Path.Combine(Path.GetTempPath(), "obreto-paid-sessions.txt");
-            File.AppendAllLines(list, new[] { session });
-            Environment.SetEnvironmentVariable("OBRETO_TEST_PAID_SESSIONS", list);
-        }
+        var session = server.NewSession(baseUrl);
         var root = Directory.CreateTempSubdirectory("obreto-playerA-").FullName;
         var data = Directory.CreateDirectory(Path.Combine(root, "home", "data")).FullName;
         // The day's notice was seen: no notice popup over the player.
@@ -45,40 +35,6 @@ public class PlayerTests : IClassFixture<StandInServer>
             Assert.Fail("MainPage did not show:\n" + string.Join("\n", app.Output));
         }
         return app;
-    }
-
-    /// <summary>
-    /// A front for the stand-in server that passes every request on but refuses, as the hosts do, what it is told to:
-    /// "media PRO" (that song's signed URL: 404), "lyrics PRO" (the lyrics host's "-E" error) or "session" (spec 997: "false").
-    /// </summary>
-    WebApplication Front(params string[] refused)
-    {
-        var front = WebApplication.CreateSlimBuilder().Build();
-        front.Urls.Add("http://127.0.0.1:0");
-        var http = new HttpClient();
-        front.Run(async context =>
-        {
-            var body = await new StreamReader(context.Request.Body).ReadToEndAsync();
-            var (path, pro) = (context.Request.Path.Value, context.Request.Query["pro"]);
-            if (path == "/getSignedUrl.asp" && refused.Contains("media " + pro))
-                context.Response.StatusCode = 404;
-            else if (path == "/xtf_parser_key.jsp" && refused.Contains("lyrics " + pro))
-                await Results.Content("-E no lyrics", "text/plain", null, 404).ExecuteAsync(context);
-            else if (refused.Contains("session") && body.Contains("\"specId\":\"997\""))
-                await Results.Text("{\"ReturnCode\":\"false\",\"ReturnMsg\":\"\",\"Result\":[]}", "application/json").ExecuteAsync(context);
-            else
-            {
-                var request = new HttpRequestMessage(new HttpMethod(context.Request.Method), server.BaseUrl + path + context.Request.QueryString);
-                if (body.Length > 0)
-                    request.Content = new StringContent(body, Encoding.UTF8, "application/json");
-                var response = await http.SendAsync(request);
-                context.Response.StatusCode = (int)response.StatusCode;
-                context.Response.ContentType = response.Content.Headers.ContentType?.ToString();
-                await response.Content.CopyToAsync(context.Response.Body);
-            }
-        });
-        front.Start();
-        return front;
     }
 
     /// <summary>The screen's lines (after the command, if any), trimmed.</summary>
@@ -116,7 +72,8 @@ public class PlayerTests : IClassFixture<StandInServer>
     [Fact]
     public void Play_PaidUser_TheSongPlaysWithLyricLinesCountdownAndScore()
     {
-        using var app = Start(paid: true);
+        using var front = StandInServer.PaidFront(server.BaseUrl);
+        using var app = Start(front.Urls.First());
         OpenInPlayer(app, 0, "창가의 빗소리");
         var info = Shown(app);
         Assert.Contains("Label #ComLabel \"작곡 한도윤\"", info);
@@ -143,7 +100,8 @@ public class PlayerTests : IClassFixture<StandInServer>
     [Fact]
     public void Transport_PauseSeekJumpStopPlayAgainNextAutoNextAndClose()
     {
-        using var app = Start(paid: true);
+        using var front = StandInServer.PaidFront(server.BaseUrl);
+        using var app = Start(front.Urls.First());
         ShowUntil(app, null, "SfListView #lvRecommand [10 items]");
         foreach (var song in new[] { 1, 2 })
         {
@@ -197,7 +155,7 @@ public class PlayerTests : IClassFixture<StandInServer>
     [Fact]
     public void Play_UnpaidUser_GetsTheNeedPaidPopupAndNothingPlays()
     {
-        using var app = Start(paid: false);
+        using var app = Start();
         OpenInPlayer(app, 0, "창가의 빗소리");
         var shown = ShowUntil(app, "tap btnPlay", "SfPopup #sfPopupNeedPaid");
         Assert.Contains("Label \"0:00\"", shown);
@@ -208,8 +166,8 @@ public class PlayerTests : IClassFixture<StandInServer>
     [Fact]
     public void Play_SessionRefused_LogsOutWithAMessageAndNothingPlays()
     {
-        using var front = Front("session");
-        using var app = Start(paid: true, front.Urls.First());
+        using var front = StandInServer.PaidFront(server.BaseUrl, "session");
+        using var app = Start(front.Urls.First());
         OpenInPlayer(app, 0, "창가의 빗소리");
         app.Send("tap btnPlay");
         Assert.True(app.WaitFor("[alert] 알림: 로그인 세션이 만료 되었습니다."));
@@ -222,8 +180,10 @@ public class PlayerTests : IClassFixture<StandInServer>
     [Fact]
     public void Play_SongsWithoutLyricsOrMedia_PlayWithoutLyricsOrNotAtAll()
     {
-        using var front = Front("lyrics 81066", "media 81352");
-        using var app = Start(paid: true, front.Urls.First());
+        // 불꽃처럼 뛰어 (81066) without lyric lines: the lyrics host has none to give.
+        using var data = StandInServer.WithData(d => d["songs"][5]["lyrics"] = new System.Text.Json.Nodes.JsonArray());
+        using var front = StandInServer.PaidFront(data.Urls.First(), "media 81352");
+        using var app = Start(front.Urls.First());
         OpenInPlayer(app, 0, "창가의 빗소리");
         ShowUntil(app, "tap btnPlay", "Label #Lyric1 \"창가에 빗소리가 내려와\"");
         app.Send("tap btnStop");

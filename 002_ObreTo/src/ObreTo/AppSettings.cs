@@ -24,7 +24,7 @@ public static class AppSettings
     public static string MediaUrl => HostUrl("http://media.example");
     /// <summary>XTF lyrics (XTFLib).</summary>
     public static string LyricsUrl => HostUrl("http://lyrics.example:8888");
-    /// <summary>Sign-in portal shown in the login dialog (TJLoginDlg).</summary>
+    /// <summary>Sign-in portal shown in the login dialog (TJLoginDlg), and its YouTube player page (YoutubeToolkitDlg).</summary>
     public static string LoginUrl => HostUrl("https://www.karaoke-portal.example");
 
     /// <summary>

@@ -8,7 +8,7 @@ public partial class LoginCheckPage : ContentPage
     {
         InitializeComponent();
 
-        webView.Source = "https://www.karaoke-login.example/Main.tjc?mp=login&accessRoute=WINDOWS";
+        webView.Source = AppSettings.HostUrl("https://www.karaoke-login.example") + "/Main.tjc?mp=login&accessRoute=WINDOWS";
     }
 
 

@@ -30,7 +30,7 @@ public partial class YoutubeToolkitDlg : Popup
 	}
 	private void SetVideo(Array10 video)
   {
-    webView.Source = string.Format("https://www.karaoke-portal.example/yt_player.html?videoId="+ video.VideoId + "&device=PC");
+    webView.Source = string.Format(AppSettings.LoginUrl + "/yt_player.html?videoId="+ video.VideoId + "&device=PC");
     videoTitle.Text = video.Title;
 
 		ResetNaviBtn();
