@@ -1,5 +1,6 @@
 // Stand-in for Syncfusion.Maui.ListView's SfListView: a list that keeps ItemsSource in a part-003
-// DataSource, realizes one view per item from ItemTemplate inside its own content, and keeps the
+// DataSource, realizes one view per item from ItemTemplate inside its own content (a new source's views
+// when the dispatcher next runs, as the platform list builds them when it is laid out), and keeps the
 // selection. TapItem, DragItem and ScrollToEnd do what a user's tap, drag and scroll do.
 using System.Collections;
 using System.Collections.ObjectModel;
@@ -22,7 +23,7 @@ public class SfListView : ContentView
 
     public static readonly BindableProperty ItemTemplateProperty =
         BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(SfListView), null,
-            propertyChanged: (b, o, n) => ((SfListView)b).Realize());
+            propertyChanged: (b, o, n) => ((SfListView)b).RealizeLater());
 
     public static readonly BindableProperty SelectedItemProperty =
         BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(SfListView), null, BindingMode.TwoWay,
@@ -37,7 +38,7 @@ public class SfListView : ContentView
     static readonly MethodInfo sendTapped = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic);
 
     readonly VerticalStackLayout itemViews = new();
-    bool syncingSelection;
+    bool syncingSelection, realizing;
 
     public SfListView()
     {
@@ -202,16 +203,32 @@ public class SfListView : ContentView
 
     void OnDisplayItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
-        // Without groups the display index of an added or removed record is its index in Items.
-        if (DataSource.GroupDescriptors.Count == 0 && e.Action == NotifyCollectionChangedAction.Add)
+        // Without groups the display index of an added or removed record is its index in Items (while the views are
+        // still to be built, they are all built later).
+        var rebuild = DataSource.GroupDescriptors.Count > 0 || realizing;
+        if (!rebuild && e.Action == NotifyCollectionChangedAction.Add)
             itemViews.Insert(e.NewStartingIndex, CreateView(e.NewItems[0]));
-        else if (DataSource.GroupDescriptors.Count == 0 && e.Action == NotifyCollectionChangedAction.Remove)
+        else if (!rebuild && e.Action == NotifyCollectionChangedAction.Remove)
             itemViews.RemoveAt(e.OldStartingIndex);
         else
-            Realize();
+            RealizeLater();
         // Items that left the list leave the selection.
         foreach (var gone in SelectedItems.Where(s => !DataSource.Items.Contains(s)).ToList())
             SelectedItems.Remove(gone);
+    }
+
+    // The views are built after the code that set the items has run on (the home pane numbers its popular songs
+    // after it binds them).
+    void RealizeLater()
+    {
+        if (realizing)
+            return;
+        realizing = true;
+        Dispatcher.Dispatch(() =>
+        {
+            realizing = false;
+            Realize();
+        });
     }
 
     void Realize()

@@ -238,12 +238,17 @@ public class BrowseTests : IClassFixture<StandInServer>
 
         foreach (var list in new[] { "lvRecommand", "lvAI", "lvPopular", "lvYesterday" })
             Assert.Contains($"SfListView #{list} [10 items]", home);
+        // The popular songs show their ranks, the other lists' songs their numbers.
+        IEnumerable<string> Firsts(string list) => home.SkipWhile(l => l != $"SfListView #{list} [10 items]").Skip(1).Take(3).Select(l => l.Split('"')[1]);
+        Assert.Equal(new[] { "1", "2", "3" }, Firsts("lvPopular"));
+        foreach (var list in new[] { "lvRecommand", "lvAI", "lvYesterday" })
+            Assert.All(Firsts(list), pro => Assert.Contains(Songs, s => s["pro"].ToString() == pro));
         Assert.Equal(played.Count, home.Count(l => l == "FavoriteGenreItem #this"));
         foreach (var song in played)
             Assert.Contains($"Label #SongTitle \"{song["title"]}\"", home);
         Assert.Equal(topSinger, home.First(l => l.StartsWith("Button #btnSinger")).Split('"')[1]);
         Assert.Contains($"CollectionView #cvTheme [{Data["themes"].AsArray().Count} items]", home);
-        Assert.Contains($"FsEntryCore #fsEntryCoreControl \"{topSinger}\"", search);
+        Assert.Contains($"FsEntryCore #fsEntryCoreControl \"{topSinger}\" width 300", search);
         Assert.Contains($"SfListView #lvChartSub [{Songs.Count()} items]", chart);
     }
 
@@ -297,6 +302,10 @@ public class BrowseTests : IClassFixture<StandInServer>
         ShowWhen(app, "SfListView #lvRecommand [10 items]");
 
         var main = ShowWhen(app, "SfListView #lvChart100 [10 items]", "tap btnChartContent");
+        // The genre scroller: ▶ steps on one genre a tap and hides at the last ones; ◀ shows once the row has scrolled.
+        for (var i = 0; i < 14; i++)
+            app.Send("tap RightScrollBtn");
+        var scrolled = ShowWhen(app, "Button #LeftScrollBtn");
         var all = ShowWhen(app, $"SfListView #lvChartSub [{Songs.Count()} items]", "tap btnGenerationMore");
         var ages = Trim(app.Show("tap lbGenerationDrop"));
         var forties = ShowWhen(app, "Label #lbGenerationDrop \"40대\"", "tap btnAge40");
@@ -312,6 +321,9 @@ public class BrowseTests : IClassFixture<StandInServer>
         var order = main.SkipWhile(l => !l.StartsWith("SfListView #lvChart100")).Skip(1).Take(3).Select(l => l.Split('"')[1]);
         Assert.Equal(new[] { "1", "6", "2" }, order);
         Assert.Contains($"SfListView #lvChartPRS [{Math.Min(prs, 10)} items]", main);
+        Assert.Contains("Button #RightScrollBtn \">\"", main);
+        Assert.DoesNotContain(scrolled, l => l.StartsWith("Button #RightScrollBtn"));
+        Assert.DoesNotContain(app.Output, l => l.StartsWith("[error]"));
         Assert.Contains("Label #lbGenerationDrop \"전체 세대\"", all);
         Assert.Contains("[popup] opened: DropDownPupupAge", ages);
         Assert.Contains("Button #btnAge40 \"40대\"", ages);

@@ -179,7 +179,7 @@ public class DevPagesTests : IClassFixture<DevPagesApp>
 
         Assert.Contains("SfListView #cvFavoriteFolders [0 items]", lines);
         Assert.Contains("Grid #MainGrid", lines);
-        Assert.Contains("Entry #AddFolderName placeholder \"폴더명\"", lines);
+        Assert.Contains("Entry #AddFolderName placeholder \"폴더명\" width 200", lines);
     }
 
     [Fact]

@@ -91,7 +91,7 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
         var shown = app.Show("tap btnVolumeUp");
         Assert.Contains(shown, l => Regex.IsMatch(l, "^ *Label #Lyric1Pronounce \"[a-z ]+\"$"));
         Assert.Contains(shown, l => l.Trim() == "SfListView #LyricsList [6 items]");
-        Assert.Contains(shown, l => l.Trim() == "Slider #sliderVolume at 55 of 100");
+        Assert.Contains(shown, l => l.Trim() == "Slider #sliderVolume at 55 of 100 width 150");
 
         app.Send("tap btnSetting");
         for (var i = 0; i < 8; i++)
@@ -226,7 +226,7 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
         Assert.Contains(shown, l => l.Trim() == "Picker #cameraPicker [1 items] selected \"Stand-in camera\"");
         Assert.Contains(shown, l => l.Trim() == "SfCheckBox #cb_Resolution \"미리보기 크게\" [x]");
         Assert.Contains(shown, l => l.Trim() == "Slider #sliderSpeakerVolume at 55 of 100");
-        Assert.Contains(shown, l => l.Trim() == $"Entry #PickedFolder \"{picked}\"");
+        Assert.Contains(shown, l => l.Trim() == $"Entry #PickedFolder \"{picked}\" width 300");
         app.Send("tap btnSave");
         Assert.True(app.WaitFor("[popup] closed: SettingMainToolkitDlg"));
         Assert.Equal(55, Preference(app, "SPEAKER_VOLUME").GetDouble());
@@ -241,7 +241,7 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
         app.Send("tap menuSetting");
         shown = app.Show("tap btnReset");
         Assert.Contains(shown, l => l.Trim() == "SfRadioButton #BtnMini \"미니\" (x)");
-        Assert.Contains(shown, l => l.Trim() == $"Entry #PickedFolder \"{Path.Combine(app.Root, "user")}\\Velmora\"");
+        Assert.Contains(shown, l => l.Trim() == $"Entry #PickedFolder \"{Path.Combine(app.Root, "user")}\\Velmora\" width 300");
         app.Send("tap btnClose");
         Assert.True(app.WaitFor("[popup] closed: SettingMainToolkitDlg"));
         Assert.Equal(picked, Preference(app, "SELECTED_FOLDER").GetString());

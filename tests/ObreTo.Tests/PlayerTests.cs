@@ -105,6 +105,10 @@ public class PlayerTests : IClassFixture<StandInServer>
     static int Position(List<string> shown) =>
         (int)double.Parse(shown.Single(l => l.StartsWith("Slider #sliderPlay at ")).Split(' ')[3], System.Globalization.CultureInfo.InvariantCulture);
 
+    /// <summary>The width of the lyric wipe, over whichever row is sung ("Label #RunLyric2 "..." width 212.5").</summary>
+    static double Wipe(List<string> shown) => shown.Where(l => l.StartsWith("Label #RunLyric"))
+        .Sum(l => double.Parse(l.Split(" width ")[^1], System.Globalization.CultureInfo.InvariantCulture));
+
     /// <summary>Picks song N of the home pane's recommendations, then "start" in the song's action popup: the player shows it.</summary>
     static void OpenInPlayer(AppConsole app, int song, string title = null)
     {
@@ -128,6 +132,12 @@ public class PlayerTests : IClassFixture<StandInServer>
         // Line 1 is sung in row 2 (8.9-12.8 s): row 1 already shows line 2.
         var second = ShowUntil(app, null, "Label #Lyric1 \"젖은 거리 위로 걸어가\"", "Label #Lyric2 \"너의 이름을 불러 본다\"");
         Assert.InRange(Position(second), 8900, 12900);
+        // The wipe over the sung row (its width from the measured line) grows from one show to the next.
+        var wipes = new List<double> { Wipe(second) };
+        bool Grew() => wipes.Count > 1 && wipes[^2] > 0 && wipes[^1] > wipes[^2];
+        for (var i = 0; i < 10 && !Grew(); i++)
+            wipes.Add(Wipe(Shown(app)));
+        Assert.True(Grew(), "wipe widths: " + string.Join(", ", wipes));
         // The song was downloaded where the engine opened it, and the engine wrote mr.wav where recording reads it.
         var data = Path.Combine(app.Root, "home", "data");
         Assert.True(File.Exists(data + "\\mr.mp3"));
@@ -244,10 +254,12 @@ public class PlayerTests : IClassFixture<StandInServer>
         Assert.DoesNotContain(app.Output, l => l.StartsWith("[error]") || l.StartsWith("Unhandled exception"));
     }
 
-    /// <summary>A label measured as a platform would: 10 units a character.</summary>
-    sealed class MeasuredLabel : Label
+    /// <summary>A plain label on the host, which measures its text as the platform would.</summary>
+    static Label HostLabel()
     {
-        protected override Size MeasureOverride(double widthConstraint, double heightConstraint) => new(10 * (Text?.Length ?? 0), 20);
+        var label = new Label();
+        Microsoft.Maui.WinUIHost.AttachView(label);
+        return label;
     }
 
     [Fact]
@@ -262,7 +274,7 @@ public class PlayerTests : IClassFixture<StandInServer>
         Environment.SetEnvironmentVariable(AppSettings.BaseUrlVariable, server.BaseUrl);
         try
         {
-            xtfLib.SetXtf(song.GetProperty("pro").ToString(), new MeasuredLabel(), null, answers.Add, false);
+            xtfLib.SetXtf(song.GetProperty("pro").ToString(), HostLabel(), null, answers.Add, false);
             Assert.Equal(new[] { "done" }, answers);
             Assert.Equal(lyrics, xtfLib.GetFullLyrics());
             Assert.Equal(song.GetProperty("title").GetString(), xtfLib.GetSongInfo()["title1"]);
@@ -292,7 +304,7 @@ public class PlayerTests : IClassFixture<StandInServer>
             Assert.Equal(lyrics[1], xtfLib.GetLineTextByIndex(xtfLib.GetNearLineIndex(start - 100)));
 
             // A song the lyrics host does not have: "error", and no lyrics stay behind.
-            xtfLib.SetXtf("1", new MeasuredLabel(), null, answers.Add, false);
+            xtfLib.SetXtf("1", HostLabel(), null, answers.Add, false);
             Assert.Equal("error", answers[^1]);
             Assert.Null(xtfLib.GetFullLyrics());
             Assert.Equal(-1, xtfLib.GetEvent(start).id);
@@ -326,7 +338,7 @@ public class PlayerTests : IClassFixture<StandInServer>
     public void Lyrics_EventAndProgressRules()
     {
         Microsoft.Maui.WinUIHost.SetUpThread();
-        var xtf = new ObreTo.Lyrics.XTF(SmallXtf, new MeasuredLabel(), null);
+        var xtf = new ObreTo.Lyrics.XTF(SmallXtf, HostLabel(), null);
 
         // The event at a time is the last one started (an event still holds at the next one's start).
         (int, int) At(int t) => (xtf.GetEvent2(t).id, xtf.GetEvent2(t).line);
@@ -342,7 +354,7 @@ public class PlayerTests : IClassFixture<StandInServer>
         Assert.Equal(1, xtf.GetNearLineIndex(1800));
 
         void Progress(float expected, int t) => Assert.Equal(expected, xtf.GetProgress(t), 0.01f);
-        // Progress: the sung part of the line by text width, "ab " = 30 of "ab cd" = 50.
+        // Progress: the sung part of the line by text width, "ab " (3 characters) of "ab cd" (5).
         Progress(30, 1150);
         Progress(80, 1450);
         // After a line: once 100 (the wipe completes), then -1 (nothing to wipe).

@@ -199,8 +199,9 @@ namespace Microsoft.Maui
         }
 
         /// <summary>
-        /// Prints what a user sees of the element: its type, name, text and state. Unnamed containers without text
-        /// are left out (their children move up). A list prints its item count and its first three items, one line each.
+        /// Prints what a user sees of the element: its type, name, text, state and requested width. Unnamed containers
+        /// without text are left out (their children move up). A list prints its item count and its first three items,
+        /// one line each.
         /// </summary>
         static void Print(StringBuilder text, Element element, int depth)
         {
@@ -265,6 +266,8 @@ namespace Microsoft.Maui
                 line.Append($" [{items.Count} items]");
             if (state != null)
                 line.Append(' ').Append(state);
+            if (element is VisualElement { WidthRequest: >= 0 } sized)
+                line.Append(FormattableString.Invariant($" width {sized.WidthRequest:0.#}"));
             return line.ToString();
         }
 

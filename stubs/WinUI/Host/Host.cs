@@ -1,7 +1,9 @@
 // Stand-in for MAUI's Windows platform layer (Microsoft.Maui.MauiWinUIApplication, MauiWinUIWindow and the
 // handlers behind them): after the WinUI App's constructor it builds the MauiApp, creates the MAUI Application,
-// its first window and every window opened later, gives pages a platform element (for key events) and
-// WebViews a browser that follows their Source by HTTP, answers alerts on the console, and starts the console.
+// its first window and every window opened later, gives every view a handler that measures it (layouts through
+// MAUI's cross-platform layout, text by a plain rule) and lays each window's page out to the window's size,
+// gives pages a platform element (for key events), scroll views a scroll position and WebViews a browser that
+// follows their Source by HTTP, answers alerts on the console, and starts the console.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -66,6 +68,9 @@ namespace Microsoft.Maui
         internal static IMauiContext Context;
         internal static readonly List<Window> Windows = new();
 
+        /// <summary>Set when a view's measure changed: the windows are laid out again when the queue next runs dry.</summary>
+        internal static bool MeasureInvalid;
+
         /// <summary>
         /// Makes the calling thread a UI thread without Main (for tests): its DispatcherQueue, MAUI's dispatcher, the
         /// queue's synchronization context and the Essentials. Queued work runs in DispatcherQueue.Run(task).
@@ -93,7 +98,11 @@ namespace Microsoft.Maui
             if (app is Element element)
                 element.DescendantAdded += (s, e) => AttachView(e.Element);
             OpenWindow(new ActivationState(Context));
-            Queue.Idle = HostConsole.Idle;
+            Queue.Idle = () =>
+            {
+                HostConsole.Idle();
+                LayOut();
+            };
             HostConsole.Start();
         }
 
@@ -103,11 +112,36 @@ namespace Microsoft.Maui
             element.Handler = handler;
         }
 
-        /// <summary>Pages get a platform element (it carries key events); WebViews get a browser.</summary>
+        /// <summary>
+        /// Every view gets a handler that measures and arranges it; pages also get a platform element (it carries key
+        /// events), scroll views a scroll position, WebViews a browser.
+        /// </summary>
         internal static void AttachView(Element element)
         {
-            if (element is Page or WebView && element is VisualElement { Handler: null } view)
-                Attach(view, view is WebView ? new WebViewHandler() : new HostHandler { PlatformView = new FrameworkElement() });
+            if (element is VisualElement { Handler: null } view)
+                Attach(view, view switch
+                {
+                    WebView => new WebViewHandler(),
+                    ScrollView => new ScrollViewHandler(),
+                    Page => new HostHandler { PlatformView = new FrameworkElement() },
+                    _ => new HostHandler(),
+                });
+        }
+
+        /// <summary>After a view's measure changed: each window's page measured and arranged to the window's size.</summary>
+        static void LayOut()
+        {
+            if (!MeasureInvalid)
+                return;
+            MeasureInvalid = false;
+            foreach (var window in Windows.ToList())
+            {
+                if (window.Page is not IView page || window.Handler?.PlatformView is not MauiWinUIWindow platform)
+                    continue;
+                var size = platform.AppWindow.Size;
+                page.Measure(size.Width, size.Height);
+                page.Arrange(new Rect(0, 0, size.Width, size.Height));
+            }
         }
 
         internal static void OpenWindow(IActivationState state)
@@ -163,7 +197,11 @@ namespace Microsoft.Maui
             GetKeyedService(serviceType, serviceKey) ?? throw new InvalidOperationException($"No service {serviceType} for key {serviceKey}.");
     }
 
-    /// <summary>The platform side of one MAUI element: a platform object, the context, and the element's requests.</summary>
+    /// <summary>
+    /// The platform side of one MAUI element: a platform object, the context, the element's requests, and its measure
+    /// and arrange: layouts and content views through MAUI's cross-platform layout, text as characters × font size ×
+    /// 0.6 on one line, an explicit width or height as it is.
+    /// </summary>
     class HostHandler : IViewHandler
     {
         public object PlatformView { get; protected internal set; }
@@ -181,8 +219,13 @@ namespace Microsoft.Maui
         {
         }
 
+        /// <summary>A changed measure lays the windows out again; focus is not given (the console has no keyboard focus).</summary>
         public virtual void Invoke(string command, object args = null)
         {
+            if (command == nameof(IView.InvalidateMeasure))
+                WinUIHost.MeasureInvalid = true;
+            else if (args is FocusRequest focus)
+                focus.TrySetResult(false);
         }
 
         public virtual void DisconnectHandler()
@@ -192,10 +235,40 @@ namespace Microsoft.Maui
             VirtualView = null;
         }
 
-        public Size GetDesiredSize(double widthConstraint, double heightConstraint) => Size.Zero;
+        public Size GetDesiredSize(double widthConstraint, double heightConstraint)
+        {
+            var view = (IView)VirtualView;
+            var size = view switch
+            {
+                ICrossPlatformLayout layout => layout.CrossPlatformMeasure(widthConstraint, heightConstraint),
+                IText { Text: { } text } label => TextSize(text, label.Font.Size > 0 ? label.Font.Size : 14),
+                _ => Size.Zero,
+            };
+            return new Size(view.Width >= 0 ? view.Width : size.Width, view.Height >= 0 ? view.Height : size.Height);
+        }
+
+        static Size TextSize(string text, double fontSize) => new(text.Length * fontSize * 0.6, fontSize * 1.2);
 
         public void PlatformArrange(Rect frame)
         {
+            if (VirtualView is ICrossPlatformLayout layout)
+                layout.CrossPlatformArrange(new Rect(Point.Zero, frame.Size));
+        }
+    }
+
+    /// <summary>A scroll view's position: a scroll request moves it (within its content) and raises Scrolled, then completes.</summary>
+    sealed class ScrollViewHandler : HostHandler
+    {
+        public override void Invoke(string command, object args = null)
+        {
+            base.Invoke(command, args);
+            if (command != nameof(IScrollView.RequestScrollTo) || VirtualView is not ScrollView view)
+                return;
+            var request = (ScrollToRequest)args;
+            var scroll = (IScrollView)view;
+            scroll.HorizontalOffset = Math.Clamp(request.HorizontalOffset, 0, Math.Max(0, scroll.ContentSize.Width - view.Width));
+            scroll.VerticalOffset = Math.Clamp(request.VerticalOffset, 0, Math.Max(0, scroll.ContentSize.Height - view.Height));
+            scroll.ScrollFinished();
         }
     }
 
