@@ -133,7 +133,8 @@ public sealed class StandInServer : IDisposable
     /// <summary>
     /// A front for the stand-in server at <paramref name="target"/> that only test code starts: it passes every request
     /// on, but answers billing (spec 6) as for a paid user, which the stand-in never does, and refuses, as the hosts
-    /// do, what it is told to: "media PRO" (that song's signed URL: 404) or "session" (spec 997: "false").
+    /// do, what it is told to: "media PRO" (that song's signed URL: 404) or "session" (spec 997: "false"); while it
+    /// refuses "billing", billing is answered as the stand-in answers it (unpaid).
     /// </summary>
     public static WebApplication PaidFront(string target, params string[] refused)
     {
@@ -158,7 +159,7 @@ public sealed class StandInServer : IDisposable
                 context.Response.ContentType = response.Content.Headers.ContentType?.ToString();
                 context.Response.Headers.Location = response.Headers.Location?.ToString();
                 var answer = await response.Content.ReadAsByteArrayAsync();
-                if (body.Contains("\"specId\":\"6\""))
+                if (body.Contains("\"specId\":\"6\"") && !refused.Contains("billing"))
                     answer = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(answer).Replace("\"RemainDay\":0,", "\"RemainDay\":30,"));
                 await context.Response.Body.WriteAsync(answer);
             }

@@ -130,15 +130,18 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
     [Fact]
     public void PlayerWindows_MiniClosesBackAndFullOpensMaximized()
     {
-        using var app = Start();
-        OpenSong(app, "창가의 빗소리");
+        // Unpaid for the mini window: the front answers billing as the stand-in does while it refuses "billing".
+        var refused = new[] { "billing" };
+        using var front = StandInServer.PaidFront(server.BaseUrl, refused);
+        using var app = Start(front.Urls.First());
+        OpenSong(app, "달빛 정류장");
         app.Send("tap btnMinSize");
         Assert.True(app.WaitFor("[window 2] page: PlayerPage"));
         var shown = app.Show();
         var second = shown.FindIndex(l => l.StartsWith("window 2:"));
         Assert.DoesNotContain(shown, l => l.Contains("PlayerView #MainPlayer"));
         Assert.Contains(shown.Skip(second), l => l.Trim() == "PlayerModeView #playerView");
-        Assert.Contains(shown.Skip(second), l => l.Trim() == "Label #LyricTitleLabel \"창가의 빗소리\"");
+        Assert.Contains(shown.Skip(second), l => l.Trim() == "Label #LyricTitleLabel \"달빛 정류장\"");
         Assert.DoesNotContain(shown.Skip(second), l => l.Contains("#btnMinSize"));
 
         // Unpaid: Play in the player window shows the need-paid popup over it, and nothing plays.
@@ -149,12 +152,22 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
         app.Send("tap btnNextPlay");
         Assert.True(app.WaitFor("[window] closed: PlayerPage"));
 
-        OpenSong(app, "달빛 정류장");
+        refused[0] = "";
+        // Paid now (Play checks billing again): the song plays on in the full window, and while "너의 이름을 불러 본다"
+        // is sung in row 2 (8.9-12.8 s), its wipe grows there.
+        OpenSong(app, "창가의 빗소리");
+        app.Send("tap btnPlay");
         app.Send("tap btnFullScreen");
         Assert.True(app.WaitFor("[window 2] page: PlayerPage"));
         shown = app.Show();
         Assert.Contains("window 2: Maximized", shown);
-        Assert.Contains(shown, l => l.Trim() == "Label #LyricTitleLabel \"달빛 정류장\"");
+        string[] rows = { "Label #Lyric1 \"젖은 거리 위로 걸어가\"", "Label #Lyric2 \"너의 이름을 불러 본다\"" };
+        bool Sung(List<string> trimmed) => rows.All(trimmed.Contains);
+        var wipes = new List<double>();
+        for (var trimmed = ShowUntil(app, "Label #Lyric1 \"젖은").Select(l => l.Trim()).ToList(); Sung(trimmed) && wipes.Count < 8;
+             trimmed = app.Show().Select(l => l.Trim()).ToList())
+            wipes.Add(PlayerTests.Wipe(trimmed));
+        Assert.True(wipes.Zip(wipes.Skip(1)).Any(w => w.First > 0 && w.Second > w.First), "wipe widths: " + string.Join(", ", wipes));
         Assert.Equal(0, app.Exit());
     }
 

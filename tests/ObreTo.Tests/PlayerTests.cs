@@ -62,7 +62,7 @@ public class PlayerTests : IClassFixture<StandInServer>
         (int)double.Parse(shown.Single(l => l.StartsWith("Slider #sliderPlay at ")).Split(' ')[3], System.Globalization.CultureInfo.InvariantCulture);
 
     /// <summary>The width of the lyric wipe, over whichever row is sung ("Label #RunLyric2 "..." width 212.5").</summary>
-    static double Wipe(List<string> shown) => shown.Where(l => l.StartsWith("Label #RunLyric"))
+    internal static double Wipe(List<string> shown) => shown.Where(l => l.StartsWith("Label #RunLyric"))
         .Sum(l => double.Parse(l.Split(" width ")[^1], System.Globalization.CultureInfo.InvariantCulture));
 
     /// <summary>Picks song N of the home pane's recommendations, then "start" in the song's action popup: the player shows it.</summary>

@@ -128,6 +128,13 @@ namespace Microsoft.Maui
                 });
         }
 
+        /// <summary>A window's page and all its views get their handlers before MAUI loads them, as on Windows.</summary>
+        internal static void AttachTree(Page page)
+        {
+            foreach (var element in ((IVisualTreeElement)page).GetVisualTreeDescendants())
+                AttachView(element as Element);
+        }
+
         /// <summary>After a view's measure changed: each window's page measured and arranged to the window's size.</summary>
         static void LayOut()
         {
@@ -299,14 +306,14 @@ namespace Microsoft.Maui
             PlatformView = new MauiWinUIWindow((IWindow)view);
             var window = (Window)view;
             if (window.Page != null)
-                WinUIHost.AttachView(window.Page);
-            // PropertyChanged comes before the window takes the new page in, so the page has its platform
-            // element by the time it loads.
+                WinUIHost.AttachTree(window.Page);
+            // PropertyChanged comes before the window takes the new page in, so the page and its views have their
+            // handlers by the time they load.
             window.PropertyChanged += (s, e) =>
             {
                 if (e.PropertyName != nameof(Window.Page) || window.Page == null)
                     return;
-                WinUIHost.AttachView(window.Page);
+                WinUIHost.AttachTree(window.Page);
                 Console.WriteLine($"[window {WinUIHost.Windows.IndexOf(window) + 1}] page: {window.Page.GetType().Name}");
             };
         }
