@@ -164,8 +164,7 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
         string[] rows = { "Label #Lyric1 \"젖은 거리 위로 걸어가\"", "Label #Lyric2 \"너의 이름을 불러 본다\"" };
         bool Sung(List<string> trimmed) => rows.All(trimmed.Contains);
         var wipes = new List<double>();
-        for (var trimmed = ShowUntil(app, "Label #Lyric1 \"젖은").Select(l => l.Trim()).ToList(); Sung(trimmed) && wipes.Count < 8;
-             trimmed = app.Show().Select(l => l.Trim()).ToList())
+        for (var trimmed = PlayerTests.ShowUntil(app, null, rows); Sung(trimmed) && wipes.Count < 8; trimmed = PlayerTests.Shown(app))
             wipes.Add(PlayerTests.Wipe(trimmed));
         Assert.True(wipes.Zip(wipes.Skip(1)).Any(w => w.First > 0 && w.Second > w.First), "wipe widths: " + string.Join(", ", wipes));
         Assert.Equal(0, app.Exit());

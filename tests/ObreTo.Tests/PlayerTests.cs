@@ -38,14 +38,14 @@ public class PlayerTests : IClassFixture<StandInServer>
     }
 
     /// <summary>The screen's lines (after the command, if any), trimmed.</summary>
-    static List<string> Shown(AppConsole app, string command = null) => app.Show(command).Select(l => l.Trim()).ToList();
+    internal static List<string> Shown(AppConsole app, string command = null) => app.Show(command).Select(l => l.Trim()).ToList();
 
     /// <summary>
     /// Shows the screen (after the command, if any), again every 250 ms until it has a line starting with each text
     /// (a show takes about a second while a song plays; 40 shows at most): what the player's timer sets reaches the
     /// screen a moment later.
     /// </summary>
-    static List<string> ShowUntil(AppConsole app, string command, params string[] texts) =>
+    internal static List<string> ShowUntil(AppConsole app, string command, params string[] texts) =>
         ShowUntil(app, command, shown => texts.All(t => shown.Any(l => l.StartsWith(t))), string.Join(" | ", texts));
 
     static List<string> ShowUntil(AppConsole app, string command, Func<List<string>, bool> done, string what)
