@@ -69,7 +69,7 @@ namespace Syncfusion.Maui.DataSource
         {
             get
             {
-                return false;
+                return true;
             }
         }
 
@@ -173,7 +173,7 @@ namespace Syncfusion.Maui.DataSource
         /// <returns>Returns the true if the DisplayItems contains the item; otherwise false</returns>
         public bool Contains(object item)
         {
-            throw new NotImplementedException();
+            return this.IndexOf(item) > -1;
         }
 
         /// <summary>

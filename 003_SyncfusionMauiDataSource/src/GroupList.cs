@@ -164,7 +164,7 @@ namespace Syncfusion.Maui.DataSource
                 group = null!;
             }
 
-            if (!isGroupFound)
+            if (!isGroupFound && canAddRecord)
             {
                 GroupResult? groupResult = CreateGroup(groupResultList, (groupResultList.Count > 0) ? groupResultList.FirstOrDefault()!.Level : 1, maxLevel, item, ref startIndex, ref changedItems);
 
@@ -412,7 +412,7 @@ namespace Syncfusion.Maui.DataSource
                 GroupResult result = groups[i];
                 if (!result.IsBottomLevel)
                 {
-                    if (dataSource.SortDescriptors.Count > result.Level)
+                    if (dataSource.GroupDescriptors.Count > result.Level)
                     {
                         SortDescriptor sortKey = GetSortKey(result.Level);
                         IComparer<GroupResult> pgroupComparer = dataSource.GroupDescriptors[result.Level].Comparer;

@@ -187,7 +187,7 @@ namespace Syncfusion.Maui.DataForm
                     {
                         if (!string.IsNullOrEmpty(pickerItem.DisplayMemberPath) || !string.IsNullOrEmpty(pickerItem.SelectedValuePath))
                         {
-                            displayValuePair = DataFormViewHelper.GetPickerDisplayValuePair(pickerItem, (IList)itemsSource);
+                            displayValuePair = DataFormViewHelper.GetPickerDisplayValuePair(pickerItem, itemsSource.OfType<object>().ToList());
 
                             if (displayValuePair != null)
                             {

@@ -160,7 +160,7 @@ namespace Syncfusion.Maui.DataForm
                     {
                         if (!string.IsNullOrEmpty(radioGroupItem.DisplayMemberPath) || !string.IsNullOrEmpty(radioGroupItem.SelectedValuePath))
                         {
-                            displayValuePair = DataFormViewHelper.GetPickerDisplayValuePair(radioGroupItem, (IList)itemsSource);
+                            displayValuePair = DataFormViewHelper.GetPickerDisplayValuePair(radioGroupItem, itemsSource.OfType<object>().ToList());
 
                             if (displayValuePair != null)
                             {

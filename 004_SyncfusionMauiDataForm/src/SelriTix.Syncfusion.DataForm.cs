@@ -140,7 +140,7 @@ namespace Syncfusion.Maui.DataForm
         /// Keys are compared by the key type's own equality. With PropertyInfo keys, each reflected
         /// property is one entry.
         /// </summary>
-        readonly System.Collections.Generic.Dictionary<TKey, TValue> cache = new System.Collections.Generic.Dictionary<TKey, TValue>();
+        readonly System.Collections.Concurrent.ConcurrentDictionary<TKey, TValue> cache = new System.Collections.Concurrent.ConcurrentDictionary<TKey, TValue>();
 
         public TValue Get(TKey key)
         {
@@ -385,9 +385,9 @@ namespace Syncfusion.Maui.DataForm
 
         /// <summary>
         /// Same walk as GetComplexPropertyValue, but the last segment is written instead of read. A
-        /// plain last segment goes through its property setter, and an indexed one through the
-        /// collection's "Item" indexer. A missing property, a read-only target or a null value
-        /// along the way ends the call silently.
+        /// plain last segment goes through its property setter, and an indexed one into the array
+        /// element or through the collection's "Item" indexer. A missing property, a read-only
+        /// target or a null value along the way ends the call silently.
         /// </summary>
         static void SetComplexPropertyValue(string[] propertyNameList, System.Reflection.PropertyInfo? propertyInfo, object dataObject, object? value)
         {
@@ -434,6 +434,13 @@ namespace Syncfusion.Maui.DataForm
                     {
                         var indexValue = Convert.ToInt32(value2);
                         var tempArray = ((Array)localValue);
+                        // An indexed last segment on an array stores value in that element.
+                        if (i == propertyNameList.Length - 1)
+                        {
+                            tempArray.SetValue(value, indexValue);
+                            return;
+                        }
+
                         localValue = tempArray.GetValue(indexValue);
                     }
                     else

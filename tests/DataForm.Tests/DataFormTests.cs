@@ -40,6 +40,9 @@ namespace DataForm.Tests
         public Address Address { get; set; } = new Address();
 
         public List<string> Tags { get; set; } = new List<string> { "a", "b" };
+
+        [Display(AutoGenerateField = false)]
+        public string[] Codes { get; set; } = { "x", "y" };
     }
 
     /// <summary>Stores the values as text "yes"/"no" while the editor shows a switch.</summary>
@@ -381,16 +384,19 @@ namespace DataForm.Tests
                 form.AutoGenerateItems = false;
                 form.Items.Add(new DataFormTextItem { FieldName = "Address.City" });
                 form.Items.Add(new DataFormTextItem { FieldName = "Tags[1]" });
+                form.Items.Add(new DataFormTextItem { FieldName = "Codes[0]" });
             });
 
             Assert.Equal("Seoul", Editor<Entry>(form, "Address.City").Text);
             Assert.Equal("b", Editor<Entry>(form, "Tags[1]").Text);
             Editor<Entry>(form, "Address.City").Text = "Busan";
             Editor<Entry>(form, "Tags[1]").Text = "c";
+            Editor<Entry>(form, "Codes[0]").Text = "z";
             form.Commit();
 
             Assert.Equal("Busan", person.Address.City);
             Assert.Equal(new[] { "a", "c" }, person.Tags);
+            Assert.Equal(new[] { "z", "y" }, person.Codes);
         }
 
         [Fact]
@@ -432,6 +438,35 @@ namespace DataForm.Tests
 
             ((DataFormPickerItem)form.GetDataFormItem("Country")).ItemsSource = new List<Country> { japan, korea };
             picker.SelectedItem = "Japan";
+            Assert.Same(japan, trip.Country);
+
+            ((DataFormPickerItem)form.GetDataFormItem("Country")).ItemsSource = new Queue<Country>(new[] { korea, japan });
+            Assert.Equal(new[] { "Korea", "Japan" }, picker.ItemsSource.Cast<object>());
+        }
+
+        [Fact]
+        public void NewRadioSourceAddsButtonsThatCommit()
+        {
+            var korea = new Country { Code = "KR", Title = "Korea" };
+            var japan = new Country { Code = "JP", Title = "Japan" };
+            var trip = new Trip { Country = korea };
+            var form = Show(trip, form =>
+            {
+                form.RegisterEditor("Country", DataFormEditorType.RadioGroup);
+                form.GenerateDataFormItem += (sender, e) =>
+                {
+                    if (e.DataFormItem is DataFormRadioGroupItem radio)
+                    {
+                        radio.ItemsSource = new List<Country> { korea };
+                        radio.DisplayMemberPath = "Title";
+                    }
+                };
+            });
+
+            ((DataFormRadioGroupItem)form.GetDataFormItem("Country")).ItemsSource = new Queue<Country>(new[] { korea, japan });
+            var radios = Editor<VerticalStackLayout>(form, "Country").Children.Cast<RadioButton>().ToList();
+            Assert.Equal(new[] { "Korea", "Japan" }, radios.Select(r => r.Content));
+            radios[1].IsChecked = true;
             Assert.Same(japan, trip.Country);
         }
 

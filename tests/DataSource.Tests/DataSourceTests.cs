@@ -217,6 +217,10 @@ namespace DataSource.Tests
             songs.Add(new Song { Title = "Oldie", Genre = "Rock", Year = 1970 });
 
             Assert.Equal(new[] { "[Ballad]", "Rain", "Autumn", "[Dance]", "Dance Now" }, Rows(ds));
+
+            var groups = new GroupList(ds);
+            groups.AddItemInGroup(songs[^1], -1);
+            Assert.Empty(groups);
         }
 
         [Fact]
@@ -250,6 +254,16 @@ namespace DataSource.Tests
             var ds = Grouped(Songs(), nameof(Song.Genre));
 
             Assert.Equal(Rows(ds), Titles(ds.DisplayItems.ToList()));
+        }
+
+        [Fact]
+        public void DisplayItems_AreReadOnlyAndFindTheirRows()
+        {
+            var ds = Grouped(Songs(), nameof(Song.Genre));
+
+            Assert.True(ds.DisplayItems.IsReadOnly);
+            Assert.True(ds.DisplayItems.Contains(ds.Items[1]));
+            Assert.False(ds.DisplayItems.Contains(new Song()));
         }
     }
 }
