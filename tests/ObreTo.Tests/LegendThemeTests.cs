@@ -1,6 +1,13 @@
 using System.Text;
 using System.Text.Json;
+using System.Reflection;
 using System.Text.RegularExpressions;
+using Microsoft.Extensions.DependencyInjection;
+using ObreTo.Models;
+using ObreTo.ViewModels;
+using ObreTo.Views;
+using ObreTo.Views.PopupPage;
+using Syncfusion.Maui.ListView;
 using Xunit;
 
 namespace ObreTo.Tests;
@@ -173,6 +180,67 @@ public class LegendThemeTests : IClassFixture<StandInServer>
         shown = Until(app, "tap btnCommentUp", "Label #lblReplyCnt \"4\"", "CollectionView #cvComment [4 items]");
         Assert.Contains(shown, l => Regex.IsMatch(l, "\\[1\\] \"노래손님\\d+\" \"흥이 넘쳐요\""));
         app.Exit();
+    }
+
+    /// <summary>The app on this thread (no start, no window shown) over the stand-in server; runs its queue until done holds.</summary>
+    Action<Func<bool>> InProcess()
+    {
+        Environment.SetEnvironmentVariable("OBRETO_HOME", Directory.CreateTempSubdirectory("obreto-legend").FullName);
+        Environment.SetEnvironmentVariable(AppSettings.BaseUrlVariable, server.BaseUrl);
+        var queue = Microsoft.Maui.WinUIHost.SetUpThread();
+        MauiProgram.CreateMauiApp();
+        MauiProgram._serviceProvider.GetRequiredService<IApplication>().CreateWindow(null);
+        return done => queue.Run(Task.Run(async () =>
+        {
+            for (var i = 0; i < 100 && !done(); i++)
+                await Task.Delay(100);
+        }));
+    }
+
+    [Fact]
+    public void LegendWebDialog_NextFromTheSecondToLastVideoGoesOnToTheLast()
+    {
+        try
+        {
+            var runUntil = InProcess();
+            var legends = new LegendContentViewModel();
+            legends.GetLegendData("NOW");
+            runUntil(() => legends.TJLegendChallengeItems != null);
+            var items = legends.TJLegendChallengeItems;
+
+            var dlg = new LegendWebToolkitDlg(items[^2], legends);
+            var title = dlg.FindByName<Label>("videoTitle");
+            var next = dlg.FindByName<Button>("GoNextBtn");
+            runUntil(() => title.Text == items[^2].Title);
+            Assert.True(next.IsEnabled);
+            ((IButton)next).Clicked();
+            runUntil(() => title.Text == items[^1].Title);
+            Assert.Equal(items[^1].Title, title.Text);
+            Assert.False(next.IsEnabled);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(AppSettings.BaseUrlVariable, null);
+        }
+    }
+
+    [Fact]
+    public void AIPane_SelectionClearedWhileASongWasSelected_UnmarksTheSong()
+    {
+        try
+        {
+            InProcess();
+            var list = new AIContentView().FindByName<SfListView>("lvAIWeek");
+            var song = new SongInfoBase { Selected = true };
+            var selectionChanged = (EventHandler<ItemSelectionChangedEventArgs>)typeof(SfListView)
+                .GetField(nameof(SfListView.SelectionChanged), BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
+            selectionChanged(list, new ItemSelectionChangedEventArgs(new List<object>(), new List<object> { song }));
+            Assert.False(song.Selected);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(AppSettings.BaseUrlVariable, null);
+        }
     }
 
     [Fact]

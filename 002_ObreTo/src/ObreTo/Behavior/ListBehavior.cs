@@ -22,6 +22,14 @@ public class ListBehavior : Microsoft.Maui.Controls.Behavior<SfListView>
         base.OnAttachedTo(listView);
     }
 
+    protected override void OnDetachingFrom(SfListView listView)
+    {
+        listView.ItemTapped -= ListView_ItemTapped;
+        listView.ScrollStateChanged -= ListView_ScrollStateChanged;
+        ListView = null;
+        base.OnDetachingFrom(listView);
+    }
+
     private void ListView_ScrollStateChanged(object sender, ScrollStateChangedEventArgs e)
     {         
         

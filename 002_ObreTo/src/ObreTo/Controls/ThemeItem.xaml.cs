@@ -65,7 +65,7 @@ public partial class ThemeItem : ContentView
         nameof(ImgUrl),
         typeof(string),
         typeof(ThemeItem),
-        "bg_b.pg");
+        "bg_b.png");
 
     public string ImgUrl
     {

@@ -22,7 +22,7 @@ public partial class ThemeItem1 : ContentView
         BindableProperty.Create(
             nameof(Seq),
             typeof(int),
-            typeof(ThemeItem),
+            typeof(ThemeItem1),
             1,
             BindingMode.OneWay); // 根据需要设置绑定模式
 
@@ -35,7 +35,7 @@ public partial class ThemeItem1 : ContentView
     BindableProperty.Create(
         nameof(Title),
         typeof(string),
-        typeof(ThemeItem),
+        typeof(ThemeItem1),
         string.Empty);
 
     public string Title
@@ -47,7 +47,7 @@ public partial class ThemeItem1 : ContentView
     BindableProperty.Create(
         nameof(Song),
         typeof(string),
-        typeof(ThemeItem),
+        typeof(ThemeItem1),
         string.Empty);
 
     public string Song
@@ -62,8 +62,8 @@ public partial class ThemeItem1 : ContentView
     BindableProperty.Create(
         nameof(ImgUrl),
         typeof(string),
-        typeof(ThemeItem),
-        "bg_b.pg");
+        typeof(ThemeItem1),
+        "bg_b.png");
 
     public string ImgUrl
     {

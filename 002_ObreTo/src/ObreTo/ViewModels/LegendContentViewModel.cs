@@ -56,6 +56,9 @@ public partial class LegendContentViewModel : BaseViewModel {
         UtilFuncs.SetReady(false);
 
         var allSongList = await apiService.GetTJ410ServiceAsync(listType, 1, 40);
+        // 응답 전에 다른 탭으로 바뀌었으면 그 탭의 요청이 목록과 준비 상태를 맡는다.
+        if (listType == "PICK" ? !SelPICK : !SelNOW)
+            return;
         TJLegendSubItems = new(allSongList.TJ410List);
 
         UtilFuncs.SetReady(true);

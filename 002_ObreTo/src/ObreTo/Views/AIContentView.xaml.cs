@@ -49,7 +49,8 @@ public partial class AIContentView : ContentView
         if (sender is SfListView listView)
         {
             var selectedSong = listView.SelectedItem as SongInfoBase;
-            selectedSong.Selected = true;
+            if (selectedSong != null)
+                selectedSong.Selected = true;
 
             foreach (var removed in e.RemovedItems)
             {

@@ -166,7 +166,7 @@ public partial class LegendWebToolkitDlg : Popup
             GoPrevBtn.IsEnabled = false;
             return;
         }
-        if (_items.Count == display - 1)
+        if (_items.Count == display + 1)
         {
             GoNextBtn.IsEnabled = false;
         }
@@ -181,7 +181,7 @@ public partial class LegendWebToolkitDlg : Popup
 
         var display = _items.IndexOf(video);
 
-        if (_items.Count > (display+2))
+        if (_items.Count > (display+1))
         {
             mediaElement.Stop();
             video = _items[display + 1];
