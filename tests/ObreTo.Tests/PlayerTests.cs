@@ -1,5 +1,6 @@
 using System.Text.Json;
 using Microsoft.Extensions.DependencyInjection;
+using ObreTo.Models;
 using ObreTo.ViewModels;
 using Xunit;
 
@@ -327,6 +328,40 @@ public class PlayerTests : IClassFixture<StandInServer>
         Assert.Equal((2400, 3000), (xtf.GetLyricsLastTime(), xtf.GetSongLastTime()));
         Progress(100, 2700);
         Progress(0, 3500);
+        // The line's text at a time: the last line's from its start on.
+        Assert.Equal("ef", xtf.GetLineTextByTime(2100));
+    }
+
+    [Fact]
+    public void Lyrics_ALineOf50SyllablesWithQuoteAndBackslash_WipesAndListsAsJson()
+    {
+        Microsoft.Maui.WinUIHost.SetUpThread();
+        // One line of 50 one-character syllables, 100 ms each from 1000 ms: a quote, 48 a's and a backslash.
+        var syllables = new[] { "\"" }.Concat(Enumerable.Repeat("a", 48)).Append("\\").ToArray();
+        var text = string.Concat(syllables);
+        var events = Enumerable.Range(0, 50).Select(j => $"{{\"id\":0,\"start_time\":{1000 + 100 * j},\"end_time\":{1100 + 100 * j},\"line_number\":0,\"index_of_line\":{j}}}");
+        var xtf = new ObreTo.Lyrics.XTF($$"""
+            {"line_size":1,"is_japan_song":false,"song_info":{"singer":"s","composer":"c","title1":"t","writer":"w"},
+             "lyric_lines":[{"start_time":1000,"end_time":6000,"line_number":0,"gasa":{{JsonSerializer.Serialize(text)}},"gasa2":"","syllables":{{JsonSerializer.Serialize(syllables)}}}],
+             "event_list":[{"id":10,"start_time":0},{{string.Join(",", events)}},{"id":11,"start_time":7000}],"verse_start_points":[0]}
+            """, HostLabel(), null);
+
+        // Half of the last syllable sung: 49.5 of 50 characters wiped.
+        Assert.Equal(99f, xtf.GetProgress(5950), 0.01f);
+        var lines = JsonDocument.Parse(xtf.GetLyricLines()).RootElement.GetProperty("lyric_lines");
+        Assert.Equal(text, lines[0].GetProperty("gasa").GetString());
+    }
+
+    [Fact]
+    public void LyricLabel_AddedToAParent_KeepsItsBoundLyric()
+    {
+        Microsoft.Maui.WinUIHost.SetUpThread();
+        var source = new Label { Text = "창가에 빗소리가 내려와" };
+        var lyric = new ObreTo.Controls.LyricLabelGV();
+        lyric.SetBinding(ObreTo.Controls.LyricLabelGV.LyricProperty, new Binding(nameof(Label.Text), source: source));
+        new Grid().Add(lyric);
+        Assert.Equal("창가에 빗소리가 내려와", source.Text);
+        Assert.Equal("창가에 빗소리가 내려와", ((ObreTo.Controls.LyricLabelDrawable)lyric.Drawable).StrLyric);
     }
 
     [Fact]
@@ -348,5 +383,71 @@ public class PlayerTests : IClassFixture<StandInServer>
         player.SetScore(100);
         Assert.Equal("img_10.png img_0.png", Digits());
         Assert.Contains(player.Score_comment, new[] { "지금 이 분위기에\n거품이 좀 있네요?\n언-빌리버블-", "오 마이 갓!\n이거 완전 텐션\n장난 아니다!" });
+    }
+
+    [Fact]
+    public void PlayInProcess_AnErrorAnswerIsNoDownload_SongEndAndNextSongRunOnTheUiThread()
+    {
+        Environment.SetEnvironmentVariable("OBRETO_HOME", Directory.CreateTempSubdirectory("obreto-playerA-").FullName);
+        Environment.SetEnvironmentVariable(AppSettings.BaseUrlVariable, server.BaseUrl);
+        var queue = Microsoft.Maui.WinUIHost.SetUpThread();
+        MauiProgram.CreateMauiApp();
+        var services = MauiProgram._serviceProvider;
+        var player = services.GetRequiredService<MainPlayerViewModel>();
+        // Runs the UI thread's queue until done (15 s at most).
+        void RunUntil(Func<bool> done) => queue.Run(Task.Run(async () => { for (var i = 0; i < 300 && !done(); i++) await Task.Delay(50); }));
+        try
+        {
+            // A song the media host does not have: its 404 answer is no file, and both downloads say so.
+            var missing = Path.Combine(FileSystem.AppDataDirectory, "missing.wav");
+            Assert.False(player.getFileDownload(server.BaseUrl + "/media/1.wav", missing));
+            Assert.False(UtilFuncs.FileDownload(server.BaseUrl + "/media/1.wav", missing));
+            Assert.False(File.Exists(missing));
+
+            // A paid user, signed in, plays a song with continuous play on.
+            AppSettings.SessId = server.NewSession();
+            AppSettings.PAIDUSER = true;
+            var main = services.GetRequiredService<MainViewModel>();
+            main.IsLogin = true;
+            main.IsShowMainPlayer = true;
+            player.HiddenLyricLabel = HostLabel();
+            player.SongInfoNow = new SongInfoBase { Pro = 81001, Title = "창가의 빗소리" };
+            player.IsContinuousPlay = true;
+            var ui = Environment.CurrentManagedThreadId;
+            var offUi = new List<string>();
+            var plays = 0;
+            player.FullLyricsCollection.CollectionChanged += (s, e) =>
+            {
+                if (Environment.CurrentManagedThreadId != ui)
+                    offUi.Add("lyrics " + e.Action);
+            };
+            player.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName != nameof(MainPlayerViewModel.IsBusy) || !player.IsBusy)
+                    return;
+                plays++;
+                if (Environment.CurrentManagedThreadId != ui)
+                    offUi.Add("play " + plays);
+            };
+            player.Play("");
+            RunUntil(() => player.FullPlaySec > 0);
+
+            // A song reserved; from near its end the song ends under the 30 ms timer, the countdown runs out and the
+            // reserved song starts.
+            services.GetRequiredService<MainSongListViewModel>().ReservedSongs.Add(new SongInfoLocal { Pro = 81066, Title = "불꽃처럼 뛰어" });
+            player.DragStartPlaySec();
+            player.CurrPlaySec = player.FullPlaySec - 300;
+            player.DragCompletePlaySec();
+            RunUntil(() => plays == 2 && !player.IsBusy);
+            Assert.Equal(2, plays);
+            Assert.Empty(offUi);
+        }
+        finally
+        {
+            player.Stop();
+            AppSettings.PAIDUSER = false;
+            AppSettings.SessId = string.Empty;
+            Environment.SetEnvironmentVariable(AppSettings.BaseUrlVariable, null);
+        }
     }
 }

@@ -28,7 +28,7 @@ namespace ObreTo
 {
     static public class UtilFuncs
     {
-        [StructLayout(LayoutKind.Sequential)]
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         private struct OSVERSIONINFOEX
         {
             public int dwOSVersionInfoSize;
@@ -326,6 +326,10 @@ namespace ObreTo
 
             HttpClient webclient = new HttpClient();
             var response = webclient.GetAsync(url).Result;
+            if (!response.IsSuccessStatusCode)
+            {
+                return false;
+            }
             System.IO.File.WriteAllBytes(fileName, response.Content.ReadAsByteArrayAsync().Result);
             return (System.IO.File.Exists(fileName));
         }
@@ -336,7 +340,9 @@ namespace ObreTo
             sbyte[] sbytes = new sbyte[bytes.Length];
             Buffer.BlockCopy(bytes, 0, sbytes, 0, bytes.Length); // uint8_t[] -> sbyte[] 변환
 
-            IntPtr ptr = Marshal.UnsafeAddrOfPinnedArrayElement(sbytes, 0);
+            // GC가 옮기지 않는 비관리 메모리에 복사 (사용 후 Marshal.FreeHGlobal로 해제)
+            IntPtr ptr = Marshal.AllocHGlobal(sbytes.Length);
+            Marshal.Copy(bytes, 0, ptr, bytes.Length);
             return ptr;
         }
 

@@ -30,7 +30,7 @@ public class LyricLabelGV : GraphicsView
     {
         base.OnParentSet();
 
-        Lyric = $"ggdslkdfjasdㅁㄴㅇ라ㅓㅁ니앟민아러";
+        UpdateLyric();
     }
 
     private void UpdateLyric()

@@ -159,6 +159,11 @@ public class XTF
             before = line;
         }
 
+        // 마지막 줄 시작 이후
+        if (before != null)
+        {
+            return (string)before["gasa"];
+        }
         return "";
     }
 
@@ -347,11 +352,15 @@ public class XTF
     public async void ReCalcSyllables()
     {
         JsonData lines = data[KEY_LYRIC_LINES];
-        cntSyllables = new int[lines.Count, 50];
+        // 한 줄의 음절 수(+끝 표시 1칸)가 50을 넘으면 그만큼 늘림
+        int maxSyllables = 50;
+        for (int i = 0; i < lines.Count; i++)
+            maxSyllables = Math.Max(maxSyllables, lines[i]["syllables"].Count + 1);
+        cntSyllables = new int[lines.Count, maxSyllables];
         cntGasa = new int[lines.Count];
         lineWidth = new float[lines.Count];
-        syllablesWidth = new float[lines.Count, 50];
-        ssylaables = new string[lines.Count, 50];
+        syllablesWidth = new float[lines.Count, maxSyllables];
+        ssylaables = new string[lines.Count, maxSyllables];
         for (int i = 0; i < lines.Count; i++)
         {
             JsonData line = lines[i];
@@ -469,7 +478,7 @@ public class XTF
             JsonData line = lyrics[i];
             string nStartTime = ((int)line["start_time"]).ToString();
             string nEndTime = ((int)line["end_time"]).ToString();
-            string strGasa = ((string)line["gasa"]).ToString();
+            string strGasa = ((string)line["gasa"]).ToString().Replace("\\", "\\\\").Replace("\"", "\\\"");
             string nLineNum = ((int)line["line_number"]).ToString();
             strRet += "{\"start_time\":" + nStartTime + ", \"line_number\":" + nLineNum + ", \"gasa\":\"" + strGasa + "\", \"end_time\":" + nEndTime + "}";
             if (i + 1 != line_size)

@@ -42,8 +42,9 @@ internal class XTFLib
 
     void ReadFromHttp(string url)
     {
-        HttpClient httpClient = new HttpClient();
-        var byteArray = httpClient.GetAsync(url).Result.Content.ReadAsByteArrayAsync().Result;
+        using HttpClient httpClient = new HttpClient();
+        using var response = httpClient.GetAsync(url).Result;
+        var byteArray = response.Content.ReadAsByteArrayAsync().Result;
         var s = ByteArrayToString(byteArray);
         MyCallback(s);
     }

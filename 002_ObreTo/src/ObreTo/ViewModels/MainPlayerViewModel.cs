@@ -559,12 +559,20 @@ public partial class MainPlayerViewModel : BaseViewModel
         {
             if (state == 2)
             {
-                IsBeforeLyric = true;
-                if (IsRecordVideo)
+                // 곡 끝: UI 스레드에서 한 번만 정지 (겹친 틱은 IsNowPlaying으로 건너뜀)
+                MainThread.BeginInvokeOnMainThread(() =>
                 {
-                    StopRecording();
-                }
-                Stop();
+                    if (!IsNowPlaying)
+                    {
+                        return;
+                    }
+                    IsBeforeLyric = true;
+                    if (IsRecordVideo)
+                    {
+                        StopRecording();
+                    }
+                    Stop();
+                });
             }
         }
 
@@ -759,6 +767,10 @@ public partial class MainPlayerViewModel : BaseViewModel
             }
             HttpClient client = new HttpClient();
             HttpResponseMessage response = client.GetAsync(url).Result;
+            if (!response.IsSuccessStatusCode)
+            {
+                return false;
+            }
             File.WriteAllBytes(fileName, response.Content.ReadAsByteArrayAsync().Result);
             bool exists = File.Exists(fileName);
             MauiProgram.logger.Debug("getFileDownload return : " + exists.ToString());
@@ -1183,7 +1195,7 @@ public partial class MainPlayerViewModel : BaseViewModel
                 wait_timer.Stop();
                 MauiProgram.logger.Debug("wait_timer.Stop()");
                 waitCount = 5;
-                Play("");
+                MainThread.BeginInvokeOnMainThread(() => Play(""));
             }
         }
     }
