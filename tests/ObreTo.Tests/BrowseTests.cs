@@ -1,9 +1,18 @@
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Hosting;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Graphics;
+using ObreTo.Controls;
+using ObreTo.Models;
+using ObreTo.Services;
+using ObreTo.Views;
+using Syncfusion.Maui.ListView;
 using Xunit;
 using static ObreTo.Tests.AppConsole;
 
@@ -12,7 +21,8 @@ namespace ObreTo.Tests;
 /// <summary>
 /// Jobs A2-A5 (pane navigation, version check, notice, outside links) and C1-C4 (home, search, charts, latest), run
 /// through the real start against the stand-in server; then the rules they rest on: paging, the login gate, the notice
-/// date rule, the version comparison and a server that answers "false" or nothing.
+/// date rule, the version comparison and a server that answers "false" or nothing; in this process, the list services,
+/// the song lists' selection handlers and the wrap layout.
 /// </summary>
 public class BrowseTests : IClassFixture<StandInServer>
 {
@@ -61,11 +71,53 @@ public class BrowseTests : IClassFixture<StandInServer>
     static string SessionOf(AppConsole app) =>
         app.Output.Last(l => l.Contains("sessId=")).Split("sessId=")[1].Split('&', ' ')[0];
 
+    /// <summary>A front for the server at <paramref name="target"/> that passes every request on once
+    /// <paramref name="refuse"/> has seen its body, but answers 500 where that says true.</summary>
+    static WebApplication Front(string target, Func<string, Task<bool>> refuse)
+    {
+        var front = WebApplication.CreateSlimBuilder().Build();
+        front.Urls.Add("http://127.0.0.1:0");
+        var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+        front.Run(async context =>
+        {
+            var body = await new StreamReader(context.Request.Body).ReadToEndAsync();
+            if (await refuse(body))
+            {
+                context.Response.StatusCode = 500;
+                return;
+            }
+            var request = new HttpRequestMessage(new HttpMethod(context.Request.Method), target + context.Request.Path + context.Request.QueryString);
+            if (body.Length > 0)
+                request.Content = new StringContent(body, Encoding.UTF8, "application/json");
+            var response = await http.SendAsync(request);
+            context.Response.StatusCode = (int)response.StatusCode;
+            context.Response.ContentType = response.Content.Headers.ContentType?.ToString();
+            context.Response.Headers.Location = response.Headers.Location?.ToString();
+            await context.Response.Body.WriteAsync(await response.Content.ReadAsByteArrayAsync());
+        });
+        front.Start();
+        return front;
+    }
+
+    /// <summary>A refusal, by a front, of the first request for the second page of <paramref name="spec"/>; set once done.</summary>
+    static Func<string, Task<bool>> FirstSecondPage(string spec, TaskCompletionSource done) => body =>
+        Task.FromResult(body.Contains($"\"specId\":\"{spec}\"") && body.Contains("\"pageNo\":\"2\"") && done.TrySetResult());
+
+    /// <summary>The top singer's name holds braces and the theme list has a single theme.</summary>
     [Fact]
     public void TopBarAndTokens_SwitchPanes_BackKeyReturnsToTheOneBefore()
     {
-        using var app = Start(server.BaseUrl, DateTime.Now);
+        using var odd = StandInServer.WithData(d =>
+        {
+            foreach (var song in d["songs"].AsArray().Where(s => (string)s["singer"] == "이가을"))
+                song["singer"] = "이가을 {Live}";
+            d["themes"] = new JsonArray(JsonNode.Parse(d["themes"][0].ToJsonString()));
+            d["themes"][0]["featured"] = false;
+        });
+        using var app = Start(odd.Urls.First(), DateTime.Now);
         ShowWhen(app, "SfListView #lvRecommand [10 items]");
+        app.Send("tap SearchBtn");
+        var closed = Trim(app.Show("tap imgSearch"));
 
         var search = ShowWhen(app, "SfListView #sflistview [", "tap btnSinger");
         Assert.Contains("SearchContentView #SearchView", search);
@@ -74,7 +126,7 @@ public class BrowseTests : IClassFixture<StandInServer>
         Assert.Contains("Button #btnChartContent \"인기차트\" disabled", chart);
         ShowWhen(app, "LatestContentView #LatestView", "tap btnLatestContent");
         ShowWhen(app, "LegendContentView #LegendView", "tap btnLegendContent");
-        ShowWhen(app, "ThemeContentView #ThemeView", "tap btnThemeContent");
+        ShowWhen(app, "SfListView #lvTheme1 [5 items]", "tap btnThemeContent");
         var ai = app.Show("tap btnAIContent");
         var back = ShowWhen(app, "LegendContentView #LegendView", "key Back");
         var again = ShowWhen(app, "LatestContentView #LatestView", "key Back");
@@ -82,6 +134,10 @@ public class BrowseTests : IClassFixture<StandInServer>
         var pick = ShowWhen(app, "LegendContentView #LegendView", "tap btnLegendPick");
         Assert.Equal(0, app.Exit());
 
+        Assert.Contains("Button #SearchBtn \"검색\"", closed);
+        Assert.DoesNotContain(closed, l => l.StartsWith("Border #SearchEntry"));
+        Assert.Contains(search, l => l.StartsWith("FsEntryCore #fsEntryCoreControl \"이가을 {Live}\""));
+        Assert.DoesNotContain(app.Output, l => l.StartsWith("[error]"));
         // Logged out, the AI button only asks for login.
         Assert.Contains(ai, l => l.Trim() == "SfPopup #sfPopupNeedLogin");
         Assert.Contains(ai, l => l.Trim() == "ThemeContentView #ThemeView");
@@ -107,16 +163,29 @@ public class BrowseTests : IClassFixture<StandInServer>
         Assert.Contains("[popup] closed: UpdateInfoPopup", closed);
     }
 
+    /// <summary>The version check after the tap takes 4 s: the task still starts 2 s after it is registered.</summary>
     [Fact]
     public void VersionCheck_RestartInTheUpdatePopup_DownloadsTheInstallerRegistersTheRestartTaskAndQuits()
     {
         using var newer = StandInServer.WithData(d => d["appsVersion"] = "1.0.0.1");
-        using var app = Start(newer.Urls.First(), DateTime.Now);
+        var slow = false;
+        using var front = Front(newer.Urls.First(), async body =>
+        {
+            if (slow && body.Contains("\"specId\":\"999\""))
+                await Task.Delay(4000);
+            return false;
+        });
+        using var app = Start(front.Urls.First(), DateTime.Now);
 
         Assert.True(app.WaitFor("[popup] opened: UpdateInfoPopup"));
+        slow = true;
         app.Send("tap btnRestart");
         Assert.True(app.WaitFor("[task] RestartMAUIApp at "));
+        var registered = DateTime.Now;
         Assert.Equal(0, app.Exit());
+
+        var at = DateTime.ParseExact(app.Output.Last(l => l.StartsWith("[task] ")).Split(" at ")[1][..8], "HH:mm:ss", null);
+        Assert.InRange(at, registered.AddSeconds(-0.5), registered.AddSeconds(3));
 
         var installer = Path.Combine(app.Root, "home", "data") + "\\CyroNoAppTest.appinstaller";
         Assert.Contains("<AppInstaller ", File.ReadAllText(installer));
@@ -224,15 +293,21 @@ public class BrowseTests : IClassFixture<StandInServer>
         Assert.Contains("[launcher] http://portal.example:8652/ProcessGateway.do?specId=0", what);
     }
 
+    /// <summary>Logs the songs as sung in the session at the stand-in server.</summary>
+    void Sing(string session, IEnumerable<JsonNode> songs)
+    {
+        using var http = new HttpClient();
+        foreach (var song in songs)
+            http.PostAsync(server.BaseUrl + "/ProcessPcGateway.tjc?", new StringContent(
+                $"{{\"specId\":\"399\",\"sessId\":\"{session}\",\"pro\":\"{song["pro"]}\",\"gubun\":\"B\"}}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+    }
+
     [Fact]
     public void Home_ShowsListsCardsOfTheUsersGenres_ArtistSearchesAndGenerationOpensChart()
     {
         var session = server.NewSession();
         var played = Songs.GroupBy(s => (string)s["genre"]).Take(3).Select(g => g.First()).ToList();
-        using (var http = new HttpClient())
-            foreach (var song in played)
-                http.PostAsync(server.BaseUrl + "/ProcessPcGateway.tjc?", new StringContent(
-                    $"{{\"specId\":\"399\",\"sessId\":\"{session}\",\"pro\":\"{song["pro"]}\",\"gubun\":\"B\"}}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+        Sing(session, played);
         var topSinger = (string)Songs.GroupBy(s => (string)s["singer"]).OrderByDescending(g => g.Sum(s => (int)s["pop"])).First().Key;
         var ofSinger = Songs.Count(s => ((string)s["singer"]).Contains(topSinger) || ((string)s["title"]).Contains(topSinger));
 
@@ -259,16 +334,47 @@ public class BrowseTests : IClassFixture<StandInServer>
         Assert.Contains($"SfListView #lvChartSub [{Songs.Count()} items]", chart);
     }
 
+    /// <summary>Logged in, the AI pane while the top 100 (3 songs sung) and then the recommendations (5 sung) fail.</summary>
+    [Fact]
+    public void AiPane_Top100OrRecommendationsFail_PaneStaysWithoutError()
+    {
+        var session = server.NewSession();
+        Sing(session, Songs.Take(3));
+        var failAi = false;
+        var (top100, recommend) = (new TaskCompletionSource(), new TaskCompletionSource());
+        using var front = Front(server.BaseUrl, body => Task.FromResult(failAi &&
+            (body.Contains("\"specId\":\"300\"") && top100.TrySetResult() || body.Contains("\"specId\":\"311\"") && recommend.TrySetResult())));
+        using var app = Start(front.Urls.First(), DateTime.Now, session);
+        ShowWhen(app, "SfListView #lvRecent [3 items]");
+
+        failAi = true;
+        ShowWhen(app, "AIContentView #AIView", "tap btnAIContent");
+        Assert.True(top100.Task.Wait(30_000));
+        Sing(session, Songs.Skip(3).Take(2));
+        app.Send("tap btnHome");
+        ShowWhen(app, "AIContentView #AIView", "tap btnAIContent");
+        Assert.True(recommend.Task.Wait(30_000));
+        app.Show("wait 500");
+        Assert.Equal(0, app.Exit());
+        Assert.DoesNotContain(app.Output, l => l.StartsWith("[error]"));
+    }
+
+    /// <summary>The first request for the second page fails; the next scroll asks for it again.</summary>
     [Fact]
     public void Search_ListsResultsWithTabCounts_LoadsPagesOf40_NoResultOffersSongRequest()
     {
         using var big = StandInServer.WithData(AddPageSongs);
-        using var app = Start(big.Urls.First(), DateTime.Now);
+        var refused = new TaskCompletionSource();
+        using var front = Front(big.Urls.First(), FirstSecondPage("101", refused));
+        using var app = Start(front.Urls.First(), DateTime.Now);
         ShowWhen(app, "SfListView #lvRecommand [10 items]");
 
         app.Send("tap SearchBtn");
         app.Send("type fsEntryCoreControl 페이지");
         var first = ShowWhen(app, "SfListView #sflistview [40 items]", "enter fsEntryCoreControl");
+        app.Send("key sflistview End");
+        Assert.True(refused.Task.Wait(30_000));
+        Assert.Contains("SfListView #sflistview [40 items]", Trim(app.Show("wait 500")));
         ShowWhen(app, "SfListView #sflistview [80 items]", "key sflistview End");
         ShowWhen(app, "SfListView #sflistview [90 items]", "key sflistview End");
         app.Send("key sflistview End");
@@ -341,16 +447,22 @@ public class BrowseTests : IClassFixture<StandInServer>
         Assert.DoesNotContain(prsList, l => l.StartsWith("Label #lbGenreDrop") || l.StartsWith("Label #lbGenerationDrop"));
     }
 
+    /// <summary>The first request for the second page fails; the next scroll asks for it again.</summary>
     [Fact]
     public void Latest_SixMonthTabs_SongsOfTheMonth_LoadMorePagesOf40()
     {
         using var big = StandInServer.WithData(AddPageSongs);
+        var refused = new TaskCompletionSource();
+        using var front = Front(big.Urls.First(), FirstSecondPage("310", refused));
         var now = DateTime.Now;
         int OfMonth(DateTime m) => Songs.Count(s => (int)s["month"] == int.Parse(m.ToString("yyyyMM")));
-        using var app = Start(big.Urls.First(), now);
+        using var app = Start(front.Urls.First(), now);
         ShowWhen(app, "SfListView #lvRecommand [10 items]");
 
         var latest = ShowWhen(app, "SfListView #cvLatestSongs [40 items]", "tap btnLatestContent");
+        app.Send("key cvLatestSongs End");
+        Assert.True(refused.Task.Wait(30_000));
+        Assert.Contains("SfListView #cvLatestSongs [40 items]", Trim(app.Show("wait 500")));
         ShowWhen(app, "SfListView #cvLatestSongs [80 items]", "key cvLatestSongs End");
         ShowWhen(app, $"SfListView #cvLatestSongs [{OfMonth(now) + 90} items]", "key cvLatestSongs End");
         var last = now.AddMonths(-5);
@@ -395,5 +507,70 @@ public class BrowseTests : IClassFixture<StandInServer>
         foreach (var pane in new[] { home, search, latest })
             Assert.DoesNotContain(pane, l => l.Contains(" items]") && !l.EndsWith("[0 items]"));
         Assert.DoesNotContain(search, l => l.StartsWith("TabButtonSearch"));
+    }
+
+    /// <summary>The list services, in this process, against a gateway that answers "false" and one that answers nothing.</summary>
+    [Fact]
+    public void ListServices_ServerAnswersFalseOrNothing_ReturnNull()
+    {
+        var refusing = WebApplication.CreateSlimBuilder().Build();
+        refusing.Urls.Add("http://127.0.0.1:0");
+        refusing.MapPost("/ProcessPcGateway.tjc", () => Results.Text("{\"ReturnCode\":\"false\",\"ReturnMsg\":\"\",\"Result\":[]}", "application/json"));
+        refusing.Start();
+        var api = new TJApiService();
+        try
+        {
+            foreach (var url in new[] { refusing.Urls.First(), "http://127.0.0.1:9" })
+            {
+                Environment.SetEnvironmentVariable(AppSettings.BaseUrlVariable, url);
+                Assert.Null(api.GetTJ300ServiceAsync().Result);
+                Assert.Null(api.GetTJ302ServiceAsync().Result);
+                Assert.Null(api.GetTJ303ServiceAsync().Result);
+                Assert.Null(api.GetTJ304ServiceAsync().Result);
+                Assert.Null(api.GetTJ310ServiceAsync().Result);
+                Assert.Null(api.GetTJ400ServiceAsync().Result);
+                Assert.Null(api.GetTJ401ServiceAsync(1).Result);
+                Assert.Null(api.GetTJ410ServiceAsync().Result);
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(AppSettings.BaseUrlVariable, null);
+            refusing.StopAsync().Wait();
+        }
+    }
+
+    /// <summary>A song list raises its selection change with no item selected: the one that left is unmarked.</summary>
+    [Fact]
+    public void SongLists_SelectionChangedWithNothingSelected_UnmarksTheRemovedSong()
+    {
+        Microsoft.Maui.WinUIHost.SetUpThread();
+        foreach (var view in new[] { typeof(MainContentView), typeof(ChartContentView), typeof(SearchContentView) })
+        {
+            var song = new SongInfoBase { Selected = true };
+            view.GetMethod("SfListView_SelectionChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(RuntimeHelpers.GetUninitializedObject(view),
+                new object[] { new SfListView(), new ItemSelectionChangedEventArgs(new List<object>(), new List<object> { song }) });
+            Assert.False(song.Selected);
+        }
+    }
+
+    /// <summary>Three 45-wide items, 20 apart, in 100: one a row, as they are arranged.</summary>
+    [Fact]
+    public void WrapLayout_SpacingAfterAWrap_MeasuresTheRowsItArranges()
+    {
+        Microsoft.Maui.WinUIHost.SetUpThread();
+        var layout = new HorizontalWrapLayout { Spacing = 20 };
+        for (var i = 0; i < 3; i++)
+        {
+            var box = new BoxView { WidthRequest = 45, HeightRequest = 10 };
+            Microsoft.Maui.WinUIHost.AttachView(box);
+            layout.Add(box);
+        }
+        var manager = new HorizontalWrapLayoutManager(layout);
+        var size = manager.Measure(100, double.PositiveInfinity);
+        manager.ArrangeChildren(new Rect(0, 0, 100, size.Height));
+
+        Assert.Equal(70, size.Height);
+        Assert.Equal(size.Height, layout.Max(c => c.Frame.Bottom));
     }
 }

@@ -40,6 +40,11 @@ public class HorizontalWrapLayoutManager : Microsoft.Maui.Layouts.StackLayoutMan
                 finalHeight += _layout.Spacing;
                 currentRowWidth = size.Width;
                 currentRowHeight = size.Height;
+
+                if (n < _layout.Count - 1)
+                {
+                    currentRowWidth += _layout.Spacing;
+                }
             }
             else
             {

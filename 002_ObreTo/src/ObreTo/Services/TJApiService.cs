@@ -100,7 +100,9 @@ namespace ObreTo.Services {
                 gubun = "WINDOWS",
             };
 
+#if DEBUG
             body.gubun = "WINDOWS_TEST";
+#endif
 
 
             var responseStr = await _getTJServiceAsync(body);
@@ -436,6 +438,10 @@ namespace ObreTo.Services {
             var resultStr = await _getTJServiceAsync(body);
             var tjresponse = JsonConvert.DeserializeObject<TJResponse>(resultStr);
             returnResponse = tjresponse;
+            if (tjresponse == null || tjresponse.ReturnCode.Equals("false") || tjresponse.Result.Count < 1)
+            {
+                return null;
+            }
             return  new()
             {
                 SongInfoList = JsonConvert.DeserializeObject<List<SongInfoBase>>(tjresponse.Result[0].ToString()),
@@ -488,7 +494,7 @@ namespace ObreTo.Services {
             var resultStr = await _getTJServiceAsync(body);
             var tjresponse = JsonConvert.DeserializeObject<TJResponse>(resultStr);
             returnResponse = tjresponse;
-            if(tjresponse.ReturnCode.Equals("empty"))
+            if(tjresponse == null || tjresponse.ReturnCode.Equals("empty") || tjresponse.Result.Count < 1)
             {
                 return null;
             }
@@ -512,7 +518,7 @@ namespace ObreTo.Services {
             var resultStr = await _getTJServiceAsync(body);
             var tjresponse = JsonConvert.DeserializeObject<TJResponse>(resultStr);
             returnResponse = tjresponse;
-            if (tjresponse.ReturnCode.Equals("empty"))
+            if (tjresponse == null || tjresponse.ReturnCode.Equals("empty") || tjresponse.Result.Count < 1)
             {
                 return null;
             }
@@ -532,7 +538,7 @@ namespace ObreTo.Services {
             var resultStr = await _getTJServiceAsync(body);
             var tjresponse = JsonConvert.DeserializeObject<TJResponse>(resultStr);
             returnResponse = tjresponse;
-            if (tjresponse.ReturnCode.Equals("false"))
+            if (tjresponse == null || tjresponse.ReturnCode.Equals("false") || tjresponse.Result.Count < 1)
             {
                 return null;
             }
@@ -564,7 +570,7 @@ namespace ObreTo.Services {
 
             var tjresponse = JsonConvert.DeserializeObject<TJResponse>(resultStr);
             returnResponse = tjresponse;
-            if (tjresponse == null || string.IsNullOrWhiteSpace(tjresponse.ReturnCode) || tjresponse.ReturnCode.Equals("false"))
+            if (tjresponse == null || string.IsNullOrWhiteSpace(tjresponse.ReturnCode) || tjresponse.ReturnCode.Equals("false") || tjresponse.Result.Count < 1)
             {
                 return null;
             }
@@ -597,6 +603,10 @@ namespace ObreTo.Services {
             var resultStr = await _getTJServiceAsync(body);
             var tjresponse = JsonConvert.DeserializeObject<TJResponse>(resultStr);
             returnResponse = tjresponse;
+            if (tjresponse == null || tjresponse.ReturnCode.Equals("false") || tjresponse.Result.Count < 1)
+            {
+                return null;
+            }
             return new()
             {
                 SongInfoList = JsonConvert.DeserializeObject<List<SongInfoBase>>(tjresponse.Result[0].ToString()),
@@ -617,6 +627,10 @@ namespace ObreTo.Services {
             var resultStr = await _getTJServiceAsync(body);
             var tjresponse = JsonConvert.DeserializeObject<TJResponse>(resultStr);
             returnResponse = tjresponse;
+            if (tjresponse == null || tjresponse.ReturnCode.Equals("false") || tjresponse.Result.Count < 1)
+            {
+                return null;
+            }
             return new()
             {
                 TJ400List = JsonConvert.DeserializeObject<List<LegendItem>>(tjresponse.Result[0].ToString()),
@@ -635,6 +649,10 @@ namespace ObreTo.Services {
             var resultStr = await _getTJServiceAsync(body);
             var tjresponse = JsonConvert.DeserializeObject<TJResponse>(resultStr);
             returnResponse = tjresponse;
+            if (tjresponse == null || tjresponse.ReturnCode.Equals("false") || tjresponse.Result.Count < 1)
+            {
+                return null;
+            }
             return new()
             {
                 Legends = JsonConvert.DeserializeObject<List<LegendDetailItem>>(tjresponse.Result[0].ToString()),
@@ -687,6 +705,10 @@ namespace ObreTo.Services {
             var resultStr = await _getTJServiceAsync(body);
             var tjresponse = JsonConvert.DeserializeObject<TJResponse>(resultStr);
             returnResponse = tjresponse;
+            if (tjresponse == null || tjresponse.ReturnCode.Equals("false") || tjresponse.Result.Count < 1)
+            {
+                return null;
+            }
             return new()
             {
                 TJ410List = JsonConvert.DeserializeObject<List<Array10>>(tjresponse.Result[0].ToString()),

@@ -393,6 +393,10 @@ public partial class MainViewModel : BaseViewModel
                 TJLatestItems.Add(item);
             }
         }
+        else
+        {
+            pageNo--;
+        }
         UtilFuncs.SetReady(true);
 
         listView.IsLazyLoading = false;
@@ -411,6 +415,10 @@ public partial class MainViewModel : BaseViewModel
             {
                 //맞춤곡
                 var res = await apiService.GetTJ301ServiceAsync();
+                if (res == null)
+                {
+                    return;
+                }
 
                 TJAIRecommandItems = new ObservableCollection<SongInfoBase>(res.A1);
 
@@ -463,6 +471,10 @@ public partial class MainViewModel : BaseViewModel
     {
         var res = await this.apiService.GetTJ300ServiceAsync(1, 10, "PS", "B", "ALLALL");
         TJAiTop100Items.Clear();
+        if (res == null)
+        {
+            return;
+        }
         for (int i = 0; i < res.SongInfoList.Count; i++)
         {
             SongInfoBase info = res.SongInfoList[i];
@@ -593,7 +605,7 @@ public partial class MainViewModel : BaseViewModel
                     TJThemeItems1 = new ObservableCollection<SongInfoBase>(res1.SongInfoList);
                 }
 
-                var res2 = await this.apiService.GetTJ305ServiceAsync(1, 5, TJThemeItem2.Seq.ToString());
+                var res2 = TJThemeItem2 == null ? null : await this.apiService.GetTJ305ServiceAsync(1, 5, TJThemeItem2.Seq.ToString());
 
                 if (res2 != null)
                 {

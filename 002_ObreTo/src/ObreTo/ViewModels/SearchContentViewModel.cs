@@ -97,7 +97,7 @@ public partial class SearchContentViewModel : BaseViewModel
 
         listView.IsLazyLoading = true;
 
-        int currentItemCountBeforeLoad = tJ101Result.A0.Count;
+        int currentItemCountBeforeLoad = TJSearchItems.Count;
         pageNo++;
         UtilFuncs.SetReady(false);
         await Task.Delay(100);
@@ -124,6 +124,7 @@ public partial class SearchContentViewModel : BaseViewModel
         }
         else
         {
+            pageNo--;
             UtilFuncs.SetReady(true);
             listView.IsLazyLoading = false;
             return;
@@ -136,7 +137,7 @@ public partial class SearchContentViewModel : BaseViewModel
         if (isAdded)
         {
             await Task.Delay(50);
-            SongInfoSearch t = tJ101Result.A0[currentItemCountBeforeLoad / 2];
+            SongInfoSearch t = TJSearchItems[currentItemCountBeforeLoad / 2];
             listView.ScrollTo(t);
         }
     }

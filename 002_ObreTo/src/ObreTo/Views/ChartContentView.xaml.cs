@@ -201,7 +201,8 @@ public partial class ChartContentView : ContentView
         if (sender is SfListView listView)
         {
             var selectedSong = listView.SelectedItem as SongInfoBase;
-            selectedSong.Selected = true;
+            if (selectedSong != null)
+                selectedSong.Selected = true;
 
             foreach (var removed in e.RemovedItems)
             {
@@ -218,7 +219,7 @@ public partial class ChartContentView : ContentView
         if (sender is SfListView listView)
         {
             var selItem = listView.SelectedItem as SongInfoBase;
-            if (touched_song != null &&
+            if (touched_song != null && selItem != null &&
                 touched_song.Pro == selItem.Pro)
             {
                 MauiProgram._serviceProvider.GetRequiredService<MainPage>().ShowPlayCtrl(point.Value, selItem);

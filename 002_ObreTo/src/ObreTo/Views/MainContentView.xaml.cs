@@ -161,7 +161,7 @@ namespace ObreTo.Views
                 if (view != null)
                 {
                     SongInfoBase? selected_song = view.SelectedItem as SongInfoBase;
-                    if (touched_song != null && touched_song.Pro == selected_song.Pro)
+                    if (touched_song != null && selected_song != null && touched_song.Pro == selected_song.Pro)
                     {
                         MauiProgram._serviceProvider.GetRequiredService<MainPage>().ShowPlayCtrl(point.Value, selected_song);
                     }
@@ -199,7 +199,8 @@ namespace ObreTo.Views
                 SfListView? view = sender as SfListView;
                 if (view != null)
                 {
-                    (view.SelectedItem as SongInfoBase).Selected = true;
+                    if (view.SelectedItem is SongInfoBase selected_song)
+                        selected_song.Selected = true;
                     foreach (object item in e.RemovedItems)
                     {
                         (item as SongInfoBase).Selected = false;

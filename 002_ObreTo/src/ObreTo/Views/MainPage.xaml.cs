@@ -72,7 +72,7 @@ public partial class MainPage : ContentPage
 		WeakReferenceMessenger.Default.Register<string, string>(this, "SEARCH"
 			, (r, m) =>
 			{
-				MainViewStack.Push(string.Format("SEARCH/" + m));
+				MainViewStack.Push(string.Format("SEARCH/{0}", m));
 
 				SetSearchContent(m);
 			});

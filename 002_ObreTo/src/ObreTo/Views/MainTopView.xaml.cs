@@ -296,6 +296,7 @@ public partial class MainTopView : ContentView
     private void SearchEntryClose_Clicked(object sender, EventArgs e)
     {
         SearchEntry.IsVisible = false;
+        SearchBtn.IsVisible = true;
 
         MainViewModel vm = this.BindingContext as MainViewModel;
         if (vm is not null)

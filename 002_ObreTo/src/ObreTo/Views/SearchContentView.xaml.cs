@@ -55,7 +55,7 @@ public partial class SearchContentView : ContentView
         SfListView listView = sender as SfListView;
         if(listView != null) {
             var song = listView.SelectedItem as SongInfoBase;
-            if(touched_song != null && touched_song.Pro == song.Pro)
+            if(touched_song != null && song != null && touched_song.Pro == song.Pro)
             {
                 MauiProgram._serviceProvider.GetRequiredService<MainPage>().ShowPlayCtrl(position, song);
             }
@@ -71,7 +71,8 @@ public partial class SearchContentView : ContentView
         SfListView lv = sender as SfListView;
         if (lv != null)
         {
-            (lv.SelectedItem as SongInfoBase).Selected = true;
+            if (lv.SelectedItem is SongInfoBase song)
+                song.Selected = true;
             foreach (var item in e.RemovedItems)
             {
                 (item as SongInfoBase).Selected = false;

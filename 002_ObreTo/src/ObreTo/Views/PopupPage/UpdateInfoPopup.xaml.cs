@@ -51,7 +51,6 @@ public partial class UpdateInfoPopup : Popup
 		{
 			var td = ts.NewTask();
 			td.RegistrationInfo.Description = "Restarting MAUI app";
-			td.Triggers.Add(new Microsoft.Win32.TaskScheduler.TimeTrigger() { StartBoundary = DateTime.Now.AddSeconds(2) });
 			var updInfo=await UtilFuncs.CheckVersionAsync();
 			string file = null;
 #if DEBUG
@@ -60,6 +59,7 @@ public partial class UpdateInfoPopup : Popup
             string fileName = FileSystem.AppDataDirectory + "\\CyroNoApp"+ file + ".appinstaller";
 			if (UtilFuncs.FileDownload(updInfo.UpdateFileUrl, fileName))
 			{
+				td.Triggers.Add(new Microsoft.Win32.TaskScheduler.TimeTrigger() { StartBoundary = DateTime.Now.AddSeconds(2) });
 				td.Actions.Add(new Microsoft.Win32.TaskScheduler.ExecAction("cmd.exe", "/c start \"\" \"" + fileName + "\"", null));
 				ts.RootFolder.RegisterTaskDefinition("RestartMAUIApp", td);
 			}
