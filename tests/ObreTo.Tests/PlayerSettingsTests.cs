@@ -104,6 +104,11 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
         app.Send("tap GBGColorBtn");
         shown = app.Show("tap Border 3");
         Assert.Equal("Label \"0\"", Stepper(shown, "FsStepper #stepperKey"));
+        // Closed by a tap outside, the colour popups leave the colours chosen before.
+        app.Send("tap GLyricColorBtn");
+        app.Send("key FsColorPickerToolkit Escape");
+        app.Send("tap GBGColorBtn");
+        app.Send("key FsBGColorPickerToolkit Escape");
         shown = app.Show("tap Reset");
         Assert.Equal("Label \"0\"", Stepper(shown, "FsStepper #stepperTempo"));
         app.Send("tap Save");
@@ -167,6 +172,11 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
         for (var trimmed = PlayerTests.ShowUntil(app, null, rows); Sung(trimmed) && wipes.Count < 8; trimmed = PlayerTests.Shown(app))
             wipes.Add(PlayerTests.Wipe(trimmed));
         Assert.True(wipes.Zip(wipes.Skip(1)).Any(w => w.First > 0 && w.Second > w.First), "wipe widths: " + string.Join(", ", wipes));
+
+        // A player page made without a mode loads too.
+        app.Send("open PlayerPage");
+        Assert.True(app.WaitFor("] opened: PlayerPage"));
+        Assert.DoesNotContain(app.Output, l => l.StartsWith("[error]"));
         Assert.Equal(0, app.Exit());
     }
 
@@ -210,10 +220,23 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
         Assert.Contains(shown, l => l.Trim() == "FsStepperF #stepperSync");
         Assert.Contains(shown, l => l.Trim() == "MediaElement #mediaElement");
         Assert.True(File.Exists(Path.Combine(app.Root, "home", "data\\mre.wav")));
+        // Reset drops the effect's track; an effect picked after the preview is in the saved mix.
+        var preview = File.ReadAllBytes(Path.Combine(app.Root, "home", "data\\merge.wav"));
+        app.Show("tap btnInit");
+        Assert.False(File.Exists(Path.Combine(app.Root, "home", "data\\mre.wav")));
+        app.Send("tap btnEffect3");
         app.Send("tap btnOk");
         Assert.True(app.WaitFor("[popup] closed: SettingRecordPopup"));
         var voice = Assert.Single(Directory.GetFiles(folder, "*.mp3"));
         Assert.True(new FileInfo(voice).Length > 44);
+        Assert.NotEqual(preview, File.ReadAllBytes(voice));
+
+        // The popup made with the player's view model (as the console opens it) applies an effect and saves too.
+        app.Send("open SettingRecordPopup");
+        app.Send("tap btnEffect1");
+        app.Send("tap btnOk");
+        Assert.True(app.WaitFor("[popup] closed: SettingRecordPopup"));
+        Assert.DoesNotContain(app.Output, l => l.StartsWith("[error]"));
         Assert.Equal(0, app.Exit());
     }
 
@@ -363,6 +386,31 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
         player.ResetSettingG();
         Assert.Equal(3, NativeAudio.echo);
         Assert.Equal(Colors.White, player.GSet_LyricColor);
+    }
+
+    [Fact]
+    public void PlayerModeAndSongSettings_SetUpThroughTheBindablePropertyAndTheViewModelConstructor()
+    {
+        var player = InProcess().GetRequiredService<MainPlayerViewModel>();
+        var view = new PlayerModeView();
+        view.SetValue(PlayerModeView.IsPlayerModerProperty, true);
+        Assert.False(view.FindByName<HorizontalStackLayout>("WindowControls").IsVisible);
+
+        // Shown over a page, the song settings popup made with the view model sets its gender buttons up.
+        player.SSet_Gender = 2;
+        var popup = new SettingPlayPopup(player);
+        popup.Parent = new ContentPage();
+        Assert.False(popup.FindByName<Button>("btnMale").IsEnabled);
+    }
+
+    [Fact]
+    public void EntryCore_HandlerDisconnectedAsWhenItsPageCloses()
+    {
+        InProcess();
+        var entry = new ObreTo.Controls.FsEntryCore();
+        entry.Handler = new Microsoft.Maui.HostHandler();
+        entry.Handler.DisconnectHandler();
+        Assert.Null(entry.Handler);
     }
 
     [Fact]

@@ -28,11 +28,11 @@ public partial class PlayerPage : ContentPage
     {
 
         this.playerView.IsPlayerMode = true;
-        if (Mode.Equals("MINI"))
+        if (Mode == "MINI")
         {
             playerView.SetMiniUI();
         }
-        else if (Mode.Equals("MAX"))
+        else if (Mode == "MAX")
         {
             playerView.SetMaxUI();
             Microsoft.UI.Windowing.AppWindow appWindow = MauiProgram._playerMaxWindow.GetActiveAppWindow();

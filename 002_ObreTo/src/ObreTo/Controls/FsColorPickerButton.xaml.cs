@@ -39,7 +39,8 @@ public partial class FsColorPickerButton : ContentView
                             var ss = e.GetPosition(ctrl);
                             var p = new FsBGColorPickerToolkit(ss.Value);
                             var r = await contentPage.ShowPopupAsync(p);
-                            this.SelectedColor = (Color)r;
+                            if (r is Color color)
+                                this.SelectedColor = color;
                         }
                         ctrl = ctrl.Parent;
                     }
@@ -56,7 +57,8 @@ public partial class FsColorPickerButton : ContentView
                             var ss = e.GetPosition(ctrl);
                             var p = new FsColorPickerToolkit(ss.Value);
                             var r = await contentPage.ShowPopupAsync(p);
-                            this.SelectedColor = (Color)r;
+                            if (r is Color color)
+                                this.SelectedColor = color;
                         }
                         ctrl = ctrl.Parent;
                     }

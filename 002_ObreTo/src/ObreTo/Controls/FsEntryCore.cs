@@ -8,7 +8,7 @@ namespace ObreTo.Controls
         protected override void OnHandlerChanged()
         {
             base.OnHandlerChanged();
-            var nativeEntry = this.Handler.PlatformView as Microsoft.UI.Xaml.Controls.TextBox;
+            var nativeEntry = this.Handler?.PlatformView as Microsoft.UI.Xaml.Controls.TextBox;
             if (nativeEntry != null)
             {
                 nativeEntry.FocusVisualPrimaryThickness = new Microsoft.UI.Xaml.Thickness(0);

@@ -29,7 +29,8 @@ public partial class PlayerModeView : ContentView
     /// <summary>
     /// get,set IsPlayerMode Property
     /// </summary>
-    public static readonly BindableProperty IsPlayerModerProperty = BindableProperty.Create("IsPlayerMode", typeof(bool), typeof(PlayerView), false, BindingMode.TwoWay);
+    public static readonly BindableProperty IsPlayerModerProperty = BindableProperty.Create("IsPlayerMode", typeof(bool), typeof(PlayerView), false, BindingMode.TwoWay,
+        propertyChanged: (bindable, oldValue, newValue) => ((PlayerModeView)bindable).IsPlayerMode = (bool)newValue); // 바인딩으로 바뀐 값도 아래 표시 처리를 거친다
     public bool IsPlayerMode
     {
         get => (bool)GetValue(IsPlayerModerProperty);
@@ -89,6 +90,7 @@ public partial class PlayerModeView : ContentView
 
         settingService = MauiProgram._serviceProvider.GetRequiredService<SettingService>();
         selCamera = await settingService.Get<int>("SELECTED_CAMERA", 0);
+        CheckCameraMic();
 
         cameraView.AutoStartPreview = true;
     }
@@ -244,9 +246,11 @@ public partial class PlayerModeView : ContentView
 
         SetNormalUI();
         _mainPlayerViewModel.IsMiniMode = false;
+        _mainPlayerViewModel.IsFullMode = false;
 
         PlayerGrid.RowDefinitions[2] = new RowDefinition() { Height = new GridLength(224) };
         MauiProgram._playerMinWindow = null;
+        MauiProgram._playerMaxWindow = null;
     }
 
     /// <summary>
@@ -438,7 +442,8 @@ public partial class PlayerModeView : ContentView
     {
         if (cameraView != null && cameraView.Cameras.Count > 0)
         {
-            cameraView.Camera = cameraView.Cameras[0];
+            // 설정에서 고른 카메라 (고른 것이 없거나 목록에 없으면 첫 카메라)
+            cameraView.Camera = cameraView.Cameras[selCamera > 0 && selCamera < cameraView.Cameras.Count ? selCamera : 0];
 
             if (cameraView.Microphones.Count > 0)
             {

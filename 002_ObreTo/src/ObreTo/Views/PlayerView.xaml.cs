@@ -25,7 +25,8 @@ public partial class PlayerView : ContentView
               returnType: typeof(bool),
               declaringType: typeof(PlayerView),
               defaultValue: false,
-              defaultBindingMode: BindingMode.OneWay);
+              defaultBindingMode: BindingMode.OneWay,
+              propertyChanged: (bindable, oldValue, newValue) => ((PlayerView)bindable).IsPlayerMode = (bool)newValue); // 바인딩으로 바뀐 값도 아래 표시 처리를 거친다
 
     public bool IsPlayerMode
     {
@@ -72,6 +73,7 @@ public partial class PlayerView : ContentView
 
         settingService = MauiProgram._serviceProvider.GetRequiredService<SettingService>();
         selCamera = await settingService.Get(Setting.SELECTED_CAMERA.ToString(), 0);
+        CheckCameraMic();
         cameraView.AutoStartPreview = true;
 #if WINDOWS
         Microsoft.UI.Xaml.UIElement? nativeView = this.Handler?.PlatformView as Microsoft.UI.Xaml.UIElement;
@@ -344,7 +346,8 @@ public partial class PlayerView : ContentView
         if (cameraView != null && cameraView.Cameras.Count > 0)
         {
 
-            cameraView.Camera = cameraView.Cameras[0];
+            // 설정에서 고른 카메라 (고른 것이 없거나 목록에 없으면 첫 카메라)
+            cameraView.Camera = cameraView.Cameras[selCamera > 0 && selCamera < cameraView.Cameras.Count ? selCamera : 0];
             if (cameraView.Microphones.Count > 0)
             {
                 cameraView.Microphone = this.cameraView.Microphones[0];

@@ -138,6 +138,11 @@ public partial class SettingMainToolkitDlg : CommunityToolkit.Maui.Views.Popup
         }
 
         btn_nocam.IsVisible = false;
+        // LoadSetting disables these when the popup opens before the list arrives; the checks
+        // below and the selected camera's resolutions decide again.
+        cameraPicker.IsEnabled = true;
+        cb_HD.IsEnabled = true;
+        cb_Resolution.IsEnabled = true;
 
         cameraPicker.ItemsSource = cameraView.Cameras;
 
@@ -198,7 +203,7 @@ public partial class SettingMainToolkitDlg : CommunityToolkit.Maui.Views.Popup
     private void cameraPicker_SelectedIndexChanged(object sender, EventArgs e)
     {
         // Only a CameraInfo item switches the camera. A camera with fewer than two resolutions
-        // disables both size checkboxes.
+        // disables both size checkboxes; one with more enables them.
         if (cameraPicker.SelectedItem != null)
         {
             if (cameraPicker.SelectedItem is CameraInfo selectedCamera)
@@ -208,6 +213,11 @@ public partial class SettingMainToolkitDlg : CommunityToolkit.Maui.Views.Popup
                 {
                     cb_HD.IsEnabled = false;
                     cb_Resolution.IsEnabled = false;
+                }
+                else
+                {
+                    cb_HD.IsEnabled = true;
+                    cb_Resolution.IsEnabled = true;
                 }
             }
         }

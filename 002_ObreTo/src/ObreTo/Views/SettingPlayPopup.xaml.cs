@@ -48,6 +48,7 @@ public partial class SettingPlayPopup : CommunityToolkit.Maui.Views.Popup
         BindingContext = MainPlayerViewModel = bindingContext;
 
         this.Opened += SettingPlayPopup_Opened;
+        this.PropertyChanged += SettingPlayPopup_PropertyChanged;
     }
 
     private void SettingPlayPopup_Opened(object sender, PopupOpenedEventArgs e)

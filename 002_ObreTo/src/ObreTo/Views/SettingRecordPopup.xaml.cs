@@ -48,13 +48,11 @@ public partial class SettingRecordPopup : Popup
         sa = new AudioWrapper.SuperAudio();
     }
 
-    public SettingRecordPopup(MainPlayerViewModel bindingContext)
+    public SettingRecordPopup(MainPlayerViewModel bindingContext) : this()
     {
         micVol = 5;
-        InitializeComponent();
 
         BindingContext = MainPlayerViewModel = bindingContext;
-        Opened += SettingRecordPopup_Opened;
         Closed += SettingRecordPopup_Closed;
     }
 
@@ -79,32 +77,33 @@ public partial class SettingRecordPopup : Popup
         byte[] b = System.Text.Encoding.UTF8.GetBytes(mrFile + '\0');
         sbyte[] ar = new sbyte[b.Length];
         Buffer.BlockCopy(b, 0, ar, 0, b.Length);
-        IntPtr pIn = System.Runtime.InteropServices.Marshal.UnsafeAddrOfPinnedArrayElement(ar, 0);
 
         byte[] b2 = System.Text.Encoding.UTF8.GetBytes(mreFile + '\0');
         sbyte[] ar2 = new sbyte[b2.Length];
         Buffer.BlockCopy(b2, 0, ar2, 0, b2.Length);
-        IntPtr pOut = System.Runtime.InteropServices.Marshal.UnsafeAddrOfPinnedArrayElement(ar2, 0);
 
-
-        if (nEffect > 0)
+        // 엔진이 읽는 동안 경로 배열이 옮겨지지 않게 고정한다
+        fixed (sbyte* pIn = ar, pOut = ar2)
         {
-            switch (nEffect)
+            if (nEffect > 0)
             {
-                default:
-                    break;
-                case 1:
-                    sa.Effect1((sbyte*)pIn, (sbyte*)pOut);
-                    break;
-                case 2:
-                    sa.Effect2((sbyte*)pIn, (sbyte*)pOut);
-                    break;
-                case 3:
-                    sa.Effect3((sbyte*)pIn, (sbyte*)pOut);
-                    break;
-                case 4:
-                    sa.Effect4((sbyte*)pIn, (sbyte*)pOut);
-                    break;
+                switch (nEffect)
+                {
+                    default:
+                        break;
+                    case 1:
+                        sa.Effect1(pIn, pOut);
+                        break;
+                    case 2:
+                        sa.Effect2(pIn, pOut);
+                        break;
+                    case 3:
+                        sa.Effect3(pIn, pOut);
+                        break;
+                    case 4:
+                        sa.Effect4(pIn, pOut);
+                        break;
+                }
             }
         }
     }
@@ -152,6 +151,12 @@ public partial class SettingRecordPopup : Popup
         stepperSync.Value = 0;
         micVol = 5;
         nSync = 0;
+
+        MainPlayerViewModel.RecordEffect = 0;
+        if (File.Exists(mreFile))
+        {
+            File.Delete(mreFile);
+        }
     }
 
     async private void btnOk_Clicked(object sender, EventArgs e)
@@ -172,12 +177,10 @@ public partial class SettingRecordPopup : Popup
         {
             System.IO.File.Copy(voiceFile, voice2File, true);
         }
-        
-        if (!File.Exists(mergeFile))
-        {
-            nSync = (int)(MainPlayerViewModel.SSet_Sync * 1000);
-            mergeAudio(nSync);
-        }
+
+        // 미리듣기 뒤에 볼륨, 이펙트, 싱크가 바뀌었을 수 있으니 미리듣기 파일을 쓰지 않고 다시 합친다
+        nSync = (int)(MainPlayerViewModel.SSet_Sync * 1000);
+        mergeAudio(nSync);
 
         System.IO.File.Move(mergeFile, savedFile, true);
         UtilFuncs.ToastShow("저장이 완료 되었습니다." + savedPath + "에서 확인 가능합니다.");
