@@ -501,10 +501,13 @@ public class BrowseTests : IClassFixture<StandInServer>
         app.Send("type fsEntryCoreControl 이가을");
         var search = ShowWhen(app, "Label \"Request a song\"", "enter fsEntryCoreControl");
         var latest = ShowWhen(app, "LatestContentView #LatestView", "tap btnLatestContent");
+        var chart = ShowWhen(app, "ChartContentView #ChartView", "tap btnChartContent");
+        var legend = ShowWhen(app, "Label #tabPICK", "tap btnLegendContent");
+        legend = ShowWhen(app, "LegendContentView #LegendView", "tap tabPICK");
         Assert.Equal(0, app.Exit());
 
         Assert.DoesNotContain(app.Output, l => l.StartsWith("[popup]") || l.StartsWith("[error]"));
-        foreach (var pane in new[] { home, search, latest })
+        foreach (var pane in new[] { home, search, latest, chart, legend })
             Assert.DoesNotContain(pane, l => l.Contains(" items]") && !l.EndsWith("[0 items]"));
         Assert.DoesNotContain(search, l => l.StartsWith("TabButtonSearch"));
     }

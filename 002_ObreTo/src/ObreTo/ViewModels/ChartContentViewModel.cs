@@ -61,7 +61,7 @@ public partial class ChartContentViewModel : BaseViewModel {
             TJSongInfoListResult result = await apiService.GetTJ300ServiceAsync(1, 10, "PS", "B", "ALLALL");
             TJChart100Items.Clear();
 
-            if (result.SongInfoList.Count == 10) {
+            if (result?.SongInfoList.Count == 10) {
                 for (int i = 0; i < result.SongInfoList.Count / 2; i++) {
                     var item = result.SongInfoList[i];
                     item.Order = i + 1;
@@ -72,7 +72,7 @@ public partial class ChartContentViewModel : BaseViewModel {
                     TJChart100Items.Add(item1);
                 }
             } else {
-                for (int i = 0; i < result.SongInfoList.Count; i++) {
+                for (int i = 0; i < result?.SongInfoList.Count; i++) {
                     var item = result.SongInfoList[i];
                     item.Order = i + 1;
                     TJChart100Items.Add(item);
@@ -89,7 +89,7 @@ public partial class ChartContentViewModel : BaseViewModel {
         if (TJChartPRSItems.Count < 1) {
             TJSongInfoListResult result = await apiService.GetTJ300ServiceAsync(1, 10, "PRS", "B", "ALLALL");
             TJChartPRSItems.Clear();
-            for (int i = 0; i < result.SongInfoList.Count; i++) {
+            for (int i = 0; i < result?.SongInfoList.Count; i++) {
                 var item = result.SongInfoList[i];
                 item.Order = i + 1;
                 TJChartPRSItems.Add(item);
@@ -127,7 +127,7 @@ public partial class ChartContentViewModel : BaseViewModel {
 
         TJSongInfoListResult result = await apiService.GetTJ300ServiceAsync(1, 100, "PS", "B", agtype);
             TJChart100SubItems.Clear();
-            for (int i = 0; i < result.SongInfoList.Count; i++) {
+            for (int i = 0; i < result?.SongInfoList.Count; i++) {
                 var item = result.SongInfoList[i];
                 item.Order = i + 1;
                 TJChart100SubItems.Add(item);
@@ -147,7 +147,7 @@ public partial class ChartContentViewModel : BaseViewModel {
 
         TJSongInfoListResult result = await apiService.GetTJ300ServiceAsync(1, 100, "GS", genre, "ALLALL");
             TJChart100SubItems.Clear();
-            for (int i = 0; i < result.SongInfoList.Count; i++) {
+            for (int i = 0; i < result?.SongInfoList.Count; i++) {
             result.SongInfoList[i].Order = i + 1;
                 TJChart100SubItems.Add(result.SongInfoList[i]);
             }
@@ -164,7 +164,7 @@ public partial class ChartContentViewModel : BaseViewModel {
 
         TJSongInfoListResult result = await apiService.GetTJ300ServiceAsync(1, 100, "PRS", "B", "ALLALL");
         TJChart100SubItems.Clear();
-        for (int i = 0; i < result.SongInfoList.Count; i++) {
+        for (int i = 0; i < result?.SongInfoList.Count; i++) {
             var item = result.SongInfoList[i];
             item.Order = i + 1;
             TJChart100SubItems.Add(item);

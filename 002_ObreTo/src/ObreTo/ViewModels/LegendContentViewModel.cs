@@ -59,7 +59,8 @@ public partial class LegendContentViewModel : BaseViewModel {
         // 응답 전에 다른 탭으로 바뀌었으면 그 탭의 요청이 목록과 준비 상태를 맡는다.
         if (listType == "PICK" ? !SelPICK : !SelNOW)
             return;
-        TJLegendSubItems = new(allSongList.TJ410List);
+        if (allSongList != null)
+            TJLegendSubItems = new(allSongList.TJ410List);
 
         UtilFuncs.SetReady(true);
     }
@@ -68,6 +69,7 @@ public partial class LegendContentViewModel : BaseViewModel {
         UtilFuncs.SetReady(false);
 
         var allSongList = await apiService.GetTJ400ServiceAsync(listType, 1, 40);
+        if (allSongList != null)
             TJLegendChallengeItems = new(allSongList.TJ400List);
 
         UtilFuncs.SetReady(true);

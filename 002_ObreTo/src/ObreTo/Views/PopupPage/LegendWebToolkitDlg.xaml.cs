@@ -92,6 +92,8 @@ public partial class LegendWebToolkitDlg : Popup
     private async void RefreshComment()
     {
         TJ401Result LegendResult = await apiService.GetTJ401ServiceAsync(video.Seq);
+        if (LegendResult == null)
+            return;
 
         ObservableCollection<LegendDetailItem> legendItems = new ObservableCollection<LegendDetailItem>(LegendResult.Legends);
         if (LegendResult.Legends.Count > 0)
