@@ -2,6 +2,11 @@ using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using CommunityToolkit.Maui.Views;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Controls;
+using ObreTo.Models;
+using ObreTo.ViewModels;
 using Xunit;
 using static ObreTo.Tests.AppConsole;
 
@@ -345,6 +350,57 @@ public class AccountTests : IClassFixture<StandInServer>
         Assert.Equal(2, kept.Count);
         Assert.Contains("메모.txt", kept);
         Assert.Contains(kept, f => f.Contains(voices[0]) && f.EndsWith(".wav"));
+    }
+
+    /// <summary>The app's services built in this process, on this thread as its UI thread, with no server.</summary>
+    static IServiceProvider InProcess()
+    {
+        Environment.SetEnvironmentVariable("OBRETO_HOME", Directory.CreateTempSubdirectory("obreto-account").FullName);
+        Microsoft.Maui.WinUIHost.SetUpThread();
+        MauiProgram.CreateMauiApp();
+        return MauiProgram._serviceProvider;
+    }
+
+    [Fact]
+    public void ReservedQueue_AnEmptyQueueHasNoFirstSongAndPlayStartsTheChosenOrFirstReservedSong()
+    {
+        var services = InProcess();
+        Assert.Null(Task.Run(() => new ObreTo.Services.LocalDBService().GetFirstReservedSong()).Result);
+
+        var lists = services.GetRequiredService<MainSongListViewModel>();
+        var player = services.GetRequiredService<MainPlayerViewModel>();
+        lists.Songinfofavorite.Add(new SongInfoFavorite { Title = "애창곡" });
+        lists.ReservedSongs.Add(new SongInfoLocal { Title = "첫 예약곡" });
+        lists.ReservedSongs.Add(new SongInfoLocal { Title = "고른 예약곡" });
+        lists.PlayStartCommand.Execute(null);
+        Assert.Equal("첫 예약곡", player.SongInfoNow.Title);
+        lists.SelectedReservedSongs.Add(lists.ReservedSongs[1]);
+        lists.PlayStartCommand.Execute(null);
+        Assert.Equal("고른 예약곡", player.SongInfoNow.Title);
+    }
+
+    [Fact]
+    public void LogIn_TheToolkitLoginPopupClosesWhenTheLogInCompletesOrItsCloseButtonIsTapped()
+    {
+        var services = InProcess();
+        var session = AppSettings.SessId;
+        try
+        {
+            foreach (var completed in new[] { true, false })
+            {
+                var popup = new ObreTo.Views.PopupPage.TJLoginToolkitDlg(services.GetRequiredService<MainViewModel>());
+                var closed = new ContentPage().ShowPopupAsync(popup);
+                if (completed)
+                    ((Microsoft.Maui.IWebView)popup.FindByName<WebView>("webView")).Navigated(WebNavigationEvent.NewPage, "http://127.0.0.1:9/login/done?sessId=S1", WebNavigationResult.Success);
+                else
+                    popup.FindByName<Button>("btnClose").SendClicked();
+                Assert.True(closed.IsCompleted);
+            }
+        }
+        finally
+        {
+            AppSettings.SessId = session;
+        }
     }
 
     [Fact]

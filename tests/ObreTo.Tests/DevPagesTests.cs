@@ -1,4 +1,6 @@
+using Microsoft.Maui;
 using Microsoft.Maui.Controls;
+using Microsoft.Maui.Graphics;
 using ObreTo.Models;
 using Xunit;
 
@@ -200,5 +202,50 @@ public class DevPagesTests : IClassFixture<DevPagesApp>
         Assert.True(app.WaitFor("page: PlayerPage"));
         var shown = app.Show();
         Assert.EndsWith("Minimized", shown[shown.FindIndex(l => l.StartsWith("  PlayerViewTestPage")) - 1]);
+    }
+}
+
+/// <summary>The developer pages' controls and handlers, run in this process on this thread as the UI thread.</summary>
+public class DevPagesInProcessTests
+{
+    [Fact]
+    public void ProgressRadial_ATapRunsItsBoundCommand()
+    {
+        var radial = new ObreTo.Controls.ProgressRadial();
+        var ran = 0;
+        radial.Command = new Command(() => ran++);
+        ((IGraphicsView)radial).StartInteraction(new[] { new PointF(60, 60) });
+        Assert.Equal(1, ran);
+    }
+
+    [Fact]
+    public void InfiniteScrollCheckPage_ScrollsBeforeTheNextPageArrivesFetchItOnce()
+    {
+        var server = new StandInServer();
+        var baseUrl = Environment.GetEnvironmentVariable(AppSettings.BaseUrlVariable);
+        try
+        {
+            Environment.SetEnvironmentVariable(AppSettings.BaseUrlVariable, server.BaseUrl);
+            Environment.SetEnvironmentVariable("OBRETO_HOME", Directory.CreateTempSubdirectory("obreto-devpages").FullName);
+            var queue = WinUIHost.SetUpThread();
+            MauiProgram.CreateMauiApp();
+            var page = new ObreTo.Views.InfiniteScrollCheckPage();
+            var model = (ObreTo.Views.ContentCheckViewModel)page.BindingContext;
+            queue.Run(model.GetDataAsync());
+
+            // The stand-in chart holds 30 songs: page 2 of 20 brings the last 10.
+            var list = page.FindByName<CollectionView>("listView");
+            for (var i = 0; i < 2; i++)
+                list.SendScrolled(new ItemsViewScrolledEventArgs { FirstVisibleItemIndex = 0, LastVisibleItemIndex = 19 });
+            queue.Run(Task.Delay(1500));
+            Assert.Equal(30, model.TJChartSubItems.Count);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(AppSettings.BaseUrlVariable, baseUrl);
+            // The queue no longer runs: the server stops without it.
+            SynchronizationContext.SetSynchronizationContext(null);
+            server.Dispose();
+        }
     }
 }

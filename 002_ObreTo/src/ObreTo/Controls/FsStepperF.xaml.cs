@@ -31,12 +31,12 @@ public partial class FsStepperF : ContentView
 
     private void btnMinus_Clicked(object sender, EventArgs e)
     {
-        this.Value = Math.Round(this.Value - 0.1, 1);
+        this.Value = Math.Round(this.Value - this.Step, 1);
     }
 
     private void btnPlus_Clicked(object sender, EventArgs e)
     {
-        this.Value = Math.Round(this.Value + 0.1, 1);
+        this.Value = Math.Round(this.Value + this.Step, 1);
 
     }
 }

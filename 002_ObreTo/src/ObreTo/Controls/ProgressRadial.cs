@@ -208,6 +208,7 @@ public class ProgressRadial : GraphicsView
     {
         Pressed?.Invoke(this, EventArgs.Empty);
         PressedCommand?.Execute(PressedCommandParameter);
+        Command?.Execute(CommandParameter);
     }
 
     private void BarChartView_Loaded(object? sender, EventArgs e)
@@ -398,7 +399,7 @@ public class ProgressRadialDrawable : IDrawable
             canvas.SaveState();
             var x = dirtyRect.Width / 2;
             var y = dirtyRect.Height / 2;
-            canvas.FontColor = Colors.White;
+            canvas.FontColor = TitleTextColor;
             if(TitleText.Length > 5)
             {
                 TitleText = TitleText.Substring(0, 5);

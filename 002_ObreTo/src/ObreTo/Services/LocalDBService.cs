@@ -55,7 +55,7 @@ public class LocalDBService
         await Init();
         return await Database.Table<ThemeInfo>().Where(i => i.Seq == seq).DeleteAsync();
     }
-    public async void DeleteThemeItemsAsync()
+    public async Task DeleteThemeItemsAsync()
     {
         await Init();
         await Database.Table<ThemeInfo>().DeleteAsync();
@@ -100,7 +100,7 @@ public class LocalDBService
         await Init();
         string sqlSearch = "SELECT * FROM SongInfoLocal ORDER BY " +
         " Priority DESC, ID ASC";
-        return (await Database.QueryAsync<SongInfoLocal>(sqlSearch)).First();
+        return (await Database.QueryAsync<SongInfoLocal>(sqlSearch)).FirstOrDefault();
     }
 
     public async Task<List<SongInfoLocal>> GetItemsAsync()

@@ -75,7 +75,8 @@ public partial class MainSongListViewModel : BaseViewModel
     [RelayCommand]
     void PlayStart(string param)
     {
-        WeakReferenceMessenger.Default.Send<SongInfoBase>(Songinfofavorite[0]);
+        if (ReservedSongs.Count > 0)
+            WeakReferenceMessenger.Default.Send<SongInfoBase>((SongInfoLocal)(SelectedReservedSongs.FirstOrDefault() ?? ReservedSongs[0]));
     }
     [RelayCommand]
     void Reserve(string param)

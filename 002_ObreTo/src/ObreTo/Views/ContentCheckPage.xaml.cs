@@ -109,7 +109,6 @@ public partial class ContentCheckViewModel : ViewModels.BaseViewModel
             if (int.TryParse(CountGetData, out int count))
             {
                 var resultbutbap = await this.apiService.GetTJ300ServiceAsync(nPage, count, "PS", "B", "ALLALL");
-                sw.Restart();
                 nPage++;
                 TJChartSubItems.AddRange(resultbutbap.SongInfoList);
             }

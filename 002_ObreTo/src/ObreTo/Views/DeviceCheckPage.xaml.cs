@@ -35,7 +35,16 @@ public partial class DeviceCheckPage : ContentPage
     {
         if (MediaPicker.Default.IsCaptureSupported)
         {
-            FileResult photo = await MediaPicker.Default.CapturePhotoAsync();
+            FileResult photo;
+            try
+            {
+                photo = await MediaPicker.Default.CapturePhotoAsync();
+            }
+            catch (PermissionException ex)
+            {
+                UtilFuncs.MessageBox(ex.Message);
+                return;
+            }
 
             if (photo != null)
             {

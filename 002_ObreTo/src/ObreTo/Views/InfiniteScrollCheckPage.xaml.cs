@@ -65,9 +65,9 @@ public partial class InfiniteScrollCheckPage : ContentPage
 
     private void CollectionView_Scrolled(object sender, ItemsViewScrolledEventArgs e)
     {
-        if(e.LastVisibleItemIndex > (contentCheckVM.TJChartSubItems.Count - e.LastVisibleItemIndex + e.FirstVisibleItemIndex))
+        if(e.LastVisibleItemIndex > (contentCheckVM.TJChartSubItems.Count - e.LastVisibleItemIndex + e.FirstVisibleItemIndex) && contentCheckVM.GetNextDataCommand.CanExecute(null))
         {
-            contentCheckVM.GetNextData();
+            contentCheckVM.GetNextDataCommand.Execute(null);
         }
     }
 }

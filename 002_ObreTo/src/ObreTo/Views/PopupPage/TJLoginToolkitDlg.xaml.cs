@@ -25,12 +25,12 @@ public partial class TJLoginToolkitDlg : Popup
         if (snsManager.InitUserToken(e.Url))
         {
             MainViewModel.SetLogin(snsManager.sessId);
-            MopupService.Instance.PopAsync(true);
+            Close();
         }
     }
 
     private void btnClose_Clicked(object sender, EventArgs e)
     {
-        MopupService.Instance.PopAsync(true);
+        Close();
     }
 }
