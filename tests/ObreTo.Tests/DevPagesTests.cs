@@ -239,6 +239,16 @@ public class DevPagesInProcessTests
                 list.SendScrolled(new ItemsViewScrolledEventArgs { FirstVisibleItemIndex = 0, LastVisibleItemIndex = 19 });
             queue.Run(Task.Delay(1500));
             Assert.Equal(30, model.TJChartSubItems.Count);
+
+            // A gateway that can't be reached: the page keeps its list, and a chart comes empty.
+            Environment.SetEnvironmentVariable(AppSettings.BaseUrlVariable, "http://127.0.0.1:9");
+            foreach (var load in new[] { model.GetDataAsync(), model.GetChartSubData100("ALLALL") })
+            {
+                queue.Run(load);
+                load.GetAwaiter().GetResult();
+            }
+            Assert.Equal(30, model.TJChartSubItems.Count);
+            Assert.Empty(model.TJChart100SubItems);
         }
         finally
         {

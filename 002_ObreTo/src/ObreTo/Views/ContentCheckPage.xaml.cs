@@ -79,7 +79,7 @@ public partial class ContentCheckViewModel : ViewModels.BaseViewModel
             {
                 var resultbutbap = await this.apiService.GetTJ300ServiceAsync(nPage, count, "PS", "B", "ALLALL");
                 nPage++;
-                TJChartSubItems.AddRange(resultbutbap.SongInfoList);
+                TJChartSubItems.AddRange(resultbutbap?.SongInfoList ?? new());
             }
 
             sw.Stop();
@@ -110,7 +110,7 @@ public partial class ContentCheckViewModel : ViewModels.BaseViewModel
             {
                 var resultbutbap = await this.apiService.GetTJ300ServiceAsync(nPage, count, "PS", "B", "ALLALL");
                 nPage++;
-                TJChartSubItems.AddRange(resultbutbap.SongInfoList);
+                TJChartSubItems.AddRange(resultbutbap?.SongInfoList ?? new());
             }
 
             sw.Stop();
@@ -169,7 +169,7 @@ public partial class ContentCheckViewModel : ViewModels.BaseViewModel
         this.IsSub = false;
 
         var result = await this.apiService.GetTJ300ServiceAsync(1, 10, "PS", "B", "ALLALL");
-        TJChart100Items = new ObservableCollection<SongInfoBase>(result.SongInfoList);
+        TJChart100Items = new ObservableCollection<SongInfoBase>(result?.SongInfoList ?? new());
         await GetChartMainPRSData();
 
     }
@@ -177,7 +177,7 @@ public partial class ContentCheckViewModel : ViewModels.BaseViewModel
     public async Task GetChartMainPRSData()
     {
         var result = await this.apiService.GetTJ300ServiceAsync(1, 10, "PRS", "B", "ALLALL");
-        TJChartPRSItems = new ObservableCollection<SongInfoBase>(result.SongInfoList);
+        TJChartPRSItems = new ObservableCollection<SongInfoBase>(result?.SongInfoList ?? new());
     }
 
     public async Task GetChartSubData100(string agtype)
@@ -225,7 +225,7 @@ public partial class ContentCheckViewModel : ViewModels.BaseViewModel
         }
 
         var result = await this.apiService.GetTJ300ServiceAsync(1, 100, "PS", "B", agtype);
-        TJChart100SubItems = new ObservableCollection<SongInfoBase>(result.SongInfoList);
+        TJChart100SubItems = new ObservableCollection<SongInfoBase>(result?.SongInfoList ?? new());
     }
 
     public async Task GetChartSubGenreData(string genre)
@@ -237,7 +237,7 @@ public partial class ContentCheckViewModel : ViewModels.BaseViewModel
         this.StrGenre = UtilFuncs.GetGenreText(genre.ToUpper());
 
         var result = await this.apiService.GetTJ300ServiceAsync(1, 100, "GS", genre, "ALLALL");
-        TJChart100SubItems = new ObservableCollection<SongInfoBase>(result.SongInfoList);
+        TJChart100SubItems = new ObservableCollection<SongInfoBase>(result?.SongInfoList ?? new());
     }
 
     public async Task GetChartSubPRSData()
@@ -251,6 +251,6 @@ public partial class ContentCheckViewModel : ViewModels.BaseViewModel
             TJChart100SubItems.Clear();
         }
         var result = await this.apiService.GetTJ300ServiceAsync(1, 100, "PRS", "B", "ALLALL");
-        TJChart100SubItems = new ObservableCollection<SongInfoBase>(result.SongInfoList);
+        TJChart100SubItems = new ObservableCollection<SongInfoBase>(result?.SongInfoList ?? new());
     }
 }
