@@ -399,7 +399,7 @@ public class ProgressRadialDrawable : IDrawable
             canvas.SaveState();
             var x = dirtyRect.Width / 2;
             var y = dirtyRect.Height / 2;
-            canvas.FontColor = TitleTextColor;
+            canvas.FontColor = Colors.White;
             if(TitleText.Length > 5)
             {
                 TitleText = TitleText.Substring(0, 5);
