@@ -395,6 +395,9 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
         var view = new PlayerModeView();
         view.SetValue(PlayerModeView.IsPlayerModerProperty, true);
         Assert.False(view.FindByName<HorizontalStackLayout>("WindowControls").IsVisible);
+        var page = new ObreTo.Views.Test.PlayerViewTestPage();
+        page.SetValue(ObreTo.Views.Test.PlayerViewTestPage.IsPlayerModerProperty, true);
+        Assert.False(page.FindByName<HorizontalStackLayout>("WindowControls").IsVisible);
 
         // Shown over a page, the song settings popup made with the view model sets its gender buttons up.
         player.SSet_Gender = 2;

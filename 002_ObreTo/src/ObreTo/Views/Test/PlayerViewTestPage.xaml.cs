@@ -68,8 +68,8 @@ public partial class PlayerViewTestPage : ContentPage
             "IsPlayerMode",
             typeof(bool),
             typeof(PlayerView),
-            false
-            );
+            false,
+            propertyChanged: (bindable, oldValue, newValue) => ((PlayerViewTestPage)bindable).IsPlayerMode = (bool)newValue); // 바인딩으로 바뀐 값도 위 표시 처리를 거친다
 
     private async void PlayerView_Loaded(object sender, EventArgs e)
     {
