@@ -352,19 +352,10 @@ public class AccountTests : IClassFixture<StandInServer>
         Assert.Contains(kept, f => f.Contains(voices[0]) && f.EndsWith(".wav"));
     }
 
-    /// <summary>The app's services built in this process, on this thread as its UI thread, with no server.</summary>
-    static IServiceProvider InProcess()
-    {
-        Environment.SetEnvironmentVariable("OBRETO_HOME", Directory.CreateTempSubdirectory("obreto-account").FullName);
-        Microsoft.Maui.WinUIHost.SetUpThread();
-        MauiProgram.CreateMauiApp();
-        return MauiProgram._serviceProvider;
-    }
-
     [Fact]
     public void ReservedQueue_AnEmptyQueueHasNoFirstSongAndPlayStartsTheChosenOrFirstReservedSong()
     {
-        var services = InProcess();
+        var services = PlayerSettingsTests.InProcess();
         Assert.Null(Task.Run(() => new ObreTo.Services.LocalDBService().GetFirstReservedSong()).Result);
 
         var lists = services.GetRequiredService<MainSongListViewModel>();
@@ -382,7 +373,7 @@ public class AccountTests : IClassFixture<StandInServer>
     [Fact]
     public void LogIn_TheToolkitLoginPopupClosesWhenTheLogInCompletesOrItsCloseButtonIsTapped()
     {
-        var services = InProcess();
+        var services = PlayerSettingsTests.InProcess();
         var session = AppSettings.SessId;
         try
         {

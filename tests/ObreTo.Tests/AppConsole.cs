@@ -150,22 +150,27 @@ public sealed class StandInServer : IDisposable
             else if (refused.Contains("session") && body.Contains("\"specId\":\"997\""))
                 await Results.Text("{\"ReturnCode\":\"false\",\"ReturnMsg\":\"\",\"Result\":[]}", "application/json").ExecuteAsync(context);
             else
-            {
-                var request = new HttpRequestMessage(new HttpMethod(context.Request.Method), target + path + context.Request.QueryString);
-                if (body.Length > 0)
-                    request.Content = new StringContent(body, Encoding.UTF8, "application/json");
-                var response = await http.SendAsync(request);
-                context.Response.StatusCode = (int)response.StatusCode;
-                context.Response.ContentType = response.Content.Headers.ContentType?.ToString();
-                context.Response.Headers.Location = response.Headers.Location?.ToString();
-                var answer = await response.Content.ReadAsByteArrayAsync();
-                if (body.Contains("\"specId\":\"6\"") && !refused.Contains("billing"))
-                    answer = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(answer).Replace("\"RemainDay\":0,", "\"RemainDay\":30,"));
-                await context.Response.Body.WriteAsync(answer);
-            }
+                await PassOn(context, http, target, body, answer => body.Contains("\"specId\":\"6\"") && !refused.Contains("billing")
+                    ? Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(answer).Replace("\"RemainDay\":0,", "\"RemainDay\":30,"))
+                    : answer);
         });
         front.Start();
         return front;
+    }
+
+    /// <summary>Passes a front's request (its body already read) on to <paramref name="target"/> and writes the answer
+    /// back, as <paramref name="change"/> changes it.</summary>
+    internal static async Task PassOn(HttpContext context, HttpClient http, string target, string body, Func<byte[], byte[]> change = null)
+    {
+        var request = new HttpRequestMessage(new HttpMethod(context.Request.Method), target + context.Request.Path + context.Request.QueryString);
+        if (body.Length > 0)
+            request.Content = new StringContent(body, Encoding.UTF8, "application/json");
+        var response = await http.SendAsync(request);
+        context.Response.StatusCode = (int)response.StatusCode;
+        context.Response.ContentType = response.Content.Headers.ContentType?.ToString();
+        context.Response.Headers.Location = response.Headers.Location?.ToString();
+        var answer = await response.Content.ReadAsByteArrayAsync();
+        await context.Response.Body.WriteAsync(change == null ? answer : change(answer));
     }
 
     public void Dispose() => app.StopAsync().Wait();

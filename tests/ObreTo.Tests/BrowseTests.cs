@@ -86,14 +86,7 @@ public class BrowseTests : IClassFixture<StandInServer>
                 context.Response.StatusCode = 500;
                 return;
             }
-            var request = new HttpRequestMessage(new HttpMethod(context.Request.Method), target + context.Request.Path + context.Request.QueryString);
-            if (body.Length > 0)
-                request.Content = new StringContent(body, Encoding.UTF8, "application/json");
-            var response = await http.SendAsync(request);
-            context.Response.StatusCode = (int)response.StatusCode;
-            context.Response.ContentType = response.Content.Headers.ContentType?.ToString();
-            context.Response.Headers.Location = response.Headers.Location?.ToString();
-            await context.Response.Body.WriteAsync(await response.Content.ReadAsByteArrayAsync());
+            await StandInServer.PassOn(context, http, target, body);
         });
         front.Start();
         return front;

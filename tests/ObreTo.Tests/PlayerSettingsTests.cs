@@ -300,7 +300,7 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
     }
 
     /// <summary>The app's services built in this process, on this thread as its UI thread.</summary>
-    static IServiceProvider InProcess()
+    internal static IServiceProvider InProcess()
     {
         Environment.SetEnvironmentVariable("OBRETO_HOME", Directory.CreateTempSubdirectory("obreto-playerB").FullName);
         Microsoft.Maui.WinUIHost.SetUpThread();
