@@ -42,9 +42,8 @@ internal class XTFLib
 
     void ReadFromHttp(string url)
     {
-        using HttpClient httpClient = new HttpClient();
-        using var response = httpClient.GetAsync(url).Result;
-        var byteArray = response.Content.ReadAsByteArrayAsync().Result;
+        HttpClient httpClient = new HttpClient();
+        var byteArray = httpClient.GetAsync(url).Result.Content.ReadAsByteArrayAsync().Result;
         var s = ByteArrayToString(byteArray);
         MyCallback(s);
     }
