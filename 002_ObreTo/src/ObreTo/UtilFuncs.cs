@@ -337,11 +337,9 @@ namespace ObreTo
         public static IntPtr ConvertStringToIntPtr(string str)
         {
             byte[] bytes = Encoding.UTF8.GetBytes(str + "\0"); // null 문자 추가하여 문자열 종료 표시
-            sbyte[] sbytes = new sbyte[bytes.Length];
-            Buffer.BlockCopy(bytes, 0, sbytes, 0, bytes.Length); // uint8_t[] -> sbyte[] 변환
 
             // GC가 옮기지 않는 비관리 메모리에 복사 (사용 후 Marshal.FreeHGlobal로 해제)
-            IntPtr ptr = Marshal.AllocHGlobal(sbytes.Length);
+            IntPtr ptr = Marshal.AllocHGlobal(bytes.Length);
             Marshal.Copy(bytes, 0, ptr, bytes.Length);
             return ptr;
         }
