@@ -27,30 +27,12 @@ namespace AudioWrapper
 
         public void SetVoiceEffect(int bEffect)
         {
-            int num;
-            if (0 == bEffect)
-            {
-                num = 0;
-            }
-            else
-            {
-                num = 1;
-            }
-            NativeAudio.voiceEffectEnabled = (num != 0);
+            NativeAudio.voiceEffectEnabled = bEffect != 0;
         }
 
         public void SetHeadsetState(int bConnect)
         {
-            int num;
-            if (0 == bConnect)
-            {
-                num = 0;
-            }
-            else
-            {
-                num = 1;
-            }
-            NativeAudio.headsetConnected = (num != 0);
+            NativeAudio.headsetConnected = bConnect != 0;
         }
 
         public unsafe int GetDurationMs()
