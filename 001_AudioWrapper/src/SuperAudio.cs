@@ -1,4 +1,3 @@
-using System;
 using System.Runtime.InteropServices;
 
 namespace AudioWrapper
@@ -39,9 +38,7 @@ namespace AudioWrapper
         {
             if (NativeAudio.player != null)
             {
-                uint num = NativeAudio.getDurationMs(NativeAudio.player);
-                GC.KeepAlive(this);
-                return (int)num;
+                return (int)NativeAudio.getDurationMs(NativeAudio.player);
             }
             return 0;
         }
@@ -50,9 +47,7 @@ namespace AudioWrapper
         {
             if (NativeAudio.player != null)
             {
-                uint num = NativeAudio.getPositionMs(NativeAudio.player);
-                GC.KeepAlive(this);
-                return (int)num;
+                return (int)NativeAudio.getPositionMs(NativeAudio.player);
             }
             return 0;
         }
@@ -61,9 +56,8 @@ namespace AudioWrapper
         {
             if (NativeAudio.player != null)
             {
-                double num = nPos;
-                NativeAudio.setPosition(NativeAudio.player, num, false, false, false, false);
-                NativeAudio.setPosition(NativeAudio.voicePlayer, num, false, false, false, false);
+                NativeAudio.setPosition(NativeAudio.player, nPos, false, false, false, false);
+                NativeAudio.setPosition(NativeAudio.voicePlayer, nPos, false, false, false, false);
             }
         }
 
