@@ -1,4 +1,4 @@
-// Missing own code of part 003: the DataSource engine. It filters, sorts and groups a source
+// The DataSource engine. It filters, sorts and groups a source
 // collection into Items and DisplayItems and follows the source's collection changes.
 using System.Collections;
 using System.Collections.ObjectModel;

@@ -1,4 +1,4 @@
-// Missing own code of part 003: the sort and group descriptors and the default group comparer
+// The sort and group descriptors and the default group comparer
 // that GroupList uses.
 using Syncfusion.Maui.DataSource.Extensions;
 

@@ -1,4 +1,4 @@
-// Missing own code of part 003: the enums and the filter interface that GroupList, DisplayItems,
+// The enums and the filter interface that GroupList, DisplayItems,
 // FilterPredicate and FilterDefinition name.
 using System.Collections.ObjectModel;
 

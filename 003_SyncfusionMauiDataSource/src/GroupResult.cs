@@ -1,4 +1,4 @@
-// Missing own code of part 003: one group of the group tree that GroupList builds and
+// One group of the group tree that GroupList builds and
 // DisplayItems and DataSourceHelper walk.
 namespace Syncfusion.Maui.DataSource.Extensions
 {

@@ -1,4 +1,4 @@
-// Missing own code of part 003: the value conversion that part 004 calls to turn an editor value
+// The value conversion that part 004 calls to turn an editor value
 // into the type of the bound property.
 namespace Syncfusion.Maui.DataSource.Extensions
 {
