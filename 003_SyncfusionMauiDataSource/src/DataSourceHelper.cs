@@ -37,8 +37,6 @@ namespace Syncfusion.Maui.DataSource
                 {
                     expression = groupResult.SubGroupsList.GetGroupLastItem();
                 }
-
-                groupResult = null!;
             }
 
             return expression!;
@@ -110,8 +108,6 @@ namespace Syncfusion.Maui.DataSource
                     else if (groupResult.SubGroupsList != null && groupResult.IsExpand)
                         GetGroupCumulativeIndex(groupResult.SubGroupsList, ref index);
                 }
-
-                groupResult = null!;
             }
         }
         internal static object GetGroupFirstItem(this GroupResult group)
@@ -137,8 +133,6 @@ namespace Syncfusion.Maui.DataSource
                 {
                     expression = groupResult.SubGroupsList.GetGroupFirstItem();
                 }
-
-                groupResult = null!;
             }
             return expression!;
         }

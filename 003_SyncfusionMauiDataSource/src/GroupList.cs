@@ -161,7 +161,6 @@ namespace Syncfusion.Maui.DataSource
 
                 if (canAddRecord)
                     isGroupFound = InsertItemInGroup(group, index, maxLevel, item, ref startIndex, ref changedItems);
-                group = null!;
             }
 
             if (!isGroupFound && canAddRecord)
@@ -182,7 +181,6 @@ namespace Syncfusion.Maui.DataSource
                             else
                                 this.dataSource.Items.Add(value);
                         }
-                        value = null!;
                     }
 
                     isGroupFound = true;
