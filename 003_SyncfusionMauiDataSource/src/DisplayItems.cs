@@ -359,8 +359,7 @@ namespace Syncfusion.Maui.DataSource
 
                 if (Groups!.Count > 0)
                 {
-                    object? item = DataSourceHelper.GetNextItem(Groups, current);
-                    this.next = item;
+                    this.next = DataSourceHelper.GetNextItem(Groups, current);
                 }
                 else
                 {

@@ -35,9 +35,7 @@ namespace Syncfusion.Maui.DataSource
 
                     System.Reflection.PropertyInfo pInfo = type.GetProperties().Where(pi => pi.Name == "Key").FirstOrDefault()!;
 
-                    object key = pInfo.GetValue(Details, null)!;
-
-                    return key;
+                    return pInfo.GetValue(Details, null)!;
                 }
 
                 return null;

@@ -143,7 +143,7 @@ namespace Syncfusion.Maui.DataSource
                         (groupComparer as ISortDirection)!.SortDirection = sortDescriptor!.Direction;
                 }
                 else
-                    groupComparer = new GroupResultComparer() { SortDirection = (sortDescriptor != null) ? sortDescriptor.Direction : ListSortDirection.Ascending } as IComparer<GroupResult>;
+                    groupComparer = new GroupResultComparer() { SortDirection = (sortDescriptor != null) ? sortDescriptor.Direction : ListSortDirection.Ascending };
             }
             return groupComparer;
         }
@@ -290,9 +290,7 @@ namespace Syncfusion.Maui.DataSource
                 return false;
             }
             GroupDescriptor gDescriptor = dataSource.GroupDescriptors[group.Level - 1];
-            object? keyValue = null;
-
-            keyValue = dataSource.GroupKeySelectors.ElementAt(dataSource.GroupDescriptors.IndexOf(gDescriptor)).Invoke(item);
+            object? keyValue = dataSource.GroupKeySelectors.ElementAt(dataSource.GroupDescriptors.IndexOf(gDescriptor)).Invoke(item);
 
             if ((keyValue != null || group.Key != null) && ((keyValue is Nullable) && (group.Key is Nullable)) || (!(keyValue is System.IComparable) && !(group.Key is System.IComparable) && Equals(keyValue, group.Key)))
             {
