@@ -24,22 +24,22 @@ namespace Syncfusion.Maui.DataSource
         /// </summary>
         public static object GetGroupLastItem(this List<GroupResult> groupList)
         {
-            object? expression = null;
+            object? lastItem = null;
             for (int i = 0; i < groupList.Count; i++)
             {
                 GroupResult groupResult = groupList[i];
 
                 if (groupResult.SubGroupsList == null)
                 {
-                    expression = groupResult.IsExpand ? groupResult.ItemList.Last() : groupResult;
+                    lastItem = groupResult.IsExpand ? groupResult.ItemList.Last() : groupResult;
                 }
                 else
                 {
-                    expression = groupResult.SubGroupsList.GetGroupLastItem();
+                    lastItem = groupResult.SubGroupsList.GetGroupLastItem();
                 }
             }
 
-            return expression!;
+            return lastItem!;
         }
 
         internal static object? GetElementAtIndex(this GroupResult group, int index, ref int refIndex)
@@ -120,21 +120,21 @@ namespace Syncfusion.Maui.DataSource
 
         internal static object GetGroupFirstItem(this List<GroupResult> groupList)
         {
-            object? expression = null;
+            object? firstItem = null;
             for (int i = 0; i < groupList.Count; i++)
             {
                 GroupResult groupResult = groupList[i];
 
                 if (groupResult.SubGroupsList == null)
                 {
-                    expression = groupResult.IsExpand ? groupResult.ItemList.FirstOrDefault() : groupResult;
+                    firstItem = groupResult.IsExpand ? groupResult.ItemList.FirstOrDefault() : groupResult;
                 }
                 else
                 {
-                    expression = groupResult.SubGroupsList.GetGroupFirstItem();
+                    firstItem = groupResult.SubGroupsList.GetGroupFirstItem();
                 }
             }
-            return expression!;
+            return firstItem!;
         }
 
         internal static object? GetNextItem(this List<GroupResult> groups, object item)

@@ -208,13 +208,13 @@ namespace Syncfusion.Maui.DataSource
 
             if (maxLevel == groupResult.Level)
                 changedItems = GetChangedItems(groupResult, changedItems, item);
-            var pgd = this.dataSource.GroupDescriptors[groupResult.Level - 1];
-            var pSD = this.dataSource.SortDescriptors.FirstOrDefault(s => s.PropertyName == pgd.PropertyName);
-            groupResult.Key = this.dataSource.GroupKeySelectors.ElementAt(this.dataSource.GroupDescriptors.IndexOf(pgd)).Invoke(item)!;
+            var groupDescriptor = this.dataSource.GroupDescriptors[groupResult.Level - 1];
+            var sortDescriptor = this.dataSource.SortDescriptors.FirstOrDefault(s => s.PropertyName == groupDescriptor.PropertyName);
+            groupResult.Key = this.dataSource.GroupKeySelectors.ElementAt(this.dataSource.GroupDescriptors.IndexOf(groupDescriptor)).Invoke(item)!;
             var array = groups.ToArray();
-            if (pgd.Comparer != null || pSD != null)
+            if (groupDescriptor.Comparer != null || sortDescriptor != null)
             {
-                int index = Array.BinarySearch(array, groupResult, GetGroupComparer(groupResult, pSD!));
+                int index = Array.BinarySearch(array, groupResult, GetGroupComparer(groupResult, sortDescriptor!));
                 if (index < 0)
                 {
                     index = ~index;
@@ -377,10 +377,10 @@ namespace Syncfusion.Maui.DataSource
         internal void RefreshSortingOrderForGroups()
         {
             SortDescriptor sortKey = GetSortKey(0);
-            IComparer<GroupResult> pGroupComparer = this.dataSource.GroupDescriptors.First().Comparer;
-            if (sortKey.PropertyName != null || pGroupComparer != null)
+            IComparer<GroupResult> groupComparer = this.dataSource.GroupDescriptors.First().Comparer;
+            if (sortKey.PropertyName != null || groupComparer != null)
             {
-                RefreshSortingOrderForGroups(this, sortKey, pGroupComparer);
+                RefreshSortingOrderForGroups(this, sortKey, groupComparer);
             }
             SortForAllGroups(this);
         }
@@ -389,10 +389,10 @@ namespace Syncfusion.Maui.DataSource
         {
             if (dataSource.GroupDescriptors.Count > 0)
             {
-                GroupDescriptor pgd = dataSource.GroupDescriptors[level];
+                GroupDescriptor groupDescriptor = dataSource.GroupDescriptors[level];
                 for (int i = 0; i < dataSource.SortDescriptors.Count; i++)
                 {
-                    if (dataSource.SortDescriptors[i].PropertyName == pgd.PropertyName)
+                    if (dataSource.SortDescriptors[i].PropertyName == groupDescriptor.PropertyName)
                     {
                         return dataSource.SortDescriptors[i];
                     }
@@ -411,10 +411,10 @@ namespace Syncfusion.Maui.DataSource
                     if (dataSource.GroupDescriptors.Count > result.Level)
                     {
                         SortDescriptor sortKey = GetSortKey(result.Level);
-                        IComparer<GroupResult> pgroupComparer = dataSource.GroupDescriptors[result.Level].Comparer;
-                        if (sortKey.PropertyName != null || pgroupComparer != null)
+                        IComparer<GroupResult> groupComparer = dataSource.GroupDescriptors[result.Level].Comparer;
+                        if (sortKey.PropertyName != null || groupComparer != null)
                         {
-                            RefreshSortingOrderForGroups(result.SubGroupsList!, sortKey, pgroupComparer);
+                            RefreshSortingOrderForGroups(result.SubGroupsList!, sortKey, groupComparer);
                         }
                         SortForAllGroups(result.SubGroupsList!);
                     }
