@@ -37,9 +37,9 @@ namespace Syncfusion.Maui.DataSource
         public void AddItemInGroup(object item, int index)
         {
             List<object> changedItems = new List<object>();
-            int removedCount = -1;
-            this.InsertItem(this, index, item, ref removedCount, ref changedItems);
-            NotifyCollectionChangedEventArgs eventArg = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, changedItems, removedCount);
+            int addedItemIndex = -1;
+            this.InsertItem(this, index, item, ref addedItemIndex, ref changedItems);
+            NotifyCollectionChangedEventArgs eventArg = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, changedItems, addedItemIndex);
             this.DisplayItems.RaiseCollectionChanged(eventArg);
 
         }
