@@ -93,8 +93,8 @@ namespace Syncfusion.Maui.DataForm
                 var index = System.Linq.Expressions.Expression.ArrayIndex(argumentsParameter, System.Linq.Expressions.Expression.Constant(i));
                 // Converting from object to a value-type parameter is an unbox, so a null element
                 // for such a parameter fails when the delegate runs.
-                var parameterType = System.Linq.Expressions.Expression.Convert(index, parameters[i].ParameterType);
-                arguments.Add(parameterType);
+                var argument = System.Linq.Expressions.Expression.Convert(index, parameters[i].ParameterType);
+                arguments.Add(argument);
             }
 
             // Static methods, and methods without a declaring type, get a null instance
@@ -213,9 +213,9 @@ namespace Syncfusion.Maui.DataForm
 
             // A name such as "Name" is plain, while "Address.City" and "Phones[0]" take the path
             // walk below.
-            bool value = dataFormItem.FieldName.Contains(".") || dataFormItem.FieldName.Contains("[");
+            bool isComplexType = dataFormItem.FieldName.Contains(".") || dataFormItem.FieldName.Contains("[");
 
-            if (!value)
+            if (!isComplexType)
             {
                 // A plain field whose PropertyInfo was never resolved cannot be read, so it yields
                 // null.
@@ -300,12 +300,12 @@ namespace Syncfusion.Maui.DataForm
             for (int i = 0; i < propertyNameList.Length; i++)
             {
                 string? propName = propertyNameList[i];
-                string value = string.Empty;
+                string indexerValue = string.Empty;
 
-                // For the segment "Orders[2]", propName becomes "Orders" and value becomes "2".
+                // For the segment "Orders[2]", propName becomes "Orders" and indexerValue becomes "2".
                 // For a plain segment, IsIndexerProperty returns false and leaves both strings as
                 // they were.
-                var isIndexerProperty = IsIndexerProperty(ref propName, ref value);
+                var isIndexerProperty = IsIndexerProperty(ref propName, ref indexerValue);
 
                 // The lookup uses the runtime type of the current object, so properties declared
                 // on a derived type are found even when the parent property's declared type is a
@@ -333,7 +333,7 @@ namespace Syncfusion.Maui.DataForm
                     // non-numeric index such as "[a]".
                     if (localValue.GetType().IsArray)
                     {
-                        var indexValue = Convert.ToInt32(value);
+                        var indexValue = Convert.ToInt32(indexerValue);
                         var tempArray = ((Array)localValue);
                         localValue = tempArray.GetValue(indexValue);
                     }
@@ -348,7 +348,7 @@ namespace Syncfusion.Maui.DataForm
                         if (indexerPropertyInfo != null)
                         {
                             var parameters = indexerPropertyInfo.GetIndexParameters();
-                            var indexValue = Convert.ChangeType(value, parameters[0].ParameterType);
+                            var indexValue = Convert.ChangeType(indexerValue, parameters[0].ParameterType);
                             localValue = indexerPropertyInfo.GetValue(localValue, new object[] { indexValue });
                         }
                     }
@@ -395,10 +395,10 @@ namespace Syncfusion.Maui.DataForm
 
             for (int i = 0; i < propertyNameList.Length; i++)
             {
-                string value2 = string.Empty;
+                string indexerValue = string.Empty;
                 string? propName = propertyNameList[i];
 
-                var isIndexerProperty = IsIndexerProperty(ref propName, ref value2);
+                var isIndexerProperty = IsIndexerProperty(ref propName, ref indexerValue);
 
                 var rproperty = localValue.GetType().GetRuntimeProperty(propName);
                 if (rproperty == null)
@@ -432,7 +432,7 @@ namespace Syncfusion.Maui.DataForm
                 {
                     if (localValue.GetType().IsArray)
                     {
-                        var indexValue = Convert.ToInt32(value2);
+                        var indexValue = Convert.ToInt32(indexerValue);
                         var tempArray = ((Array)localValue);
                         // An indexed last segment on an array stores value in that element.
                         if (i == propertyNameList.Length - 1)
@@ -454,7 +454,7 @@ namespace Syncfusion.Maui.DataForm
                         }
 
                         var parameters = indexerPropertyInfo.GetIndexParameters();
-                        var indexValue = Convert.ChangeType(value2, parameters[0].ParameterType);
+                        var indexValue = Convert.ChangeType(indexerValue, parameters[0].ParameterType);
                         // An indexed last segment writes through the indexer. For example,
                         // "Scores[3]" on a List<int> stores value at position 3, and a read-only
                         // indexer ends the call instead.
