@@ -205,7 +205,7 @@ namespace Syncfusion.Maui.DataForm
             // DataFormInfo, while the reads below use the dataForm argument's DataObject.
             if (dataFormItem.DataFormInfo.DataObject == null && dataFormItem.DataFormInfo.ItemManager != null && !dataFormItem.DataFormInfo.AutoGenerateItems)
             {
-                return (object)dataFormItem.DataFormInfo.ItemManager.GetValue(dataFormItem);
+                return dataFormItem.DataFormInfo.ItemManager.GetValue(dataFormItem);
             }
 
             if (dataForm.DataObject == null)

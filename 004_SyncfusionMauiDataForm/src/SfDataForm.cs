@@ -180,7 +180,7 @@ namespace Syncfusion.Maui.DataForm
         /// </example>
         public object? DataObject
         {
-            get { return this.GetValue(DataObjectProperty) as object; }
+            get { return this.GetValue(DataObjectProperty); }
             set { this.SetValue(DataObjectProperty, value); }
         }
 
