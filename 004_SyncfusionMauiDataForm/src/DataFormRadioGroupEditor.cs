@@ -356,9 +356,9 @@ namespace Syncfusion.Maui.DataForm
             }
         }
 
-        private bool OnValidateValue(DataFormItem dataFormItem, RadioButton radioGroupItem)
+        private bool OnValidateValue(DataFormItem dataFormItem, RadioButton radioButton)
         {
-            var value = GetViewValue(radioGroupItem, (DataFormRadioGroupItem)dataFormItem);
+            var value = GetViewValue(radioButton, (DataFormRadioGroupItem)dataFormItem);
             return DataFormViewHelper.ValidateView(dataFormItem, value, DataFormInfo);
         }
 
