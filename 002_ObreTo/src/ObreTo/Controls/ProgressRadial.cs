@@ -24,8 +24,8 @@ public class ProgressRadial : GraphicsView
         {
             if (newValue is not null)
             {
-                if (bindableObject is ProgressRadial num)
-                    num.UpdateBackgroundColor();
+                if (bindableObject is ProgressRadial progressRadial)
+                    progressRadial.UpdateBackgroundColor();
             }
         });
     #endregion
@@ -35,8 +35,8 @@ public class ProgressRadial : GraphicsView
         {
             if (newValue is not null)
             {
-                if (bindableObject is ProgressRadial num)
-                    num.UpdateFillColor();
+                if (bindableObject is ProgressRadial progressRadial)
+                    progressRadial.UpdateFillColor();
             }
         });
     #endregion
@@ -46,8 +46,8 @@ public class ProgressRadial : GraphicsView
         {
             if (newValue is not null)
             {
-                if (bindableObject is ProgressRadial num)
-                    num.UpdateStrokeColor();
+                if (bindableObject is ProgressRadial progressRadial)
+                    progressRadial.UpdateStrokeColor();
             }
         });
     #endregion
@@ -57,8 +57,8 @@ public class ProgressRadial : GraphicsView
         {
             if (newValue is not null)
             {
-                if (bindableObject is ProgressRadial num)
-                    num.UpdateProgressColor();
+                if (bindableObject is ProgressRadial progressRadial)
+                    progressRadial.UpdateProgressColor();
             }
         });
     #endregion
@@ -68,8 +68,8 @@ public class ProgressRadial : GraphicsView
         {
             if (newValue is not null)
             {
-                if (bindableObject is ProgressRadial num)
-                    num.UpdateTextColor();
+                if (bindableObject is ProgressRadial progressRadial)
+                    progressRadial.UpdateTextColor();
             }
         });
     #endregion
@@ -79,8 +79,8 @@ public class ProgressRadial : GraphicsView
         {
             if (newValue is not null)
             {
-                if (bindableObject is ProgressRadial num)
-                    num.UpdateFontSize();
+                if (bindableObject is ProgressRadial progressRadial)
+                    progressRadial.UpdateFontSize();
             }
         });
     #endregion
@@ -90,8 +90,8 @@ public class ProgressRadial : GraphicsView
         {
             if (newValue is not null)
             {
-                if (bindableObject is ProgressRadial num)
-                    num.UpdateTitle();
+                if (bindableObject is ProgressRadial progressRadial)
+                    progressRadial.UpdateTitle();
             }
         });
     #endregion
