@@ -117,7 +117,7 @@ public class ProgressRadial : GraphicsView
         Opacity = 0;
         Drawable = ProgressRadialDrawable = new ProgressRadialDrawable();
 
-        Loaded += BarChartView_Loaded;
+        Loaded += ProgressRadial_Loaded;
         StartHoverInteraction += OnProgressRadial_StartHoverInteraction;
         EndHoverInteraction += ProgressRadial_EndHoverInteraction;
         StartInteraction += OnProgressRadial_StartInteraction;
@@ -211,7 +211,7 @@ public class ProgressRadial : GraphicsView
         Command?.Execute(CommandParameter);
     }
 
-    private void BarChartView_Loaded(object? sender, EventArgs e)
+    private void ProgressRadial_Loaded(object? sender, EventArgs e)
     {
         ProgressRadialDrawable.IsAnimating = true;
         this.FadeTo(1, 1000, Easing.SinIn);
