@@ -16,9 +16,9 @@ namespace ObreTo.Platforms.Windows
             // Writes every session display name on the default output device to the console before
             // the lookup. The loop runs the iterator to its end, so the iterator's final COM
             // releases take place.
-            foreach (var vvv in EnumerateApplications())
+            foreach (var sessionName in EnumerateApplications())
             {
-                Console.WriteLine(vvv);
+                Console.WriteLine(sessionName);
             }
             ISimpleAudioVolume? volume = GetVolumeObject(name);
             // No matching session gives 0 rather than null.
