@@ -44,8 +44,7 @@ public partial class FavoriteGenreItem : ContentView
             this.ProgRadial.Value = val;
         }
 
-        if (item.Mr == Models.FsYn.Y) { this.Mr.IsVisible = true; }
-        else { this.Mr.IsVisible = false; }
+        this.Mr.IsVisible = item.Mr == Models.FsYn.Y;
 
         SongTitle!.Text = item.Title;
         Singer!.Text = item.Song;
