@@ -10,7 +10,7 @@ public partial class PlayControlButton : ContentView
     {
         if (newValue is not null && bindableObject is PlayControlButton playControlButton)
         {
-            playControlButton.playBorder.StrokeShape = new Microsoft.Maui.Controls.Shapes.RoundRectangle { CornerRadius = StaticUtil.ParseStringToCornerRadius((string)newValue) }; ;
+            playControlButton.playBorder.StrokeShape = new Microsoft.Maui.Controls.Shapes.RoundRectangle { CornerRadius = StaticUtil.ParseStringToCornerRadius((string)newValue) };
         }
     });
 

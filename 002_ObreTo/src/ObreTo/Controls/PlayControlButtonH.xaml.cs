@@ -10,7 +10,7 @@ public partial class PlayControlButtonH : ContentView
     {
         if (newValue is not null && bindableObject is PlayControlButtonH playControlButton)
         {
-            playControlButton.playBorder.StrokeShape = new Microsoft.Maui.Controls.Shapes.RoundRectangle { CornerRadius = StaticUtil.ParseStringToCornerRadius((string)newValue) }; ;
+            playControlButton.playBorder.StrokeShape = new Microsoft.Maui.Controls.Shapes.RoundRectangle { CornerRadius = StaticUtil.ParseStringToCornerRadius((string)newValue) };
         }
     });
 
