@@ -36,8 +36,8 @@ public partial class FsColorPickerButton : ContentView
                         e.GetPosition(ctrl);
                         if (ctrl is ContentPage contentPage)
                         {
-                            var ss = e.GetPosition(ctrl);
-                            var p = new FsBGColorPickerToolkit(ss.Value);
+                            var position = e.GetPosition(ctrl);
+                            var p = new FsBGColorPickerToolkit(position.Value);
                             var r = await contentPage.ShowPopupAsync(p);
                             if (r is Color color)
                                 this.SelectedColor = color;
@@ -54,8 +54,8 @@ public partial class FsColorPickerButton : ContentView
                         e.GetPosition(ctrl);
                         if (ctrl is ContentPage contentPage)
                         {
-                            var ss = e.GetPosition(ctrl);
-                            var p = new FsColorPickerToolkit(ss.Value);
+                            var position = e.GetPosition(ctrl);
+                            var p = new FsColorPickerToolkit(position.Value);
                             var r = await contentPage.ShowPopupAsync(p);
                             if (r is Color color)
                                 this.SelectedColor = color;
