@@ -100,7 +100,7 @@ public partial class FsBGColorPicker : PopupPage
     #region Override methods
 
     /// <summary>
-    /// MopupPeageの「OnAppearing」メソッドのオーバーライド
+    /// PopupPageの「OnAppearing」メソッドのオーバーライド
     /// </summary>
     protected override void OnAppearing()
 	{

@@ -87,7 +87,7 @@ public partial class FsColorPicker : PopupPage
     #region Override methods
 
     /// <summary>
-    /// MopupPeageの「OnAppearing」メソッドのオーバーライド
+    /// PopupPageの「OnAppearing」メソッドのオーバーライド
     /// </summary>
     protected override void OnAppearing()
 	{
