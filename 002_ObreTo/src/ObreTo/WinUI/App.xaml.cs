@@ -160,13 +160,13 @@ namespace ObreTo.WinUI
     {
         public CustomTitleBar()
         {
-            var ct = new ColumnDefinition();
-            ct.Width = new GridLength(1d, GridUnitType.Star);
-            this.ColumnDefinitions.Add(ct);
+            var column = new ColumnDefinition();
+            column.Width = new GridLength(1d, GridUnitType.Star);
+            this.ColumnDefinitions.Add(column);
 
-            var la = new Button() { Content = "This is a button", Width = 400 };
-            this.Children.Add(la);
-            SetColumn(la, 0);
+            var button = new Button() { Content = "This is a button", Width = 400 };
+            this.Children.Add(button);
+            SetColumn(button, 0);
         }
     }
 
