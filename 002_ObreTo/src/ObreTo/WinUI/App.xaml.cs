@@ -131,10 +131,10 @@ namespace ObreTo.WinUI
         public async void CheckForAppInstallerUpdatesAndLaunchAsync(string targetPackageFullName, PackageVolume packageVolume)
         {
             PackageManager packageManager = new PackageManager();
-            var updateReadyPackageFullName =
+            var updateCheck =
                 await packageManager.FindPackageForUser("", targetPackageFullName).CheckUpdateAvailabilityAsync();
 
-            switch (updateReadyPackageFullName.Availability)
+            switch (updateCheck.Availability)
             {
                 case Windows.ApplicationModel.PackageUpdateAvailability.Available:
                 case Windows.ApplicationModel.PackageUpdateAvailability.Required:
