@@ -393,10 +393,10 @@ public class PlayerSettingsTests : IClassFixture<StandInServer>
     {
         var player = InProcess().GetRequiredService<MainPlayerViewModel>();
         var view = new PlayerModeView();
-        view.SetValue(PlayerModeView.IsPlayerModerProperty, true);
+        view.SetValue(PlayerModeView.IsPlayerModeProperty, true);
         Assert.False(view.FindByName<HorizontalStackLayout>("WindowControls").IsVisible);
         var page = new ObreTo.Views.Test.PlayerViewTestPage();
-        page.SetValue(ObreTo.Views.Test.PlayerViewTestPage.IsPlayerModerProperty, true);
+        page.SetValue(ObreTo.Views.Test.PlayerViewTestPage.IsPlayerModeProperty, true);
         Assert.False(page.FindByName<HorizontalStackLayout>("WindowControls").IsVisible);
 
         // Shown over a page, the song settings popup made with the view model sets its gender buttons up.

@@ -29,11 +29,11 @@ public partial class PlayerModeView : ContentView
     /// <summary>
     /// get,set IsPlayerMode Property
     /// </summary>
-    public static readonly BindableProperty IsPlayerModerProperty = BindableProperty.Create("IsPlayerMode", typeof(bool), typeof(PlayerView), false, BindingMode.TwoWay,
+    public static readonly BindableProperty IsPlayerModeProperty = BindableProperty.Create("IsPlayerMode", typeof(bool), typeof(PlayerView), false, BindingMode.TwoWay,
         propertyChanged: (bindable, oldValue, newValue) => ((PlayerModeView)bindable).IsPlayerMode = (bool)newValue); // 바인딩으로 바뀐 값도 아래 표시 처리를 거친다
     public bool IsPlayerMode
     {
-        get => (bool)GetValue(IsPlayerModerProperty);
+        get => (bool)GetValue(IsPlayerModeProperty);
         set
         {
             if (value == true)
@@ -46,7 +46,7 @@ public partial class PlayerModeView : ContentView
             {
                 WindowControls.IsVisible = true;
             }
-            SetValue(IsPlayerModerProperty, value);
+            SetValue(IsPlayerModeProperty, value);
         }
     }
 

@@ -20,7 +20,7 @@ using Microsoft.UI.Xaml.Input;
 namespace ObreTo.Views;
 public partial class PlayerView : ContentView
 {
-    public static readonly BindableProperty IsPlayerModerProperty = BindableProperty.Create(
+    public static readonly BindableProperty IsPlayerModeProperty = BindableProperty.Create(
               propertyName: nameof(IsPlayerMode),
               returnType: typeof(bool),
               declaringType: typeof(PlayerView),
@@ -30,7 +30,7 @@ public partial class PlayerView : ContentView
 
     public bool IsPlayerMode
     {
-        get => (bool)GetValue(IsPlayerModerProperty);
+        get => (bool)GetValue(IsPlayerModeProperty);
         set
         {
             if (value)
@@ -43,7 +43,7 @@ public partial class PlayerView : ContentView
             {
                 WindowControls.IsVisible = true;
             }
-            SetValue(IsPlayerModerProperty, value);
+            SetValue(IsPlayerModeProperty, value);
         }
     }
 

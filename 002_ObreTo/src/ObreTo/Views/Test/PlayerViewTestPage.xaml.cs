@@ -46,7 +46,7 @@ public partial class PlayerViewTestPage : ContentPage
 
     public bool IsPlayerMode 
     {
-        get => (bool)GetValue(IsPlayerModerProperty);
+        get => (bool)GetValue(IsPlayerModeProperty);
         set
         {
             if (value == true)
@@ -59,11 +59,11 @@ public partial class PlayerViewTestPage : ContentPage
             {
                 this.WindowControls.IsVisible = true;                
             }
-            SetValue(IsPlayerModerProperty, value);
+            SetValue(IsPlayerModeProperty, value);
         }
     }
 
-    public static readonly BindableProperty IsPlayerModerProperty =
+    public static readonly BindableProperty IsPlayerModeProperty =
         BindableProperty.Create(
             "IsPlayerMode",
             typeof(bool),
