@@ -77,9 +77,9 @@ public partial class ContentCheckViewModel : ViewModels.BaseViewModel
 
             if (int.TryParse(CountGetData, out int count))
             {
-                var resultbutbap = await this.apiService.GetTJ300ServiceAsync(nPage, count, "PS", "B", "ALLALL");
+                var chart = await this.apiService.GetTJ300ServiceAsync(nPage, count, "PS", "B", "ALLALL");
                 nPage++;
-                TJChartSubItems.AddRange(resultbutbap?.SongInfoList ?? new());
+                TJChartSubItems.AddRange(chart?.SongInfoList ?? new());
             }
 
             sw.Stop();
@@ -108,9 +108,9 @@ public partial class ContentCheckViewModel : ViewModels.BaseViewModel
 
             if (int.TryParse(CountGetData, out int count))
             {
-                var resultbutbap = await this.apiService.GetTJ300ServiceAsync(nPage, count, "PS", "B", "ALLALL");
+                var chart = await this.apiService.GetTJ300ServiceAsync(nPage, count, "PS", "B", "ALLALL");
                 nPage++;
-                TJChartSubItems.AddRange(resultbutbap?.SongInfoList ?? new());
+                TJChartSubItems.AddRange(chart?.SongInfoList ?? new());
             }
 
             sw.Stop();
