@@ -83,8 +83,7 @@ public partial class ContentCheckViewModel : ViewModels.BaseViewModel
             }
 
             sw.Stop();
-            string result = sw.Elapsed.TotalSeconds.ToString();
-            ExeTime = result;
+            ExeTime = sw.Elapsed.TotalSeconds.ToString();
 
         }
         finally
@@ -114,8 +113,7 @@ public partial class ContentCheckViewModel : ViewModels.BaseViewModel
             }
 
             sw.Stop();
-            string result = sw.Elapsed.TotalSeconds.ToString();
-            ExeTime = result;
+            ExeTime = sw.Elapsed.TotalSeconds.ToString();
 
         }
         finally
