@@ -191,12 +191,12 @@ public partial class MainPage : ContentPage
 		{
 			MainViewStack.Pop();
 			mainTopView.initTopContentBtn();
-			var h = MainViewStack.Pop().Split('/');
+			var entry = MainViewStack.Pop().Split('/');
 
-			switch (h[0])
+			switch (entry[0])
 			{
 				default:
-					WeakReferenceMessenger.Default.Send(h[1], h[0]);
+					WeakReferenceMessenger.Default.Send(entry[1], entry[0]);
 					break;
 			}
 		}
@@ -480,9 +480,9 @@ public partial class MainPage : ContentPage
 		{
 			SettingService settings = MauiProgram._serviceProvider.GetRequiredService<SettingService>();
 
-			DateTime m = await settings.Get<DateTime>("CheckNotice", DateTime.Now.AddDays(-5));
+			DateTime lastNotice = await settings.Get<DateTime>("CheckNotice", DateTime.Now.AddDays(-5));
 
-			TimeSpan subTime = DateTime.Now - m;
+			TimeSpan subTime = DateTime.Now - lastNotice;
 
 			if (subTime.TotalDays > 1 )
 			{
