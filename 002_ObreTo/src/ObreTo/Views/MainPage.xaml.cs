@@ -677,10 +677,6 @@ public partial class MainPage : ContentPage
 		set
 		{
 			this.songInfo = value;
-			if (this.songInfo is not null)
-			{
-				string state = this.songInfo.FsYn.ToString();
-			}
 		}
 	}
 
