@@ -137,7 +137,7 @@ public partial class MainPage : ContentPage
 				{
 					UtilFuncs.SetReady(true);
 					mainTopView.initTopContentBtn();
-					mainTopView.SelChartContentn();
+					mainTopView.SelChartContent();
 					ChartView.SetSub(m);
 				}
 

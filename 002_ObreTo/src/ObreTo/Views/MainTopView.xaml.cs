@@ -40,7 +40,7 @@ public partial class MainTopView : ContentView
         btnLegendContent.IsEnabled = true;
     }
 
-    public void SelChartContentn()
+    public void SelChartContent()
     {
         SelContentBtn(btnChartContent);
     }
