@@ -197,8 +197,8 @@ public partial class MainTopView : ContentView
                         OutLinkMenu.IsVisible = false;
                         break;
                     case "환경설정":
-                        SettingMainToolkitDlg notice = new SettingMainToolkitDlg();
-                        Application.Current.MainPage.ShowPopup(notice);
+                        SettingMainToolkitDlg settingDlg = new SettingMainToolkitDlg();
+                        Application.Current.MainPage.ShowPopup(settingDlg);
                         OutLinkMenu.IsVisible = false;
                         break;
                     case "로그아웃":
