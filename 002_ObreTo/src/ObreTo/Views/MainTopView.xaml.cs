@@ -232,8 +232,6 @@ public partial class MainTopView : ContentView
         SearchEntry.IsVisible = true;
         SearchEntry.Focus();
 
-        MainViewModel vm = this.BindingContext as MainViewModel;
-        
         if (MainTopPartGrid.Width < 1560)
         {
             PeriodPart.IsVisible = false;
