@@ -82,9 +82,9 @@ public partial class ChartContentView : ContentView
         VisualElement element = sender as VisualElement;
         if(element != null)
         {
-            Point parentPage = element.GetParentPage();
+            Point parentTopLeft = element.GetParentPage();
             DropDownPupupAge dropDownPupupAge = new DropDownPupupAge(
-                new Point(parentPage.X, parentPage.Y + element.Height));
+                new Point(parentTopLeft.X, parentTopLeft.Y + element.Height));
             _ = MopupService.Instance.PushAsync(dropDownPupupAge);
         }
     }
@@ -94,9 +94,9 @@ public partial class ChartContentView : ContentView
         VisualElement element = sender as VisualElement;
         if (element != null)
         {
-            Point parentPage = element.GetParentPage();
+            Point parentTopLeft = element.GetParentPage();
             DropDownPupupGenre dropDownPupupGenre = new DropDownPupupGenre(
-                new Point(parentPage.X, parentPage.Y + element.Height));
+                new Point(parentTopLeft.X, parentTopLeft.Y + element.Height));
             _ = MopupService.Instance.PushAsync(dropDownPupupGenre);
         }
     }
@@ -134,20 +134,20 @@ public partial class ChartContentView : ContentView
 
     private void selectGenre(string genreID)
     {
-        int temp = 0;
+        int index = 0;
         foreach (var item in genreList)
         {
             if (item.StyleId.ToString().Replace("border", "").Equals(genreID))
             {
                 item.SetDynamicResource(VisualElement.StyleProperty, "RoundBorder");
                 GenreScroll.ScrollToAsync(item, ScrollToPosition.Center, true);
-                currentGenre = temp;
+                currentGenre = index;
             }
             else
             {
                 item.SetDynamicResource(VisualElement.StyleProperty, "TransRoundBorder");
             }
-            temp++;
+            index++;
         }
 
         double max = (int)((_scrollWidth - GenreScroll.Width) / _scrollItemWidth);
@@ -166,9 +166,9 @@ public partial class ChartContentView : ContentView
     #region Event
     private void GenreBtn_Clicked(object sender, EventArgs e)
     {
-        if (sender is ImageButton accountButton)
+        if (sender is ImageButton genreButton)
         {
-            string genreID = accountButton.CommandParameter.ToString();
+            string genreID = genreButton.CommandParameter.ToString();
             WeakReferenceMessenger.Default.Send(genreID, "POPULAR");
         }
     }
