@@ -74,16 +74,16 @@ public partial class SettingRecordPopup : Popup
 
     unsafe private void EffectAudio(int nEffect)
     {
-        byte[] b = System.Text.Encoding.UTF8.GetBytes(mrFile + '\0');
-        sbyte[] ar = new sbyte[b.Length];
-        Buffer.BlockCopy(b, 0, ar, 0, b.Length);
+        byte[] inBytes = System.Text.Encoding.UTF8.GetBytes(mrFile + '\0');
+        sbyte[] inPath = new sbyte[inBytes.Length];
+        Buffer.BlockCopy(inBytes, 0, inPath, 0, inBytes.Length);
 
-        byte[] b2 = System.Text.Encoding.UTF8.GetBytes(mreFile + '\0');
-        sbyte[] ar2 = new sbyte[b2.Length];
-        Buffer.BlockCopy(b2, 0, ar2, 0, b2.Length);
+        byte[] outBytes = System.Text.Encoding.UTF8.GetBytes(mreFile + '\0');
+        sbyte[] outPath = new sbyte[outBytes.Length];
+        Buffer.BlockCopy(outBytes, 0, outPath, 0, outBytes.Length);
 
         // 엔진이 읽는 동안 경로 배열이 옮겨지지 않게 고정한다
-        fixed (sbyte* pIn = ar, pOut = ar2)
+        fixed (sbyte* pIn = inPath, pOut = outPath)
         {
             if (nEffect > 0)
             {
