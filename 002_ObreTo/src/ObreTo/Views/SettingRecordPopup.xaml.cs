@@ -350,29 +350,29 @@ public partial class SettingRecordPopup : Popup
         // convert time to string
         strTime = TimeSpan.FromMilliseconds(startTime).ToString(@"hh\:mm\:ss\.fff");
 
-        String dic = "-y" +
+        String arguments = "-y" +
             " -i \"" + inFile + "\"" +
             " -i \"" + voice2File + "\"";
 
         if (nMS < 0)
         {
-            dic = dic +
+            arguments = arguments +
                 " -ss " + strTime +
                 " -filter_complex amix=inputs=2:duration=first:dropout_transition=2" +
                 " \"" + mergeFile + "\"";
         }
         else
         {
-            dic = "-y" +
+            arguments = "-y" +
                 " -i \"" + inFile + "\"" +
                 " -ss " + strTime +
                 " -i \"" + voice2File + "\"";
-            dic = dic +
+            arguments = arguments +
                 " -filter_complex amix=inputs=2:duration=first:dropout_transition=2" +
                 " \"" + mergeFile + "\"";
         }
 
-        UtilFuncs.FFmpegExecute(dic);
+        UtilFuncs.FFmpegExecute(arguments);
     }
 
     async void gainAudio(String In, String Out, int nVol)
