@@ -346,7 +346,7 @@ public partial class SettingRecordPopup : Popup
         }
 
         String strTime = null;
-        long startTime = (long)(Math.Abs(nMS / 2));
+        long startTime = Math.Abs(nMS / 2);
         // convert time to string
         strTime = TimeSpan.FromMilliseconds(startTime).ToString(@"hh\:mm\:ss\.fff");
 
