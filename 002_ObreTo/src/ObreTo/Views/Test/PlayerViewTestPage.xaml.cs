@@ -326,28 +326,28 @@ public partial class PlayerViewTestPage : ContentPage
 
     private void intTest()
     {
-        SongInfoBase temp = new SongInfoBase();
+        SongInfoBase testSong = new SongInfoBase();
 
-        temp.Ago = null;
-        temp.Basekey = "F";
-        temp.Com = "박재정,박현중";
-        temp.CommingDate = null;
-        temp.Flag = "";
-        temp.FsYn = FsYn.N;
-        temp.Gender = 1;
-        temp.Mr = FsYn.Y;
-        temp.MrPro = "83490_3";
-        temp.Orgkey = "F";
-        temp.Pitch = 0;
-        temp.Pro = 83490;
-        temp.Selected = false;
-        temp.Song = "박재정";
-        temp.Tempo = 0;
-        temp.Title = "헤어지자말해요";
-        temp.TransformYn = FsYn.N;
-        temp.Word = "박재정";
+        testSong.Ago = null;
+        testSong.Basekey = "F";
+        testSong.Com = "박재정,박현중";
+        testSong.CommingDate = null;
+        testSong.Flag = "";
+        testSong.FsYn = FsYn.N;
+        testSong.Gender = 1;
+        testSong.Mr = FsYn.Y;
+        testSong.MrPro = "83490_3";
+        testSong.Orgkey = "F";
+        testSong.Pitch = 0;
+        testSong.Pro = 83490;
+        testSong.Selected = false;
+        testSong.Song = "박재정";
+        testSong.Tempo = 0;
+        testSong.Title = "헤어지자말해요";
+        testSong.TransformYn = FsYn.N;
+        testSong.Word = "박재정";
 
-        _mainPlayerViewModel.SongInfoNow = temp;
+        _mainPlayerViewModel.SongInfoNow = testSong;
     }
 
     private void ShowCamera_Clicked(object sender, EventArgs e)
