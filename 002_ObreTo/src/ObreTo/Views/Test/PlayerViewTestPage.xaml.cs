@@ -324,7 +324,7 @@ public partial class PlayerViewTestPage : ContentPage
         }
     }
 
-    private void intTest()
+    private void initTest()
     {
         SongInfoBase testSong = new SongInfoBase();
 
@@ -362,7 +362,7 @@ public partial class PlayerViewTestPage : ContentPage
 
     private void ShowPrePlay_Clicked(object sender, EventArgs e)
     {
-        intTest();
+        initTest();
 
         _mainPlayerViewModel.IsNowPlaying = false;
         _mainPlayerViewModel.IsSetScore = false;
