@@ -151,8 +151,8 @@ public partial class PlayerViewTestPage : ContentPage
         var orgWindow = GetParentWindow(this);
         if (orgWindow == null) return;
 
-        var max = MauiProgram.OpenMaxPlayerWindow();
-        var appWindow = ObreTo.WinUI.WindowHelpers.GetActiveAppWindow(max);
+        var maxWindow = MauiProgram.OpenMaxPlayerWindow();
+        var appWindow = ObreTo.WinUI.WindowHelpers.GetActiveAppWindow(maxWindow);
         if(appWindow != null)
         {
             if(appWindow.Presenter is OverlappedPresenter presenter)
@@ -161,7 +161,7 @@ public partial class PlayerViewTestPage : ContentPage
             }
         }
 
-        max.Destroying += (s, ep) => {
+        maxWindow.Destroying += (s, ep) => {
             if (this.mainWindow.Presenter is OverlappedPresenter presenter)
             {
                 presenter.Restore();
