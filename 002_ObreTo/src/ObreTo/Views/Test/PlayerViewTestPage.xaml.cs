@@ -221,7 +221,7 @@ public partial class PlayerViewTestPage : ContentPage
         var position = e.GetPosition(Application.Current.MainPage);
         if (position != null)
         {
-            this.CurrentPosition = position == null ? new Point(0, 0) : position.GetValueOrDefault();
+            this.CurrentPosition = position.Value;
 
         }
         this.showTip(true);
