@@ -355,9 +355,7 @@ public partial class PlayerModeView : ContentView
     {
         var handle = WinRT.Interop.WindowNative.GetWindowHandle(window);
         var id = Microsoft.UI.Win32Interop.GetWindowIdFromWindow(handle);
-        var appWindow = AppWindow.GetFromWindowId(id);
-
-        return appWindow;
+        return AppWindow.GetFromWindowId(id);
     }
 
     /// <summary>
