@@ -137,7 +137,7 @@ public partial class ListReservedSong : ContentView
 
         if (mainSongListViewModel.ReservedSongs.Count > 0)
         {
-	        SongInfoBase? songInfo = (SongInfoBase)mainSongListViewModel.ReservedSongs[0];
+	        SongInfoBase? songInfo = mainSongListViewModel.ReservedSongs[0];
 	        mainSongListViewModel.DelReservedSong(mainSongListViewModel.ReservedSongs[0]);
 	        PlayCtrlPart.IsVisible = false;
 
@@ -189,7 +189,7 @@ public partial class ListReservedSong : ContentView
 	{
 		foreach (SongInfoLocal? item in cvReserved.SelectedItems)
 		{
-			(item as SongInfoLocal).Selected = false;
+			item.Selected = false;
 		}
 		cvReserved.SelectedItems.Clear();
 
@@ -199,7 +199,7 @@ public partial class ListReservedSong : ContentView
     {
         foreach (SongInfoLocal? item in cvReserved.SelectedItems)
         {
-            (item as SongInfoLocal).Selected = false;
+            item.Selected = false;
         }
     }
 }
