@@ -19,18 +19,18 @@ namespace ObreTo.Views
         internal void SetPICK()
         {
             RestoreLegendInfo();
-            (this.contentViewModel.SelectPICKCommand as ICommand).Execute(this);
+            this.contentViewModel.SelectPICKCommand.Execute(this);
         }
 
         internal void SetNow()
         {
             RestoreLegendInfo();
-            (this.contentViewModel.SelectNOWCommand as ICommand).Execute(this);
+            this.contentViewModel.SelectNOWCommand.Execute(this);
         }
 
         internal void SetLegend()
         {
-            (this.contentViewModel.SelectLegendCommand as ICommand).Execute(this);
+            this.contentViewModel.SelectLegendCommand.Execute(this);
             CheckCollapseLegendInfo();
         }
 
