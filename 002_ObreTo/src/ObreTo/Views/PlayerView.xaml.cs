@@ -300,7 +300,7 @@ public partial class PlayerView : ContentView
     private void Setting_PointerEntered(object? sender, PointerEventArgs e)
     {
         var p = e.GetPosition(MauiApp.Current.MainPage);
-        if (p.HasValue) CurrentPosition = p ?? new Point(0, 0);
+        if (p.HasValue) CurrentPosition = p.Value;
 
         showTip(true);
 
