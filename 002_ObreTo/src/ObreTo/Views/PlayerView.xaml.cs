@@ -312,7 +312,7 @@ public partial class PlayerView : ContentView
 
     private void Setting_PointerExited(object? sender, PointerEventArgs e)
     {
-        showTip(false); ;
+        showTip(false);
     }
 
     private void Setting_PointerMoved(object? sender, PointerEventArgs e)
