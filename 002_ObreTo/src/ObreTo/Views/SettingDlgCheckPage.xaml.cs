@@ -20,8 +20,8 @@ namespace ObreTo.Views
         }
         private async void Button_Clicked(object sender, EventArgs e)
         {
-            SettingRecordPopup sampleView = new();
-            await Application.Current.MainPage.ShowPopupAsync(sampleView);
+            SettingRecordPopup recordPopup = new();
+            await Application.Current.MainPage.ShowPopupAsync(recordPopup);
         }
     }
 }
