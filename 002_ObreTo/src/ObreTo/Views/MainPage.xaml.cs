@@ -588,16 +588,16 @@ public partial class MainPage : ContentPage
 		this.AIView.IsVisible = true;
 		this.MainViewModel.GetAItData();
 	}
-	private void SetThemeContent(string m)
+	private void SetThemeContent(string themeSeq)
 	{
-		Analytics.TrackEvent("SetThemeContent-" + m);
+		Analytics.TrackEvent("SetThemeContent-" + themeSeq);
 
 		this.MainViewModel.IsReady = false;
 
 		this.initContent();
 		this.ThemeView.IsVisible = true;
 
-		if (string.IsNullOrWhiteSpace(m))
+		if (string.IsNullOrWhiteSpace(themeSeq))
 		{
 			this.MainViewModel.IsThemeSub = false;
 			this.MainViewModel.GetThemeData();
@@ -607,7 +607,7 @@ public partial class MainPage : ContentPage
 			mainTopView.initTopContentBtn();
 			mainTopView.SelThemContent();
 			this.MainViewModel.IsThemeSub = true;
-			this.MainViewModel.GetThemeSubData(m);
+			this.MainViewModel.GetThemeSubData(themeSeq);
 		}
 	}
 	public void SetLegendContent(string pick)
