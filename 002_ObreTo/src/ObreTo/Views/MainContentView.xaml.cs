@@ -22,10 +22,10 @@ namespace ObreTo.Views
             {
                 string imgSource = string.Format("img_chart_{0}.png", i);
                 ImageButton btn = new ImageButton() { Source = imgSource, WidthRequest = 168, BackgroundColor = Colors.Transparent };
-                int index = i * 10;
+                int generation = i * 10;
                 btn.Clicked += (object? s, EventArgs e) =>
                 {
-                    WeakReferenceMessenger.Default.Send<string, string>(index.ToString(), "POPULAR");
+                    WeakReferenceMessenger.Default.Send<string, string>(generation.ToString(), "POPULAR");
                 };
 
                 GenBtnPart.Add(btn);
