@@ -77,14 +77,13 @@ public partial class ContentCheckViewModel : ViewModels.BaseViewModel
 
             if (int.TryParse(CountGetData, out int count))
             {
-                var resultbutbap = await this.apiService.GetTJ300ServiceAsync(nPage, count, "PS", "B", "ALLALL");
+                var chart = await this.apiService.GetTJ300ServiceAsync(nPage, count, "PS", "B", "ALLALL");
                 nPage++;
-                TJChartSubItems.AddRange(resultbutbap?.SongInfoList ?? new());
+                TJChartSubItems.AddRange(chart?.SongInfoList ?? new());
             }
 
             sw.Stop();
-            string result = sw.Elapsed.TotalSeconds.ToString();
-            ExeTime = result;
+            ExeTime = sw.Elapsed.TotalSeconds.ToString();
 
         }
         finally
@@ -108,14 +107,13 @@ public partial class ContentCheckViewModel : ViewModels.BaseViewModel
 
             if (int.TryParse(CountGetData, out int count))
             {
-                var resultbutbap = await this.apiService.GetTJ300ServiceAsync(nPage, count, "PS", "B", "ALLALL");
+                var chart = await this.apiService.GetTJ300ServiceAsync(nPage, count, "PS", "B", "ALLALL");
                 nPage++;
-                TJChartSubItems.AddRange(resultbutbap?.SongInfoList ?? new());
+                TJChartSubItems.AddRange(chart?.SongInfoList ?? new());
             }
 
             sw.Stop();
-            string result = sw.Elapsed.TotalSeconds.ToString();
-            ExeTime = result;
+            ExeTime = sw.Elapsed.TotalSeconds.ToString();
 
         }
         finally

@@ -137,7 +137,7 @@ public partial class MainPage : ContentPage
 				{
 					UtilFuncs.SetReady(true);
 					mainTopView.initTopContentBtn();
-					mainTopView.SelChartContentn();
+					mainTopView.SelChartContent();
 					ChartView.SetSub(m);
 				}
 
@@ -191,12 +191,12 @@ public partial class MainPage : ContentPage
 		{
 			MainViewStack.Pop();
 			mainTopView.initTopContentBtn();
-			var h = MainViewStack.Pop().Split('/');
+			var entry = MainViewStack.Pop().Split('/');
 
-			switch (h[0])
+			switch (entry[0])
 			{
 				default:
-					WeakReferenceMessenger.Default.Send(h[1], h[0]);
+					WeakReferenceMessenger.Default.Send(entry[1], entry[0]);
 					break;
 			}
 		}
@@ -480,9 +480,9 @@ public partial class MainPage : ContentPage
 		{
 			SettingService settings = MauiProgram._serviceProvider.GetRequiredService<SettingService>();
 
-			DateTime m = await settings.Get<DateTime>("CheckNotice", DateTime.Now.AddDays(-5));
+			DateTime lastNotice = await settings.Get<DateTime>("CheckNotice", DateTime.Now.AddDays(-5));
 
-			TimeSpan subTime = DateTime.Now - m;
+			TimeSpan subTime = DateTime.Now - lastNotice;
 
 			if (subTime.TotalDays > 1 )
 			{
@@ -588,16 +588,16 @@ public partial class MainPage : ContentPage
 		this.AIView.IsVisible = true;
 		this.MainViewModel.GetAItData();
 	}
-	private void SetThemeContent(string m)
+	private void SetThemeContent(string themeSeq)
 	{
-		Analytics.TrackEvent("SetThemeContent-" + m);
+		Analytics.TrackEvent("SetThemeContent-" + themeSeq);
 
 		this.MainViewModel.IsReady = false;
 
 		this.initContent();
 		this.ThemeView.IsVisible = true;
 
-		if (string.IsNullOrWhiteSpace(m))
+		if (string.IsNullOrWhiteSpace(themeSeq))
 		{
 			this.MainViewModel.IsThemeSub = false;
 			this.MainViewModel.GetThemeData();
@@ -607,7 +607,7 @@ public partial class MainPage : ContentPage
 			mainTopView.initTopContentBtn();
 			mainTopView.SelThemContent();
 			this.MainViewModel.IsThemeSub = true;
-			this.MainViewModel.GetThemeSubData(m);
+			this.MainViewModel.GetThemeSubData(themeSeq);
 		}
 	}
 	public void SetLegendContent(string pick)
@@ -677,10 +677,6 @@ public partial class MainPage : ContentPage
 		set
 		{
 			this.songInfo = value;
-			if (this.songInfo is not null)
-			{
-				string state = this.songInfo.FsYn.ToString();
-			}
 		}
 	}
 

@@ -40,7 +40,7 @@ public partial class MainTopView : ContentView
         btnLegendContent.IsEnabled = true;
     }
 
-    public void SelChartContentn()
+    public void SelChartContent()
     {
         SelContentBtn(btnChartContent);
     }
@@ -197,8 +197,8 @@ public partial class MainTopView : ContentView
                         OutLinkMenu.IsVisible = false;
                         break;
                     case "환경설정":
-                        SettingMainToolkitDlg notice = new SettingMainToolkitDlg();
-                        Application.Current.MainPage.ShowPopup(notice);
+                        SettingMainToolkitDlg settingDlg = new SettingMainToolkitDlg();
+                        Application.Current.MainPage.ShowPopup(settingDlg);
                         OutLinkMenu.IsVisible = false;
                         break;
                     case "로그아웃":
@@ -232,8 +232,6 @@ public partial class MainTopView : ContentView
         SearchEntry.IsVisible = true;
         SearchEntry.Focus();
 
-        MainViewModel vm = this.BindingContext as MainViewModel;
-        
         if (MainTopPartGrid.Width < 1560)
         {
             PeriodPart.IsVisible = false;

@@ -20,7 +20,7 @@ using Microsoft.UI.Xaml.Input;
 namespace ObreTo.Views;
 public partial class PlayerView : ContentView
 {
-    public static readonly BindableProperty IsPlayerModerProperty = BindableProperty.Create(
+    public static readonly BindableProperty IsPlayerModeProperty = BindableProperty.Create(
               propertyName: nameof(IsPlayerMode),
               returnType: typeof(bool),
               declaringType: typeof(PlayerView),
@@ -30,7 +30,7 @@ public partial class PlayerView : ContentView
 
     public bool IsPlayerMode
     {
-        get => (bool)GetValue(IsPlayerModerProperty);
+        get => (bool)GetValue(IsPlayerModeProperty);
         set
         {
             if (value)
@@ -43,7 +43,7 @@ public partial class PlayerView : ContentView
             {
                 WindowControls.IsVisible = true;
             }
-            SetValue(IsPlayerModerProperty, value);
+            SetValue(IsPlayerModeProperty, value);
         }
     }
 
@@ -300,7 +300,7 @@ public partial class PlayerView : ContentView
     private void Setting_PointerEntered(object? sender, PointerEventArgs e)
     {
         var p = e.GetPosition(MauiApp.Current.MainPage);
-        if (p.HasValue) CurrentPosition = p ?? new Point(0, 0);
+        if (p.HasValue) CurrentPosition = p.Value;
 
         showTip(true);
 
@@ -312,7 +312,7 @@ public partial class PlayerView : ContentView
 
     private void Setting_PointerExited(object? sender, PointerEventArgs e)
     {
-        showTip(false); ;
+        showTip(false);
     }
 
     private void Setting_PointerMoved(object? sender, PointerEventArgs e)

@@ -46,7 +46,7 @@ public partial class PlayerViewTestPage : ContentPage
 
     public bool IsPlayerMode 
     {
-        get => (bool)GetValue(IsPlayerModerProperty);
+        get => (bool)GetValue(IsPlayerModeProperty);
         set
         {
             if (value == true)
@@ -59,11 +59,11 @@ public partial class PlayerViewTestPage : ContentPage
             {
                 this.WindowControls.IsVisible = true;                
             }
-            SetValue(IsPlayerModerProperty, value);
+            SetValue(IsPlayerModeProperty, value);
         }
     }
 
-    public static readonly BindableProperty IsPlayerModerProperty =
+    public static readonly BindableProperty IsPlayerModeProperty =
         BindableProperty.Create(
             "IsPlayerMode",
             typeof(bool),
@@ -151,8 +151,8 @@ public partial class PlayerViewTestPage : ContentPage
         var orgWindow = GetParentWindow(this);
         if (orgWindow == null) return;
 
-        var max = MauiProgram.OpenMaxPlayerWindow();
-        var appWindow = ObreTo.WinUI.WindowHelpers.GetActiveAppWindow(max);
+        var maxWindow = MauiProgram.OpenMaxPlayerWindow();
+        var appWindow = ObreTo.WinUI.WindowHelpers.GetActiveAppWindow(maxWindow);
         if(appWindow != null)
         {
             if(appWindow.Presenter is OverlappedPresenter presenter)
@@ -161,7 +161,7 @@ public partial class PlayerViewTestPage : ContentPage
             }
         }
 
-        max.Destroying += (s, ep) => {
+        maxWindow.Destroying += (s, ep) => {
             if (this.mainWindow.Presenter is OverlappedPresenter presenter)
             {
                 presenter.Restore();
@@ -221,7 +221,7 @@ public partial class PlayerViewTestPage : ContentPage
         var position = e.GetPosition(Application.Current.MainPage);
         if (position != null)
         {
-            this.CurrentPosition = position == null ? new Point(0, 0) : position.GetValueOrDefault();
+            this.CurrentPosition = position.Value;
 
         }
         this.showTip(true);
@@ -324,30 +324,30 @@ public partial class PlayerViewTestPage : ContentPage
         }
     }
 
-    private void intTest()
+    private void initTest()
     {
-        SongInfoBase temp = new SongInfoBase();
+        SongInfoBase testSong = new SongInfoBase();
 
-        temp.Ago = null;
-        temp.Basekey = "F";
-        temp.Com = "박재정,박현중";
-        temp.CommingDate = null;
-        temp.Flag = "";
-        temp.FsYn = FsYn.N;
-        temp.Gender = 1;
-        temp.Mr = FsYn.Y;
-        temp.MrPro = "83490_3";
-        temp.Orgkey = "F";
-        temp.Pitch = 0;
-        temp.Pro = 83490;
-        temp.Selected = false;
-        temp.Song = "박재정";
-        temp.Tempo = 0;
-        temp.Title = "헤어지자말해요";
-        temp.TransformYn = FsYn.N;
-        temp.Word = "박재정";
+        testSong.Ago = null;
+        testSong.Basekey = "F";
+        testSong.Com = "박재정,박현중";
+        testSong.CommingDate = null;
+        testSong.Flag = "";
+        testSong.FsYn = FsYn.N;
+        testSong.Gender = 1;
+        testSong.Mr = FsYn.Y;
+        testSong.MrPro = "83490_3";
+        testSong.Orgkey = "F";
+        testSong.Pitch = 0;
+        testSong.Pro = 83490;
+        testSong.Selected = false;
+        testSong.Song = "박재정";
+        testSong.Tempo = 0;
+        testSong.Title = "헤어지자말해요";
+        testSong.TransformYn = FsYn.N;
+        testSong.Word = "박재정";
 
-        _mainPlayerViewModel.SongInfoNow = temp;
+        _mainPlayerViewModel.SongInfoNow = testSong;
     }
 
     private void ShowCamera_Clicked(object sender, EventArgs e)
@@ -362,7 +362,7 @@ public partial class PlayerViewTestPage : ContentPage
 
     private void ShowPrePlay_Clicked(object sender, EventArgs e)
     {
-        intTest();
+        initTest();
 
         _mainPlayerViewModel.IsNowPlaying = false;
         _mainPlayerViewModel.IsSetScore = false;
