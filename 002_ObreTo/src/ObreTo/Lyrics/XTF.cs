@@ -492,10 +492,7 @@ public class XTF
 
     private bool compare(int s, int e, int t)
     {
-        if ((s <= t) && (t <= e))
-            return true;
-
-        return false;
+        return (s <= t) && (t <= e);
     }
 
     public class Event

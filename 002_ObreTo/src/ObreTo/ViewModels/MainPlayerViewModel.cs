@@ -651,14 +651,7 @@ public partial class MainPlayerViewModel : BaseViewModel
                         lyric1 = xtfLib.GetLineTextByIndex(et.line);
                         lyric2 = xtfLib.GetLineTextByIndex(et.line + 1);
                     }
-                    if (et.line % 2 == 1)
-                    {
-                        bOdd = true;
-                    }
-                    else
-                    {
-                        bOdd = false;
-                    }
+                    bOdd = et.line % 2 == 1;
                     SetLines(et, bOdd);
                     return;
                 case XTF_EVENT_COUNT_3:
@@ -1041,14 +1034,7 @@ public partial class MainPlayerViewModel : BaseViewModel
                 return;
             }
         }
-        if (MR != null && MR.Equals("MR") && !SongInfoNow.Mr.Equals(FsYn.P))
-        {
-            useMrPro = true;
-        }
-        else
-        {
-            useMrPro = false;
-        }
+        useMrPro = MR != null && MR.Equals("MR") && !SongInfoNow.Mr.Equals(FsYn.P);
         IsBusy = true;
         if (mainSongListViewModel == null)
         {

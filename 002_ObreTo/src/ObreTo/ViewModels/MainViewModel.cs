@@ -409,7 +409,7 @@ public partial class MainViewModel : BaseViewModel
             mainSongListViewModel ??= MauiProgram._serviceProvider.GetRequiredService<MainSongListViewModel>();
             CountRecentSong = await this.mainSongListViewModel.GetRecentSongs();
 
-            this.IsCountRecentSong = CountRecentSong > 4 ? true : false;
+            this.IsCountRecentSong = CountRecentSong > 4;
 
             if (IsCountRecentSong)
             {
@@ -676,7 +676,7 @@ public partial class MainViewModel : BaseViewModel
 
     partial void OnCountRecentSongChanged(int value)
     {
-        this.IsCountRecentSong = CountRecentSong > 4 ? true : false;
+        this.IsCountRecentSong = CountRecentSong > 4;
 
     }
 
