@@ -74,8 +74,7 @@ namespace ObreTo
         public static async Task<object> ShowSelectFavoriteFolderPopup()
         {
             SelectFavoriteSongFolderPopup popup = new SelectFavoriteSongFolderPopup();
-            var result = await App.Current.MainPage.ShowPopupAsync(popup);
-            return result;
+            return await App.Current.MainPage.ShowPopupAsync(popup);
         }
         public static void MessageBox(String str)
         {

@@ -247,8 +247,7 @@ public class XTF
         {
             JsonData li = j[i];
 
-            int nStartTime = 0;
-            nStartTime = (int)li["start_time"];
+            int nStartTime = (int)li["start_time"];
 
             lyricsTime[i] = nStartTime.ToString();
         }
@@ -630,9 +629,7 @@ public class XTF
         float retVal = 0;
 
         JsonData evt = data[KEY_EVENT_LIST];
-        int index = 0;
-
-        index = getCurrentLineIndex(nTime);
+        int index = getCurrentLineIndex(nTime);
         if (index == -1)
         {
             if (fPrevPercent > 0 && fPrevPercent < 100)

@@ -157,7 +157,6 @@ namespace ObreTo.Services {
         /// <returns></returns>
         public async Task<TJ200Result> GetTJ200ServiceAsync()
         {
-            TJ200Result response;
             try
             {
                 HttpRequestMessage request = new(HttpMethod.Post, AppSettings.GatewayUrl + "/ProcessPcGateway.tjc?");
@@ -173,12 +172,11 @@ namespace ObreTo.Services {
                 var apiresponse = await _httpClient.SendAsync(request);
                 apiresponse.EnsureSuccessStatusCode();
 
-                var responseContent16 = await apiresponse.Content.ReadAsByteArrayAsync();
-                var responseData = responseContent16.ToArray();
+                var responseData = await apiresponse.Content.ReadAsByteArrayAsync();
                 string resultStr = Encoding.UTF8.GetString(responseData, 0, responseData.Length);
                 var tjresponse = JsonConvert.DeserializeObject<TJResponse>(resultStr);
                 returnResponse = tjresponse;
-                response = new()
+                return new()
                 {
                     A0 = JsonConvert.DeserializeObject<List<Array0>>(tjresponse.Result[0].ToString()),
                     A1 = JsonConvert.DeserializeObject<List<SongInfoBase>>(tjresponse.Result[1].ToString()),
@@ -192,7 +190,6 @@ namespace ObreTo.Services {
                     A10 = JsonConvert.DeserializeObject<List<Array10>>(tjresponse.Result[10].ToString()),
 
                 };
-                return response;
                 
             }
             catch (Exception ex)
@@ -210,7 +207,6 @@ namespace ObreTo.Services {
         /// <returns></returns>
         public async Task<TJ101Result> GetTJ101ServiceAsync(string searchKeyword, int pageNo = 1)
         {
-            TJ101Result response;
             try
             {
                 HttpRequestMessage request = new(HttpMethod.Post, AppSettings.GatewayUrl + "/ProcessPcGateway.tjc?");
@@ -230,7 +226,7 @@ namespace ObreTo.Services {
                 {
                     return null;
                 }
-                response = new()
+                return new()
                 {
                     A0 = JsonConvert.DeserializeObject<List<SongInfoSearch>>(tjresponse.Result[0].ToString()),
                     A1 = JsonConvert.DeserializeObject<List<SongInfoSearch>>(tjresponse.Result[1].ToString()),
@@ -238,7 +234,6 @@ namespace ObreTo.Services {
                     A3 = JsonConvert.DeserializeObject<List<SongInfoSearch>>(tjresponse.Result[3].ToString()),
                     A4 = JsonConvert.DeserializeObject<List<SongInfoSearch>>(tjresponse.Result[4].ToString()),
                 };
-                return response;
             }
             catch (Exception ex)
             {
@@ -258,8 +253,7 @@ namespace ObreTo.Services {
             };
 
             var resultStr = await _getTJServiceAsync(body);
-            var tjresponse = JsonConvert.DeserializeObject<TJ201>(resultStr);
-            return tjresponse;
+            return JsonConvert.DeserializeObject<TJ201>(resultStr);
         }
 
         public async Task<TJ202> GetTJ202ServiceAsync()
@@ -271,8 +265,7 @@ namespace ObreTo.Services {
             };
 
             var resultStr = await _getTJServiceAsync(body);
-            var tjresponse = JsonConvert.DeserializeObject<TJ202>(resultStr);
-            return tjresponse;
+            return JsonConvert.DeserializeObject<TJ202>(resultStr);
         }
 
         public async Task<bool> SetTJ206ServiceAsync(string fsSeqArr)
@@ -346,8 +339,7 @@ namespace ObreTo.Services {
             };
 
             var resultStr = await _getTJServiceAsync(body);
-            var tjresponse = JsonConvert.DeserializeObject<TJ204>(resultStr);
-            return tjresponse;
+            return JsonConvert.DeserializeObject<TJ204>(resultStr);
         }
 
 
@@ -450,7 +442,6 @@ namespace ObreTo.Services {
 
         public async Task<TJ301Result> GetTJ301ServiceAsync()
         {
-            TJ301Result response;
             try
             {
                 HttpRequestMessage request = new(HttpMethod.Post, AppSettings.GatewayUrl + "/ProcessPcGateway.tjc?");
@@ -463,7 +454,7 @@ namespace ObreTo.Services {
                 var resultStr = await _getTJServiceAsync(body);
                 var tjresponse = JsonConvert.DeserializeObject<TJResponse>(resultStr);
                 returnResponse = tjresponse;
-                response = new()
+                return new()
                 {
                     A0 = JsonConvert.DeserializeObject<List<Array0>>(tjresponse.Result[0].ToString()),
                     A1 = JsonConvert.DeserializeObject<List<SongInfoBase>>(tjresponse.Result[1].ToString()),
@@ -471,7 +462,6 @@ namespace ObreTo.Services {
                     A3 = JsonConvert.DeserializeObject<List<SongInfoBase>>(tjresponse.Result[3].ToString()),
                     A4 = JsonConvert.DeserializeObject<List<SongInfoBase>>(tjresponse.Result[4].ToString()),
                 };
-                return response;
             }
             catch (Exception ex)
             {

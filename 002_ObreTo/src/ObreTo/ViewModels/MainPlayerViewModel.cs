@@ -424,8 +424,7 @@ public partial class MainPlayerViewModel : BaseViewModel
 
     public void SetTimeByLineIndex(int nIndex)
     {
-        int lineTime = 0;
-        lineTime = xtfLib.GetLineTimeByIndex(nIndex);
+        int lineTime = xtfLib.GetLineTimeByIndex(nIndex);
         if (sa == null)
         {
             return;
@@ -593,8 +592,7 @@ public partial class MainPlayerViewModel : BaseViewModel
             sa.GetDurationMs();
             UpdatePlayingTime();
             et = xtfLib.GetEvent(nPos);
-            int lineIndex = 0;
-            lineIndex = et.line;
+            int lineIndex = et.line;
             lyric1 = xtfLib.GetLineTextByIndex(lineIndex);
             if (lineIndex > 0)
             {
@@ -1431,7 +1429,6 @@ public partial class MainPlayerViewModel : BaseViewModel
             "혹시 인플루언서세요?\nTJ가 당신의 흥과 노래를\n구독했거든요.",
             "뭐야뭐야뭐야!\n눈 앞에 미러볼 떠다니는 듯한\n이 노래방 분위기!!"
         };
-        int pick;
         if (score <= 0)
         {
             Img_digit1 = ImageSource.FromFile("img_0.png");
@@ -1448,7 +1445,7 @@ public partial class MainPlayerViewModel : BaseViewModel
             Img_digit1 = ImageSource.FromFile($"img_{digits[0]}.png");
             Img_digit2 = ImageSource.FromFile($"img_{digits[1]}.png");
         }
-        pick = new Random().Next(10) % 2;
+        int pick = new Random().Next(10) % 2;
         if (score >= 0 && score <= 20)
         {
             Score_comment = comments[16 + pick];
