@@ -366,10 +366,10 @@ public class XTF
             if (line["gasa"] == null)
                 WriteLog("gasa Null");
 
-            lineWidth[i] = await GetTextWidthAsync(((string)line["gasa"]).ToString());
-            int totLength = ((string)line["gasa"]).ToString().Length;
+            lineWidth[i] = await GetTextWidthAsync((string)line["gasa"]);
+            int totLength = ((string)line["gasa"]).Length;
             cntGasa[i] = totLength;
-            char[] cGasa = ((string)line["gasa"]).ToString().ToCharArray();
+            char[] cGasa = ((string)line["gasa"]).ToCharArray();
 
             if (line["syllables"] == null)
                 WriteLog("syllables Null");
@@ -384,7 +384,7 @@ public class XTF
             string sMutyStr = "";
             for (int j = 0; j < nSyllables; j++)
             {
-                int nCurLength = ((string)syllable[j]).ToString().Length;
+                int nCurLength = ((string)syllable[j]).Length;
                 cntMultyChar += nCurLength;
                 sMutyStr += syllable[j].ToString();
 
@@ -401,7 +401,7 @@ public class XTF
 
             for (int j = 0; j < nSyllables; j++)
             {
-                syllablesWidth[i, j] = await GetTextWidthAsync(((string)ssylaables[i, j]).ToString());
+                syllablesWidth[i, j] = await GetTextWidthAsync(ssylaables[i, j]);
             }
         }
     }
@@ -477,7 +477,7 @@ public class XTF
             JsonData line = lyrics[i];
             string nStartTime = ((int)line["start_time"]).ToString();
             string nEndTime = ((int)line["end_time"]).ToString();
-            string strGasa = ((string)line["gasa"]).ToString().Replace("\\", "\\\\").Replace("\"", "\\\"");
+            string strGasa = ((string)line["gasa"]).Replace("\\", "\\\\").Replace("\"", "\\\"");
             string nLineNum = ((int)line["line_number"]).ToString();
             strRet += "{\"start_time\":" + nStartTime + ", \"line_number\":" + nLineNum + ", \"gasa\":\"" + strGasa + "\", \"end_time\":" + nEndTime + "}";
             if (i + 1 != line_size)

@@ -24,9 +24,9 @@ namespace ObreTo.Models
 
             if (parse.Count >= 5)
             {
-                Title = parse["song"].ToString();
-                Song = parse["singer"].ToString();
-                MR = parse["pro"].ToString();
+                Title = parse["song"];
+                Song = parse["singer"];
+                MR = parse["pro"];
             }
 
         }
