@@ -312,9 +312,9 @@ namespace ObreTo
         }
         public static string GetDownFilePath(string filePath)
         {
-            string appDataMD5Path = FileSystem.AppDataDirectory;
+            string appDataPath = FileSystem.AppDataDirectory;
             string fileName = System.IO.Path.GetFileName(filePath);
-            return System.IO.Path.Combine(appDataMD5Path, fileName);
+            return System.IO.Path.Combine(appDataPath, fileName);
         }
         public static bool FileDownload(string url, string fileName)
         {

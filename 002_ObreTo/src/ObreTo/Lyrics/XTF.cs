@@ -191,11 +191,11 @@ public class XTF
 
     public int GetNearLineIndex(int nPos)
     {
-        JsonData startTime = data[KEY_LYRIC_LINES];
+        JsonData lyrics = data[KEY_LYRIC_LINES];
         int i = 0;
-        for (i = 0; i < startTime.Count; i++)
+        for (i = 0; i < lyrics.Count; i++)
         {
-            JsonData line = startTime[i];
+            JsonData line = lyrics[i];
             int nStartTime = (int)line["start_time"];
             int nEndTime = (int)line["end_time"];
             if ((nStartTime <= nPos) && (nEndTime >= nPos))
@@ -204,11 +204,11 @@ public class XTF
             }
         }
 
-        if (i == startTime.Count)
+        if (i == lyrics.Count)
         {
-            for (i = 0; i < startTime.Count; i++)
+            for (i = 0; i < lyrics.Count; i++)
             {
-                JsonData line = startTime[i];
+                JsonData line = lyrics[i];
                 int nStartTime = (int)line["start_time"];
                 if (nStartTime > nPos)
                 {
@@ -489,7 +489,7 @@ public class XTF
         return strRet;
     }
 
-    private bool compare(int s, int e, int t)
+    private bool IsBetween(int s, int e, int t)
     {
         return (s <= t) && (t <= e);
     }
@@ -537,7 +537,7 @@ public class XTF
             }
 
             var t2 = (int)evt[i + 1]["start_time"];
-            if (compare(t1, t2, nTime))
+            if (IsBetween(t1, t2, nTime))
             {
                 ret = i;
             }
@@ -589,7 +589,7 @@ public class XTF
             else
             {
                 var next = (int)evt[i + 1]["start_time"];
-                if (compare(start, next, nTime))
+                if (IsBetween(start, next, nTime))
                 {
                     ret = i;
                     break;
@@ -677,7 +677,7 @@ public class XTF
                 _nEndTime = (int)val["end_time"];
             }
 
-            if (compare(_nTime, _nEndTime, nTime))
+            if (IsBetween(_nTime, _nEndTime, nTime))
             {
                 ret = i;
             }
