@@ -222,7 +222,6 @@ public class XTF
 
     public String[] GetFullLyrics()
     {
-        Dictionary<string, string> retMap = new Dictionary<string, string>();
         String[] lyrics;
         JsonData j = data[KEY_LYRIC_LINES];
         lyrics = new String[j.Count];
@@ -238,7 +237,6 @@ public class XTF
 
     public String[] GetFullLyricsTime()
     {
-        Dictionary<string, string> retMap = new Dictionary<string, string>();
         string[] lyricsTime;
         JsonData j = data[KEY_LYRIC_LINES];
         lyricsTime = new string[j.Count];
