@@ -191,11 +191,11 @@ public class XTF
 
     public int GetNearLineIndex(int nPos)
     {
-        JsonData startTime = data[KEY_LYRIC_LINES];
+        JsonData lyrics = data[KEY_LYRIC_LINES];
         int i = 0;
-        for (i = 0; i < startTime.Count; i++)
+        for (i = 0; i < lyrics.Count; i++)
         {
-            JsonData line = startTime[i];
+            JsonData line = lyrics[i];
             int nStartTime = (int)line["start_time"];
             int nEndTime = (int)line["end_time"];
             if ((nStartTime <= nPos) && (nEndTime >= nPos))
@@ -204,11 +204,11 @@ public class XTF
             }
         }
 
-        if (i == startTime.Count)
+        if (i == lyrics.Count)
         {
-            for (i = 0; i < startTime.Count; i++)
+            for (i = 0; i < lyrics.Count; i++)
             {
-                JsonData line = startTime[i];
+                JsonData line = lyrics[i];
                 int nStartTime = (int)line["start_time"];
                 if (nStartTime > nPos)
                 {
@@ -222,7 +222,6 @@ public class XTF
 
     public String[] GetFullLyrics()
     {
-        Dictionary<string, string> retMap = new Dictionary<string, string>();
         String[] lyrics;
         JsonData j = data[KEY_LYRIC_LINES];
         lyrics = new String[j.Count];
@@ -238,7 +237,6 @@ public class XTF
 
     public String[] GetFullLyricsTime()
     {
-        Dictionary<string, string> retMap = new Dictionary<string, string>();
         string[] lyricsTime;
         JsonData j = data[KEY_LYRIC_LINES];
         lyricsTime = new string[j.Count];
@@ -247,8 +245,7 @@ public class XTF
         {
             JsonData li = j[i];
 
-            int nStartTime = 0;
-            nStartTime = (int)li["start_time"];
+            int nStartTime = (int)li["start_time"];
 
             lyricsTime[i] = nStartTime.ToString();
         }
@@ -367,10 +364,10 @@ public class XTF
             if (line["gasa"] == null)
                 WriteLog("gasa Null");
 
-            lineWidth[i] = await GetTextWidthAsync(((string)line["gasa"]).ToString());
-            int totLength = ((string)line["gasa"]).ToString().Length;
+            lineWidth[i] = await GetTextWidthAsync((string)line["gasa"]);
+            int totLength = ((string)line["gasa"]).Length;
             cntGasa[i] = totLength;
-            char[] cGasa = ((string)line["gasa"]).ToString().ToCharArray();
+            char[] cGasa = ((string)line["gasa"]).ToCharArray();
 
             if (line["syllables"] == null)
                 WriteLog("syllables Null");
@@ -385,7 +382,7 @@ public class XTF
             string sMutyStr = "";
             for (int j = 0; j < nSyllables; j++)
             {
-                int nCurLength = ((string)syllable[j]).ToString().Length;
+                int nCurLength = ((string)syllable[j]).Length;
                 cntMultyChar += nCurLength;
                 sMutyStr += syllable[j].ToString();
 
@@ -402,7 +399,7 @@ public class XTF
 
             for (int j = 0; j < nSyllables; j++)
             {
-                syllablesWidth[i, j] = await GetTextWidthAsync(((string)ssylaables[i, j]).ToString());
+                syllablesWidth[i, j] = await GetTextWidthAsync(ssylaables[i, j]);
             }
         }
     }
@@ -478,7 +475,7 @@ public class XTF
             JsonData line = lyrics[i];
             string nStartTime = ((int)line["start_time"]).ToString();
             string nEndTime = ((int)line["end_time"]).ToString();
-            string strGasa = ((string)line["gasa"]).ToString().Replace("\\", "\\\\").Replace("\"", "\\\"");
+            string strGasa = ((string)line["gasa"]).Replace("\\", "\\\\").Replace("\"", "\\\"");
             string nLineNum = ((int)line["line_number"]).ToString();
             strRet += "{\"start_time\":" + nStartTime + ", \"line_number\":" + nLineNum + ", \"gasa\":\"" + strGasa + "\", \"end_time\":" + nEndTime + "}";
             if (i + 1 != line_size)
@@ -490,12 +487,9 @@ public class XTF
         return strRet;
     }
 
-    private bool compare(int s, int e, int t)
+    private bool IsBetween(int s, int e, int t)
     {
-        if ((s <= t) && (t <= e))
-            return true;
-
-        return false;
+        return (s <= t) && (t <= e);
     }
 
     public class Event
@@ -541,7 +535,7 @@ public class XTF
             }
 
             var t2 = (int)evt[i + 1]["start_time"];
-            if (compare(t1, t2, nTime))
+            if (IsBetween(t1, t2, nTime))
             {
                 ret = i;
             }
@@ -593,7 +587,7 @@ public class XTF
             else
             {
                 var next = (int)evt[i + 1]["start_time"];
-                if (compare(start, next, nTime))
+                if (IsBetween(start, next, nTime))
                 {
                     ret = i;
                     break;
@@ -633,9 +627,7 @@ public class XTF
         float retVal = 0;
 
         JsonData evt = data[KEY_EVENT_LIST];
-        int index = 0;
-
-        index = getCurrentLineIndex(nTime);
+        int index = getCurrentLineIndex(nTime);
         if (index == -1)
         {
             if (fPrevPercent > 0 && fPrevPercent < 100)
@@ -683,7 +675,7 @@ public class XTF
                 _nEndTime = (int)val["end_time"];
             }
 
-            if (compare(_nTime, _nEndTime, nTime))
+            if (IsBetween(_nTime, _nEndTime, nTime))
             {
                 ret = i;
             }

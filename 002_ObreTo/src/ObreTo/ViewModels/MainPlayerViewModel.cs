@@ -424,8 +424,7 @@ public partial class MainPlayerViewModel : BaseViewModel
 
     public void SetTimeByLineIndex(int nIndex)
     {
-        int lineTime = 0;
-        lineTime = xtfLib.GetLineTimeByIndex(nIndex);
+        int lineTime = xtfLib.GetLineTimeByIndex(nIndex);
         if (sa == null)
         {
             return;
@@ -593,8 +592,7 @@ public partial class MainPlayerViewModel : BaseViewModel
             sa.GetDurationMs();
             UpdatePlayingTime();
             et = xtfLib.GetEvent(nPos);
-            int lineIndex = 0;
-            lineIndex = et.line;
+            int lineIndex = et.line;
             lyric1 = xtfLib.GetLineTextByIndex(lineIndex);
             if (lineIndex > 0)
             {
@@ -651,14 +649,7 @@ public partial class MainPlayerViewModel : BaseViewModel
                         lyric1 = xtfLib.GetLineTextByIndex(et.line);
                         lyric2 = xtfLib.GetLineTextByIndex(et.line + 1);
                     }
-                    if (et.line % 2 == 1)
-                    {
-                        bOdd = true;
-                    }
-                    else
-                    {
-                        bOdd = false;
-                    }
+                    bOdd = et.line % 2 == 1;
                     SetLines(et, bOdd);
                     return;
                 case XTF_EVENT_COUNT_3:
@@ -1041,14 +1032,7 @@ public partial class MainPlayerViewModel : BaseViewModel
                 return;
             }
         }
-        if (MR != null && MR.Equals("MR") && !SongInfoNow.Mr.Equals(FsYn.P))
-        {
-            useMrPro = true;
-        }
-        else
-        {
-            useMrPro = false;
-        }
+        useMrPro = MR != null && MR.Equals("MR") && !SongInfoNow.Mr.Equals(FsYn.P);
         IsBusy = true;
         if (mainSongListViewModel == null)
         {
@@ -1445,7 +1429,6 @@ public partial class MainPlayerViewModel : BaseViewModel
             "혹시 인플루언서세요?\nTJ가 당신의 흥과 노래를\n구독했거든요.",
             "뭐야뭐야뭐야!\n눈 앞에 미러볼 떠다니는 듯한\n이 노래방 분위기!!"
         };
-        int pick;
         if (score <= 0)
         {
             Img_digit1 = ImageSource.FromFile("img_0.png");
@@ -1462,7 +1445,7 @@ public partial class MainPlayerViewModel : BaseViewModel
             Img_digit1 = ImageSource.FromFile($"img_{digits[0]}.png");
             Img_digit2 = ImageSource.FromFile($"img_{digits[1]}.png");
         }
-        pick = new Random().Next(10) % 2;
+        int pick = new Random().Next(10) % 2;
         if (score >= 0 && score <= 20)
         {
             Score_comment = comments[16 + pick];
