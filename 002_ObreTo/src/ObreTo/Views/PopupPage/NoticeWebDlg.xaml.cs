@@ -14,10 +14,10 @@ public partial class NoticeWebDlg : Popup
 	{
 		InitializeComponent();
         this.Size = new Size(424, 597);
-        this.Opened += UpdateInfoPopup_Opened;
+        this.Opened += NoticeWebDlg_Opened;
     }
     TJ860Result  tJ860Result;
-    private async void UpdateInfoPopup_Opened(object? sender, PopupOpenedEventArgs e)
+    private async void NoticeWebDlg_Opened(object? sender, PopupOpenedEventArgs e)
     {
         var tjApiService = MauiProgram._serviceProvider.GetRequiredService<TJApiService>();
         if (tjApiService != null)
