@@ -19,11 +19,11 @@ public partial class DropDownPupupAge : Mopups.Pages.PopupPage
 
 	private void Button_Clicked(object sender, EventArgs e)
 	{
-		var popup = sender as Button;
-		if (popup != null)
+		var button = sender as Button;
+		if (button != null)
 		{
 			// The button text needs at least two characters, or Substring throws.
-			string val = popup.Text.Substring(0, 2);
+			string val = button.Text.Substring(0, 2);
 			MopupService.Instance.PopAllAsync(true);
 			UtilFuncs.SetReady(false);
 			WeakReferenceMessenger.Default.Send(val, "POPULAR");
