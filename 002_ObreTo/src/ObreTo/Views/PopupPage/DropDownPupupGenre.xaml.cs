@@ -26,14 +26,14 @@ public partial class DropDownPupupGenre : Mopups.Pages.PopupPage
 
 	private void Button_Clicked(object sender, EventArgs e)
 	{
-		var popup = sender as Button;
-		if (popup != null)
+		var button = sender as Button;
+		if (button != null)
 		{
 			// "B" is sent when no genre text matches the button.
 			string val = "B";
 			foreach (var item in Constants.GenreText)
 			{
-				if (item.Value.Equals(popup.Text))
+				if (item.Value.Equals(button.Text))
 				{
 					val = item.Key;
 					// If two entries share the same text, the first key found wins.
