@@ -19,10 +19,10 @@ public partial class DropDownPupupSort : Mopups.Pages.PopupPage
 
 	private void Button_Clicked(object sender, EventArgs e)
 	{
-		var popup = sender as Button;
-		if (popup != null)
+		var button = sender as Button;
+		if (button != null)
 		{
-			var msg = popup.Text;
+			var msg = button.Text;
 			MopupService.Instance.PopAllAsync(true);
 			UtilFuncs.SetReady(false);
 			WeakReferenceMessenger.Default.Send(msg, "LEGENDSORT");
