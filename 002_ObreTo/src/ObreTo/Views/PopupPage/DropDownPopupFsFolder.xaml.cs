@@ -36,12 +36,12 @@ public partial class DropDownPopupFsFolder : Mopups.Pages.PopupPage
 
 	private void Tap_Tapped(object sender, TappedEventArgs e)
 	{
-		var param = e.Parameter as Models.FavoriteFolder;
-		if (param is not null)
+		var folder = e.Parameter as Models.FavoriteFolder;
+		if (folder is not null)
 		{
-			var service = MauiProgram._serviceProvider.GetRequiredService<MainSongListViewModel>();
-			service.SelectedFavoriteFolder = param;
-			service.GetFavoriteSongs(param);
+			var vm = MauiProgram._serviceProvider.GetRequiredService<MainSongListViewModel>();
+			vm.SelectedFavoriteFolder = folder;
+			vm.GetFavoriteSongs(folder);
 		}
 
 		// All popups close even when the parameter is not a folder.
@@ -50,10 +50,10 @@ public partial class DropDownPopupFsFolder : Mopups.Pages.PopupPage
 
 	private void Button_Clicked(object sender, EventArgs e)
 	{
-		var popup = sender as Button;
-		if (popup != null)
+		var button = sender as Button;
+		if (button != null)
 		{
-			var fav = popup.CommandParameter as Models.FavoriteFolder;
+			var fav = button.CommandParameter as Models.FavoriteFolder;
 			if (fav != null)
 			{
 				var vm = MauiProgram._serviceProvider.GetRequiredService<MainSongListViewModel>();
