@@ -59,7 +59,6 @@ public partial class LegendWebToolkitDlg : Popup
             Thread.Sleep(500);
             TJ401Result LegendResult = await apiService.GetTJ401ServiceAsync(video.Seq);
 
-            ObservableCollection<LegendDetailItem> legendItems = new ObservableCollection<LegendDetailItem>(LegendResult.Legends);
             if (LegendResult.Legends.Count > 0)
             {
                 videoTitle.Text                = LegendResult.Legends[0].Title;
@@ -95,7 +94,6 @@ public partial class LegendWebToolkitDlg : Popup
         if (LegendResult == null)
             return;
 
-        ObservableCollection<LegendDetailItem> legendItems = new ObservableCollection<LegendDetailItem>(LegendResult.Legends);
         if (LegendResult.Legends.Count > 0)
         {
             lblRecommCnt.Text = LegendResult.Legends[0].RecommCnt.ToString();
