@@ -160,13 +160,13 @@ public partial class LegendWebToolkitDlg : Popup
         GoNextBtn.IsEnabled = true;
         GoPrevBtn.IsEnabled = true;
 
-        var display = _items.IndexOf(video);
-        if (display == 0)
+        var index = _items.IndexOf(video);
+        if (index == 0)
         {
             GoPrevBtn.IsEnabled = false;
             return;
         }
-        if (_items.Count == display + 1)
+        if (_items.Count == index + 1)
         {
             GoNextBtn.IsEnabled = false;
         }
@@ -179,12 +179,12 @@ public partial class LegendWebToolkitDlg : Popup
         if (_items == null || _items.Count == 0)
             return;
 
-        var display = _items.IndexOf(video);
+        var index = _items.IndexOf(video);
 
-        if (_items.Count > (display+1))
+        if (_items.Count > (index+1))
         {
             mediaElement.Stop();
-            video = _items[display + 1];
+            video = _items[index + 1];
             SetVideo(video);
             return;
         }
@@ -199,12 +199,12 @@ public partial class LegendWebToolkitDlg : Popup
         if (_items == null || _items.Count == 0)
             return;
 
-        var display = _items.IndexOf(video);
+        var index = _items.IndexOf(video);
 
-        if (display > 0)
+        if (index > 0)
         {
             mediaElement.Stop();
-            video = _items[display - 1];
+            video = _items[index - 1];
             SetVideo(video);
             return;
         }
