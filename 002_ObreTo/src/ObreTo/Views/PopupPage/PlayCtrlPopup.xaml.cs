@@ -50,8 +50,6 @@ public partial class PlayCtrlPopup : Mopups.Pages.PopupPage
         this.SongInfo = songinfo;
         if (position != default)
         {
-            double width = MauiProgram._appWin.Size.Width;
-            double x = position.X;
             double y = position.Y * DeviceDisplay.Current.MainDisplayInfo.Density;
             double height = 110 * DeviceDisplay.Current.MainDisplayInfo.Density;
             if (MauiProgram._appWin.Size.Height - height < y)
