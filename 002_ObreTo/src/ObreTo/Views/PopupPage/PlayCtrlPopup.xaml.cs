@@ -83,10 +83,6 @@ public partial class PlayCtrlPopup : Mopups.Pages.PopupPage
         set
         {
             this.songInfo = value;
-            if(songInfo != null)
-            {
-                _ = songInfo.FsYn;
-            }
         }
     }
 
