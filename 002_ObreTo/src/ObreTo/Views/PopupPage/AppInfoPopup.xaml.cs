@@ -30,7 +30,6 @@ public partial class AppInfoPopup : CommunityToolkit.Maui.Views.Popup
 
 	private async void OnKeyPressed(object sender, KeyboardHookEventArgs e)
 	{
-		_ = e.Data.KeyCode;
 	}
 
 	private async void btn_CloseClicked(object sender, EventArgs e)
