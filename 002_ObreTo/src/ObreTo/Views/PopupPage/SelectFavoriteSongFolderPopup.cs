@@ -140,7 +140,7 @@ public partial class SelectFavoriteSongFolderPopup : Popup
 		}
 		else
 		{
-			TJApiService apiService = MauiProgram._serviceProvider.GetRequiredService<TJApiService>(); ;
+			TJApiService apiService = MauiProgram._serviceProvider.GetRequiredService<TJApiService>();
 			var r = await apiService.AddFavoriteSongFoloderAsync(new FavoriteFolder(AddFolderName.Text));
 			if (r)
 			{
@@ -167,7 +167,7 @@ public partial class SelectFavoriteSongFolderPopup : Popup
 		else
 		{
 
-			TJApiService apiService = MauiProgram._serviceProvider.GetRequiredService<TJApiService>(); ;
+			TJApiService apiService = MauiProgram._serviceProvider.GetRequiredService<TJApiService>();
 			FavoriteFolder folder = new FavoriteFolder();
 			folder.Title = AddFolderName.Text;
 			folder.Seq = fsSeqLabel.Text;
