@@ -46,10 +46,10 @@ public partial class SelectFavoriteSongFolderPopup : Popup
 
 		if (cvFavoriteFolders.SelectedItem != null)
 		{
-			var r = cvFavoriteFolders.SelectedItem as FavoriteFolder;
-			if (r != null)
+			var folder = cvFavoriteFolders.SelectedItem as FavoriteFolder;
+			if (folder != null)
 			{
-				await CloseAsync(r.Seq);
+				await CloseAsync(folder.Seq);
 			}
 		}
 		else
@@ -76,8 +76,8 @@ public partial class SelectFavoriteSongFolderPopup : Popup
 		{
 			if (await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("", "해당 목록에 등록된 애창곡이\n모두 삭제 됩니다.\n폴더를 삭제하시겠습니까?", "삭제", "취소"))
 			{
-				TJApiService _apiService = MauiProgram._serviceProvider.GetRequiredService<TJApiService>();
-				var r = await _apiService.DelFavoriteSongFoloderAsync(folder);
+				TJApiService apiService = MauiProgram._serviceProvider.GetRequiredService<TJApiService>();
+				var r = await apiService.DelFavoriteSongFoloderAsync(folder);
 				if (r)
 				{
 					mainSongListViewModel.FavoriteFolders.Remove(folder);
