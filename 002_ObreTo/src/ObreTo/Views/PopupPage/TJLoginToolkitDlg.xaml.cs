@@ -21,7 +21,7 @@ public partial class TJLoginToolkitDlg : Popup
 
     private void WebView_Navigated(object sender, WebNavigatedEventArgs e)
     {
-        Console.WriteLine(e.Url.ToString());
+        Console.WriteLine(e.Url);
         if (snsManager.InitUserToken(e.Url))
         {
             MainViewModel.SetLogin(snsManager.sessId);
