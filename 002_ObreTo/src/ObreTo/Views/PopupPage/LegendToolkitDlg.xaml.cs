@@ -59,7 +59,6 @@ public partial class LegendToolkitDlg : Popup
             Thread.Sleep(500);
             TJ401Result LegendResult = await apiService.GetTJ401ServiceAsync(video.Seq);
 
-            ObservableCollection<LegendDetailItem> legendItems = new ObservableCollection<LegendDetailItem>(LegendResult.Legends);
             if (LegendResult.Legends.Count > 0)
             {
                 videoTitle.Text                = LegendResult.Legends[0].Title;
@@ -95,7 +94,6 @@ public partial class LegendToolkitDlg : Popup
         if (LegendResult == null)
             return;
 
-        ObservableCollection<LegendDetailItem> legendItems = new ObservableCollection<LegendDetailItem>(LegendResult.Legends);
         if (LegendResult.Legends.Count > 0)
         {
             lblRecommCnt.Text = LegendResult.Legends[0].RecommCnt.ToString();
@@ -162,13 +160,13 @@ public partial class LegendToolkitDlg : Popup
         GoNextBtn.IsEnabled = true;
         GoPrevBtn.IsEnabled = true;
 
-        var display = _items.IndexOf(video);
-        if (display == 0)
+        var index = _items.IndexOf(video);
+        if (index == 0)
         {
             GoPrevBtn.IsEnabled = false;
             return;
         }
-        if (_items.Count == display + 1)
+        if (_items.Count == index + 1)
         {
             GoNextBtn.IsEnabled = false;
         }
@@ -181,12 +179,12 @@ public partial class LegendToolkitDlg : Popup
         if (_items == null || _items.Count == 0)
             return;
 
-        var display = _items.IndexOf(video);
+        var index = _items.IndexOf(video);
 
-        if (_items.Count > (display+1))
+        if (_items.Count > (index+1))
         {
             mediaElement.Stop();
-            video = _items[display + 1];
+            video = _items[index + 1];
             SetVideo(video);
             return;
         }
@@ -201,12 +199,12 @@ public partial class LegendToolkitDlg : Popup
         if (_items == null || _items.Count == 0)
             return;
 
-        var display = _items.IndexOf(video);
+        var index = _items.IndexOf(video);
 
-        if (display > 0)
+        if (index > 0)
         {
             mediaElement.Stop();
-            video = _items[display - 1];
+            video = _items[index - 1];
             SetVideo(video);
             return;
         }
