@@ -48,7 +48,7 @@ namespace ObreTo
 
         public static LocalDBService dBService = new LocalDBService();
 
-        public static Point GetParentPage(this VisualElement ve)
+        public static Point GetPositionOnPage(this VisualElement ve)
         {
             double x = 0;
             double y = 0;

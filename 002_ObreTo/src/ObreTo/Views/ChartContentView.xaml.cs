@@ -82,7 +82,7 @@ public partial class ChartContentView : ContentView
         VisualElement element = sender as VisualElement;
         if(element != null)
         {
-            Point parentTopLeft = element.GetParentPage();
+            Point parentTopLeft = element.GetPositionOnPage();
             DropDownPupupAge dropDownPupupAge = new DropDownPupupAge(
                 new Point(parentTopLeft.X, parentTopLeft.Y + element.Height));
             _ = MopupService.Instance.PushAsync(dropDownPupupAge);
@@ -94,7 +94,7 @@ public partial class ChartContentView : ContentView
         VisualElement element = sender as VisualElement;
         if (element != null)
         {
-            Point parentTopLeft = element.GetParentPage();
+            Point parentTopLeft = element.GetPositionOnPage();
             DropDownPupupGenre dropDownPupupGenre = new DropDownPupupGenre(
                 new Point(parentTopLeft.X, parentTopLeft.Y + element.Height));
             _ = MopupService.Instance.PushAsync(dropDownPupupGenre);

@@ -70,7 +70,7 @@ namespace ObreTo.Views
             VisualElement? view = sender as VisualElement;
             if(view != null)
             {
-                Point parentTopLeft = view.GetParentPage();
+                Point parentTopLeft = view.GetPositionOnPage();
                 DropDownPupupSort dlg = new DropDownPupupSort(new Point(parentTopLeft.X, parentTopLeft.Y + view.Height));
                 MopupService.Instance.PushAsync(dlg);
             }

@@ -172,7 +172,7 @@ public partial class ListFavoriteSong : ContentView
 
         if (ve != null)
         {
-            var parentPoint = UtilFuncs.GetParentPage(ve);
+            var parentPoint = UtilFuncs.GetPositionOnPage(ve);
 
             var ddp = new Views.PopupPage.DropDownPopupFsFolder(new Point(parentPoint.X, parentPoint.Y + ve.Height));
 
