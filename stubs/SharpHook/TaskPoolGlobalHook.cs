@@ -12,21 +12,5 @@ namespace SharpHook
 
     public class KeyboardHookEventArgs : EventArgs
     {
-        public KeyboardHookEventArgs(KeyboardEventData data)
-        {
-            Data = data;
-        }
-
-        public KeyboardEventData Data { get; }
-    }
-
-    public struct KeyboardEventData
-    {
-        public KeyCode KeyCode;
-    }
-
-    public enum KeyCode
-    {
-        VcUndefined
     }
 }
