@@ -167,24 +167,21 @@ namespace Syncfusion.Maui.DataSource
             {
                 GroupResult? groupResult = CreateGroup(groupResultList, (groupResultList.Count > 0) ? groupResultList.FirstOrDefault()!.Level : 1, maxLevel, item, ref startIndex, ref changedItems);
 
-                if (canAddRecord)
+                for (int i = 0; i < groupResult.ItemList.Count; i++)
                 {
-                    for (int i = 0; i < groupResult.ItemList.Count; i++)
+                    object value = groupResult.ItemList[i];
+                    if (this.dataSource.LiveDataUpdateMode == LiveDataUpdateMode.AllowDataShaping)
+                        index = this.dataSource.AdjustIndexBeforeAdd(item, index);
+                    if (!this.dataSource.Items.Contains(value))
                     {
-                        object value = groupResult.ItemList[i];
-                        if (this.dataSource.LiveDataUpdateMode == LiveDataUpdateMode.AllowDataShaping)
-                            index = this.dataSource.AdjustIndexBeforeAdd(item, index);
-                        if (!this.dataSource.Items.Contains(value))
-                        {
-                            if (index > -1 && index < this.dataSource.Items.Count)
-                                this.dataSource.Items.Insert(index, value);
-                            else
-                                this.dataSource.Items.Add(value);
-                        }
+                        if (index > -1 && index < this.dataSource.Items.Count)
+                            this.dataSource.Items.Insert(index, value);
+                        else
+                            this.dataSource.Items.Add(value);
                     }
-
-                    isGroupFound = true;
                 }
+
+                isGroupFound = true;
             }
             if (changedItems.Count > 0 && startIndex == -1)
                 startIndex = this.DisplayItems.IndexOf(changedItems[0]);
